@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Asset that holds a plain array of strings.
+/// </summary>
+public class CStringHolder : ScriptableObject {
+	
+	public string[] m_Content;
+}
