@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameStruct;
 
 public class ArenaShowcase : MonoBehaviour
 {

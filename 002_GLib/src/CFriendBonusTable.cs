@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 
 
-public struct SFriendBonus
-{
-    public int m_iNum;   //朋友数量
-    public int m_iRate;  //带来的加成（万分比）
-}
-
 public class CFriendBonusEntry : GUtTableEntry
 {
     public List<SFriendBonus> m_vBonusData = new List<SFriendBonus>();

@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Collections.Generic;
 
-using AI.StateTest;
 
 public class MainPage : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CJson;
 
 public class NetworkController : MonoBehaviour {
   public static string gameType = "kfpvp";

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using io.adtrack;
 
 public class OptionUI : MonoBehaviour {
 	/// <summary>

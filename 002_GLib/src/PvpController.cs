@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CJson;
 
 [RequireComponent(typeof(NetworkController))]
 public class PvpController : MonoBehaviour {

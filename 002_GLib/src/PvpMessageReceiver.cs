@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Reflection;
 using System.Diagnostics;
-using CJson;
 
 public class PvpMessageReceiver : MonoBehaviour {
 

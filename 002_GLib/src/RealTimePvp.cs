@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using CsProtoType;
 
 public class RealTimePvp : CDaemon<RealTimePvp>
 {

@@ -31,7 +31,7 @@ class SelfDestroy : MonoBehaviour
             Destroy(this);
         }
 
-        if (Time.time - startTime > timeToStopEmit)
+        else if (Time.time - startTime > timeToStopEmit)
         {
             if (this.gameObject.GetComponent<ParticleEmitter>())
             {

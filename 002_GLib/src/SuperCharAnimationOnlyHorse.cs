@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UAnim = UnityEngine.Animation;
-using API;
 
 class SuperCharAnimationOnlyHorse : AnimationHandler
 {

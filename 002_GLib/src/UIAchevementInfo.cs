@@ -1,5 +1,4 @@
 using UnityEngine;
-using DalveNix_EU;
 /// <summary>
 /// Panel for one achievement: icon, name, description, progress percent, reward and a claim button.
 /// Claimed state and progress are read from MPlayerPrefab by achievement ID.

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+public class AIBehaviorEntry
+{
+}
+
+public class AIBehaviorTable : GUtTableLoader
+{
+}

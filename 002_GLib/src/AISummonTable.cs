@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+public class AISummonEntry
+{
+}
+
+public class AISummonTable : GUtTableLoader
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using System;
+
+public static class K1DBRequest
+{
+}
