@@ -362,7 +362,7 @@ public class AnimationHandler : MonoBehaviour
         }
     }
 
-    protected void SetAnimationState(string pose, int layer, WrapMode mode, bool enable)
+    protected void SetAnimationState(string pose, int layer, WrapMode mode, bool enable = false)
     {
         if (string.IsNullOrEmpty(pose))
         {

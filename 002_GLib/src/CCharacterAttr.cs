@@ -53,8 +53,78 @@ public enum emCharacterAttr
 	CHARACTER_ATTR_MAX,
 }
 
+/// <summary>
+/// Values of the CHARACTER_ATTR_TYPE slot; CHAR_TYPE (Common.cs) names the first four.
+/// </summary>
+public enum emCharacterType
+{
+	CHARACTER_TYPE_PC = 0,
+	CHARACTER_TYPE_FRIEND,
+	CHARACTER_TYPE_MONSTER,
+	CHARACTER_TYPE_OBJECT,
+	CHARACTER_TYPE_BOSS,		// offline pvp enemy
+	CHARACTER_TYPE_REMOTE_PC,
+}
+
+// Other names of emCharacterAttr slots.
+public enum eAttr
+{
+	ATTR_LV = 0,
+	ATTR_TYPE = 2,
+	ATTR_EXP = 3,
+	ATTR_HP = 4,
+	ATTR_HP_MAX = 5,
+	ATTR_SILVER = 8,
+	ATTR_GOLD = 9,
+	ATTR_ATK = 16,
+	ATTR_SPEED = 20,
+	ATTR_DEF = 21,
+	ATTR_PENETRATE = 22,
+	ATTR_ARMOR = 24,
+	ATTR_MODEL_ID = 29,
+	ATTR_SIZE_SCALE = 30,
+	ATTR_MOVE_SCALE = 31,
+	ATTR_ATTACK_RANGE_SCALE = 32,
+}
+
+public enum PARAM_INDEX
+{
+	PARAM_HP = 4,
+}
+
+public enum BASIC_ATTR
+{
+	LEVEL = 0,
+	SILVER = 8,
+	DIAMOND = 10,
+	HONOR = 11,
+}
+
+public enum CRoleAttr
+{
+	WALK_SPEED = 30,
+	RUN_SPEED = 31,
+}
+
+// Indexes m_Attr without a cast, so these are ints.
+public static class eAttrType
+{
+	public const int ATTR_LV = 0;
+	public const int ATTR_JOB = 2;			// emCharacterType
+	public const int ATTR_HP_MAX = 30;		// size, move and attack range scales (1/10000)
+	public const int ATTR_RAGE_MAX = 31;
+	public const int ATTR_LOB_MAX = 32;
+}
+
 public class CCharacterAttr : MonoBehaviour
 {
+	public enum ATTR
+	{
+		ATTR_LEVEL = 0,
+		ATTR_RES = 8,		// silver
+		ATTR_DIA = 10,
+		ATTR_MEDAL = 11,	// honor
+	}
 
 	public int[] m_Attr = new int[(int)emCharacterAttr.CHARACTER_ATTR_MAX];
 

@@ -1,6 +1,23 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+// item table column Type
+public enum EItemType
+{
+	EQUIP = 1,		// weapon
+	ARMOR,
+	ITEM,			// stacks; PartID as EItemPart
+}
+
+// item table column PartID
+public enum EItemPart
+{
+	IP_HP = 0,
+	IP_ANGRY,
+	IP_KNIGHT,
+	IP_FOOT = 5,	// ARMOR part 5: horse
+}
+
 public class ItemSets
 {
 	public int m_iItemID = 0;				// ItemID

@@ -71,9 +71,9 @@ public class CNPCPlayer : CPlayer
             m_iEquipID[(int)eEquipType.EQUIP_BODY]       = MPlayerPrefab.GetInt("Friend_Body", csvEntry.m_Params[2]);
             m_iEquipID[(int)eEquipType.EQUIP_LEG]        = MPlayerPrefab.GetInt("Friend_Leg", csvEntry.m_Params[3]);
             m_iEquipID[(int)eEquipType.EQUIP_SHOULDER]   = MPlayerPrefab.GetInt("Friend_Shoulder", csvEntry.m_Params[4]);
-            m_iEquipID[(int)eEquipType.EQUIP_HORSE]      = MPlayerPrefab.GetInt("Friend_Horse", csvEntry.m_Params[5]);
-            m_iEquipID[(int)eEquipType.EQUIP_WEAPON_A]   = MPlayerPrefab.GetInt("Friend_WeaponA", csvEntry.m_Params[6]);
-            m_iEquipID[(int)eEquipType.EQUIP_WEAPON_B]   = MPlayerPrefab.GetInt("Friend_WeaponB", csvEntry.m_Params[7]);
+            m_iEquipID[(int)eEquipType.EQUIP_HORSE]      = MPlayerPrefab.GetInt("Friend_Horse", csvEntry.m_Params[6]);
+            m_iEquipID[(int)eEquipType.EQUIP_WEAPON_A]   = MPlayerPrefab.GetInt("Friend_WeaponA", csvEntry.m_Params[7]);
+            m_iEquipID[(int)eEquipType.EQUIP_WEAPON_B]   = MPlayerPrefab.GetInt("Friend_WeaponB", csvEntry.m_Params[8]);
             m_iEquipID[(int)eEquipType.EQUIP_BACK]       = MPlayerPrefab.GetInt("Friend_Back", 0);
             // The active weapon always starts as weapon A, after the equipment has been loaded.
             m_iCurrentWeapon = m_iEquipID[ (int)eEquipType.EQUIP_WEAPON_A ];
@@ -101,9 +101,9 @@ public class CNPCPlayer : CPlayer
             m_iEquipID[ (int)eEquipType.EQUIP_BODY]     = MPlayerPrefab.GetInt("PvpEnemy_Body_" + serial, csvEntry.m_Params[2]);
             m_iEquipID[ (int)eEquipType.EQUIP_LEG]      = MPlayerPrefab.GetInt("PvpEnemy_Leg_" + serial, csvEntry.m_Params[3]);
             m_iEquipID[ (int)eEquipType.EQUIP_SHOULDER] = MPlayerPrefab.GetInt("PvpEnemy_Shoulder_" + serial, csvEntry.m_Params[4]);
-            m_iEquipID[ (int)eEquipType.EQUIP_HORSE]    = MPlayerPrefab.GetInt("PvpEnemy_Horse_" + serial, csvEntry.m_Params[5]);
-            m_iEquipID[ (int)eEquipType.EQUIP_WEAPON_A] = MPlayerPrefab.GetInt("PvpEnemy_WeaponA_" + serial, csvEntry.m_Params[6]);
-            m_iEquipID[ (int)eEquipType.EQUIP_WEAPON_B] = MPlayerPrefab.GetInt("PvpEnemy_WeaponB_" + serial, csvEntry.m_Params[7]);
+            m_iEquipID[ (int)eEquipType.EQUIP_HORSE]    = MPlayerPrefab.GetInt("PvpEnemy_Horse_" + serial, csvEntry.m_Params[6]);
+            m_iEquipID[ (int)eEquipType.EQUIP_WEAPON_A] = MPlayerPrefab.GetInt("PvpEnemy_WeaponA_" + serial, csvEntry.m_Params[7]);
+            m_iEquipID[ (int)eEquipType.EQUIP_WEAPON_B] = MPlayerPrefab.GetInt("PvpEnemy_WeaponB_" + serial, csvEntry.m_Params[8]);
             m_iEquipID[ (int)eEquipType.EQUIP_BACK]     = MPlayerPrefab.GetInt("PvpEnemy_Back_" + serial, 0);
             m_iCurrentWeapon = m_iEquipID[ (int)eEquipType.EQUIP_WEAPON_A ];
             CheckEquipID();
@@ -151,8 +151,7 @@ public class CNPCPlayer : CPlayer
         m_Attr[eAttrType.ATTR_RAGE_MAX] = 10000;
         m_Attr[eAttrType.ATTR_LOB_MAX]  = 10000;
 
-        // The default row is read with a different index order from the loaders: here the back
-        // slot takes param 5 and the horse and weapons move up one, and the init row is read but
+        // Row 11001 as everywhere: back param 5, horse 6, weapons 7 and 8; the init row is read but
         // not used.
         CMiscEntry csvDefaultEntry      = CommonData.m_pMiscTable.m_mapEntry[0x2AF9];
         CMiscEntry csvInitEntry         = CommonData.m_pMiscTable.m_mapEntry[0x2AF8];

@@ -7,6 +7,10 @@ using System;
 /// </summary>
 public class CUICheckDialog:MonoBehaviour
 {
+    // values of SetButtonPosType: 0 stacks the buttons, any other puts them side by side
+    public static class ButtonPosType { public const int CENTER = 0; }
+    public static class ButtonPos { public const int Both = 1; }
+
     #region --Interface--
     static private CUICheckDialog m_Instance;
     static private GameObject m_ObjAttached;

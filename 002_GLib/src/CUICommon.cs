@@ -7,6 +7,8 @@ public class CUICommon {
 	//--------------------------------------------------------
 	private static Vector2 m_vBase = new Vector2(1024.0f,768.0f);
 	private static Vector2 m_vBaseCore = new Vector2(960.0f,640.0f);
+	public const float SCREEN_WIDTH = 1024.0f;		// m_vBase
+	public const float SCREEN_HEIGHT = 768.0f;
 	private static Vector3 m_vScale = Vector3.zero;
 	private static Matrix4x4 m_GUIMatrix = Matrix4x4.zero;
 
@@ -710,6 +712,9 @@ public class CUICommon {
     {
         DrawLabel(rect, text, GUI.skin.label);
     }
+	// Immediate-mode GUI: a hidden label is one left undrawn this frame.
+	public static void HideLabel(Rect rect) {
+	}
 
 	// 使用等待图标代替刷新文字
 	private static Texture lodingIconTexture;

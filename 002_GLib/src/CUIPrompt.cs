@@ -12,6 +12,27 @@ public class CUIPrompt : MonoBehaviour
     private enum State { Hide, Delay, FadeIn, Display, FadeOut, }
     private enum SlideMode { None, TopBottom, BottomTop, LeftRight, RightLeft, FrontBack, BackFront, }
 
+    // prompt ids of the store (5001 and 5002 are the bought diamond and silver prompts)
+    public enum AD_TYPE
+    {
+        AD_STORE_FRONT = 5000,
+        AD_OBTAIN_RATEMYGAME = 5003,
+        AD_OBTAIN_UPDATEVERSION,
+        AD_OBTAIN_FOLLOWME,
+        AD_OBTAIN_BACKUP,
+        AD_OBTAIN_LEVELGIFT,
+        AD_OBTAIN_SERIALCODE_SILVER,
+        AD_OBTAIN_SERIALCODE_DIAMOND,
+        AD_OBTAIN_SERIALCODE_HONOR,
+    }
+    // placeholders in the prompt text
+    public static class OBTAIN_KEY
+    {
+        public const string DIAMOND = "%DIAMOND";
+        public const string SILVER = "%SILVER";
+        public const string HONOR = "%HONOR";
+    }
+
     /// <summary>
     /// The GUI depth sits close to int.MinValue, so this draws above other IMGUI layers with a
     /// larger depth.

@@ -358,7 +358,7 @@ public class CommandLine
                         // ConstData.scenes is optional, and any failure just leaves out the scene
                         // list. IndexOf returns the first match, so duplicate names show the same
                         // index.
-                        IList scenes = Type.GetType("ConstData").GetField("scenes").GetValue(null) as IList;
+                        IList scenes = Type.GetType("ConstData").GetProperty("scenes").GetValue(null) as IList;
                         helpMessage.AppendLine("\nAvailable scenes:");
                         foreach (var scene in scenes)
                         {

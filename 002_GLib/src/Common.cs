@@ -17,6 +17,94 @@ internal enum EQUIP{
 	eWeaponA,  // 무기
 	eWeaponB,
 	eHorse,
+
+	// other names of the same slots
+	eArmgard = eLeg,
+	eArmet = eShoulder,
+	eMainWeapon = eWeaponA,
+	eSubWeapon = eWeaponB,
+};
+
+// CPlayer.m_iEquipID slots under other names (same values as EQUIP).
+internal enum EQUIP_PART{
+	eBody=0,
+	eHead,
+	eHands,
+	eWaist,
+	eBack,
+	eWeapon,
+	eSubWeapon,
+	eRide,
+	eEquipMax,
+};
+
+internal enum eEquipType{
+	EQUIP_BODY=0,
+	EQUIP_HEAD,
+	EQUIP_LEG,
+	EQUIP_SHOULDER,
+	EQUIP_BACK,
+	EQUIP_WEAPON_A,
+	EQUIP_WEAPON_B,
+	EQUIP_HORSE,
+};
+
+// item table column Type
+internal enum EQUIP_TYPE{
+	eWeapon=1,
+	eProtector,		// PartID = EQUIP_PART slot, 5 = horse
+	eChargeItem,	// PartID = CMainPlayer.m_iEquipItem slot
+};
+
+internal enum EQUIP_CHARGE{
+	eChargeMax=3,	// health, anger, knight
+};
+
+internal enum ITEM_TYPE{
+	// equip slots (same values as EQUIP)
+	ARMOR=0,
+	HELMET,
+	LEG,
+	SHOULDER,
+	BACK,
+	WEAPON_A,
+	WEAPON_B,
+	HORSE,
+	MAX_ITEM_TYPE,
+
+	// item table column Type
+	eOneTimeItem=3,
+	eMoney=4,
+};
+
+// item table PartID of eMoney items; the same numbers as the store table MoneyType
+internal enum ITEM_MONEY{
+	ePart_Silver=1,
+	ePart_Gold,
+	ePart_Diamond,
+	ePart_FriendPoint,
+};
+
+internal enum PAYMENT_TYPE{
+	ePaySilver=1,
+	ePayGold,
+	ePayMoney,
+	ePayFriendPoint,
+};
+
+// "RoleMode" setting
+internal enum ROLE_MODE{
+	eNormalSuit=0,
+	eFemaleSuit,
+};
+
+internal enum STORE_MODE{
+	NOMAL=0,		// ROLE_MODE.eNormalSuit
+};
+
+internal enum TYPE_CHARACTER{
+	ATK=1,
+	STM,
 };
 
 internal enum CHAR_TYPE{
@@ -161,7 +249,32 @@ internal enum STORE_ITEM_STATE
     eLimitedTime,//기간한정
     eNew,       //'ve added an icon for the new state (Green image: us, red image: in china)
     eEvent,       // 이벤트기간
+
+    eOwner = eOwned,
 };
+
+// money type of a store item made 0-based, as MONEY
+internal enum STORE_COMMODITY_TYPE
+{
+    eEquipMoney = 2,
+};
+
+// STORE_CATEGORY under other names
+internal enum eSHOPTYPE
+{
+    TYPE_WEAPON = 0,
+    TYPE_BANK = 4,
+};
+
+// what StoreShowcase.ChangedCategory(back) does with the scroll menus
+internal class MouseItem
+{
+    internal enum SHOPMODE
+    {
+        ITEMPART_NONE = 1,      // back to the first row
+        ITEMPART_TOUCHED,       // to the row of the equipped item
+    };
+}
 
 internal enum STORE_SEARCH_TYPE
 {
@@ -224,6 +337,26 @@ internal enum CHAR_ATTR
 	/// eAttrEnd equals the attribute count, 33.
 	/// </summary>
 	eAttrEnd,
+
+	// other names of the same slots
+	eMax = eAttrEnd,
+	eLev = eLv,
+	eRoleID = eCharType,		// 0 = the player
+	eCharacterType = eCharType,
+	eCurrHp = eHP,
+	eAngleGauge = eAngryGauge,
+	eAngreGauge = eAngryGauge,
+	eAtkAttrLevId = eAtkLv,
+	eHurtBonusAttrLevId = ePenetrateLv,
+	eCrBonusAttrLevId = eArmorLv,
+	eHpAttrLevId = eMaxHPLv,
+	ePower = eAtk,
+	eAtkSpeedBonus = eAttackSpeed,
+	eMoveSpeedBonus = eMoveSpeed,
+	eAtkBonus = ePenetrate,
+	eHpBonus = eMaxHPRate,
+	eAngerChargeBonus = eAngryCharge,
+	eKnightChargeBonus = eKnightCharge,
 };
 
 public interface ILocalNotification

@@ -62,6 +62,12 @@ public class CommonData
 		OPERATOR_MM,					//Myanmar Version
 		OPERATOR_XiaoMI,				//XiaoMI Version
 		OPERATOR_GLOBAL,				//Global Version
+		OPERATOR_NONCN = OPERATOR_GENERAL,	//Non-China Version: the general one
+    }
+
+    public static class UIContentMsg
+    {
+        public const int UI_CONTENTID_100104 = 100104;	// no network connection
     }
 
     /// <summary>

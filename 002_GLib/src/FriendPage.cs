@@ -383,7 +383,7 @@ public class FriendPage : MonoBehaviour
             CUICommon.LoadingIcon( new Vector2( 250, 450 ) );
 
         }
-        CUICommon.DrawMask( m_rMaskRect );
+        CUICommon.DrawMask( m_rMaskRect, 1.0f );
 
         if( m_iCurrentType == 0 )// list of my friends
         {

@@ -632,14 +632,12 @@ public class MPlayerPrefab
 			_AddKey(i, "PC_Exp", ValueType.STRING);
 			for(int n = 0; n != 8; ++n)
 			{
-				// The same key is added repeatedly, so only one "PC_Equip" value results. The same
-				// holds for "PC_EquipItem".
-				_AddKey(i, "PC_Equip", ValueType.INT);
+				_AddKey(i, "PC_Equip" + n, ValueType.INT);
 			}
 			_AddKey(i, "PC_CurrentWeapon", ValueType.INT);
 			for(int n = 0; n != 3; ++n)
 			{
-				_AddKey(i, "PC_EquipItem", ValueType.INT);
+				_AddKey(i, "PC_EquipItem" + n, ValueType.INT);
 			}
 			foreach(ItemTableEntry entry in CommonData.m_pItemTable.m_mapEntry.Values)
 			{
@@ -650,7 +648,7 @@ public class MPlayerPrefab
 				_AddKey(i, "Achievement" + entry.m_iID, ValueType.INT);
 			}
 			_AddKey(i, "Level_1_Onslaught", ValueType.INT);
-			_AddKey(i, "Level_1_Wav", ValueType.INT);
+			_AddKey(i, "Level_1_Wave", ValueType.INT);
 			_AddKey(i, "Selected_Level", ValueType.INT);
 			_AddKey(i, "Selected_Onslaught", ValueType.INT);
 			_AddKey(i, "Selected_Wave", ValueType.INT);
@@ -705,7 +703,7 @@ public class MPlayerPrefab
 					_AddKey(i, key, ValueType.INT);
 				}
 			}
-			_AddKey(i, "_Perfect_Count", ValueType.INT);
+			_AddKey(i, "Perfect_Count", ValueType.INT);
 			//Record
 			_AddKey(i, "Record_Sword_kill", ValueType.INT);
 			_AddKey(i, "Record_Spear_kill", ValueType.INT);
@@ -791,6 +789,12 @@ public class MPlayerPrefab
 		INT,
 		FLOAT,
 		STRING,
+	};
+	
+	// "...Reward" values: StorePage gives the reward at 1
+	public enum State
+	{
+		GIVE_NOT = 1,
 	};
 	
 	public static void SaveRoleItem(string key, int itemID)

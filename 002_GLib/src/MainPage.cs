@@ -335,7 +335,7 @@ public class MainPage : MonoBehaviour
 
         Debug.Log("MainPage=> Display MainMenu Inline");
         EUAdPlayer.ADZONE zone = EUAdPlayer.ADZONE.ZONE_MAINMENU_INLINE;
-        EUAdPlayer.Instance.DisplayAdInline(zone);
+        EUAdPlayer.Instance.DisplayAdInline(zone, 0, 0);
 
         if (secFromPage == "ShopPage")
         {

@@ -262,7 +262,7 @@ public class MultiplayerMenu : MonoBehaviour
         // Each section covers 10 waves. Section 3 starts at wave 21, and section 0, used by the
         // join path, gives -9.
         int iFirstWave = (iSection - 1) * 10 + 1;
-        GameObject oPVP = GameObject.Find("PVPController");
+        GameObject oPVP = GameObject.Find("PvpController");
         // The PVP controller is kept alive through the scene load so the network session carries
         // into the fight. Without it the match would be lost.
         Object.DontDestroyOnLoad(oPVP);

@@ -1,5 +1,5 @@
 using UnityEngine;
 
-public class NPC006Controller : MonoBehaviour
-{
+// Monster 006's controller, read by NPC006Animation: the same movement state as NPCController.
+public class NPC006Controller : NPCController {
 }

@@ -102,10 +102,10 @@ class NPC007Animation : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Hit reaction only for positive damage while alive. PlayNow cuts in at once.
+	/// Hit reaction only for a damaging hit while alive. PlayNow cuts in at once.
 	/// </summary>
-	void OnHurtWithEvent(int hurt) {
-		if (!bDead && hurt>0) {
+	void OnHurtWithEvent(CHurtInfo hurt) {
+		if (!bDead && hurt != null && hurt.m_bHurt) {
 			GetComponent<Animation>().CrossFadeQueued(anim_hit, 0.1f, QueueMode.PlayNow);
 		}
 	}

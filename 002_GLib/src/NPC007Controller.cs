@@ -1,5 +1,5 @@
 using UnityEngine;
 
-public class NPC007Controller : MonoBehaviour
-{
+// Monster 007's controller, read by NPC007Animation: the same movement state as NPCController.
+public class NPC007Controller : NPCController {
 }

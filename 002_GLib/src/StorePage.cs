@@ -1054,7 +1054,7 @@ public class StorePage : MonoBehaviour
 
     public void StorePageWeiboAction()
     {
-        if (!MPlayerPrefab.HasKeyUnique("GotSocialReward"))
+        if (!MPlayerPrefab.HasKey("GotSocialReward"))
         {
             // 開啟
             Application.OpenURL("http://social-cn.example/studio");
@@ -1125,7 +1125,7 @@ public class StorePage : MonoBehaviour
             m_pPlayerHUD.m_bStopExit = true;
             K1DBRequest.RedeemPromoCode(CUICheckDialog.GetTextFeildString(), _OnSerialNumberDBResponse);
 
-            CUICheckDialog.Popup(CommonData.UIContent(100101), CommonData.UIContent(100102));
+            CUICheckDialog.Popup(CommonData.UIContent(100101), CommonData.UIContent(100102), null, null, null);
         }
     }
 
@@ -1143,7 +1143,7 @@ public class StorePage : MonoBehaviour
 
         if (rs.RowCount() == 0)
         {
-            CUICheckDialog.Popup(CommonData.UIContent(10106), CommonData.UIContent(204005), TextAnchor.MiddleCenter, null, CommonData.UIContent(204006));
+            CUICheckDialog.Popup(CommonData.UIContent(10106), CommonData.UIContent(204005), TextAnchor.MiddleCenter, null, CommonData.UIContent(204006), null);
             return;
         }
 

@@ -7,6 +7,17 @@ using System.Linq;
 
 public class StoreShowcase : MonoBehaviour {
 	
+	// UIContent ids of the item stat labels
+	enum UI_TEXT_IN_STRING_TABLE {
+		eHitPoint = 1300,
+		eAttack,
+		eDefense,
+		eAngryMeter,
+		eKnightMeter,
+		eAttackSpeed,
+		eMoveSpeed,
+	};
+
 	public  GUISkin     m_Skin 				 = null;
 	public int          guiDepth              = 0;
     public int          guiDepthArrow         = -1;
@@ -1007,7 +1018,7 @@ public class StoreShowcase : MonoBehaviour {
         m_pPopShowcase = null;
     }
     public void InterServFBAction() {
-        SendMessage( "StorePageInterServFBAction", SendMessageOptions.RequireReceiver );
+        SendMessage( "StorePageQualeZaFBAction", SendMessageOptions.RequireReceiver );
         ChangedCategory(0);
         m_pPopShowcase = null;
     }

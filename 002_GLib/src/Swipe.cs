@@ -20,6 +20,8 @@ public partial class Swipe : CDaemon<Swipe> {
     swipe_left,
     swipe_right,
     touch_ended,
+    // last state of a held pointer
+    mouse_drag = touch_stationary,
   }
 
   public event Action<Swipe> eventHandler;

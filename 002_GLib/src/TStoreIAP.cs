@@ -54,7 +54,7 @@ public class TStoreIAP : MonoBehaviour
 
     public void InitActivity()
     {
-        activity.Call("initActivity", "TStoreAP", "InitActivity");
+        activity.Call("initActivity", "TStoreIAP", "InitActivity");
     }
 
     private void Initialize()

@@ -138,7 +138,7 @@ public class VersionCheck : MonoBehaviour
 
         // The reward state is written only while no "GotUpdateVersionReward_" key exists for this
         // version.
-        if (!MPlayerPrefab.HasKey("GotUpdateVersionReward_" + ServerInterface.VersionForReward()))
+        if (!MPlayerPrefab.HasKeyUnique("GotUpdateVersionReward_" + ServerInterface.VersionForReward()))
         {
             // 업데이트 보상을 받을 준비
             MPlayerPrefab.SetIntUnique("UpdateVersionReward_" + ServerInterface.VersionForReward(), (int)MPlayerPrefab.State.GIVE_NOT);

@@ -1,0 +1,138 @@
+// The start: does the engine's part for the game on the engine stand-in (builds each scene's objects, runs
+// frames at a fixed step) and plays a player's script, one command a line, from a file or standard input.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string script = "-";
+		string prefs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".glib", "PlayerPrefs.json");
+		string scene = "LogoPage";
+		bool fresh = false;
+		for (int i = 0; i < args.Length; i++)
+		{
+			switch (args[i])
+			{
+				case "--fresh": fresh = true; break;
+				case "--android": EngineHost.Platform = RuntimePlatform.Android; break;
+				case "--prefs": prefs = args[++i]; break;
+				case "--scene": scene = args[++i]; break;
+				default: script = args[i]; break;
+			}
+		}
+
+		Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(prefs)));
+		if (fresh && File.Exists(prefs))
+			File.Delete(prefs);
+
+		GameServerStandIn.GameServer server = Start(prefs);
+		TextReader input = script == "-" ? Console.In : new StreamReader(script);
+		Application.LoadLevel(scene);
+		EngineHost.Frame();
+		try
+		{
+			Play(input);
+		}
+		finally
+		{
+			PlayerPrefs.Save();
+			server.Stop();
+		}
+		return 0;
+	}
+
+	// Points the engine at the game's Resources and the PlayerPrefs file, starts the game-server stand-in
+	// on this machine and gives the game its address.
+	public static GameServerStandIn.GameServer Start(string prefs)
+	{
+		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+		EngineHost.DataPath = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(prefs)), "data");
+		EngineHost.PrefsPath = prefs;
+		EngineHost.SceneBuilder = Scenes.Build;
+		EngineHost.PrefabProvider = Scenes.Prefab;
+		EngineHost.SceneNames = Scenes.Names.ToList();
+		var server = new GameServerStandIn.GameServer();
+		K1DBRequest.ServerURL = server.Start(0);
+		return server;
+	}
+
+	public static void Play(TextReader input)
+	{
+		string line;
+		while (!EngineHost.Quit && (line = input.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#"))
+				continue;
+			Console.WriteLine("> " + line);
+			string cmd = line.Split(' ')[0].ToLower();
+			string arg = line.Substring(cmd.Length).Trim();
+			switch (cmd)
+			{
+				case "wait": Frames(int.Parse(arg)); break;
+				case "click": Click(arg); break;
+				case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
+				case "type": Input.Host_Type(arg); Frames(1); break;
+				case "console": CommandLine.Execute(arg); Frames(1); break;
+				case "scene": CommonData.LoadScene(arg); Frames(2); break;
+				case "dump": Dump(); break;
+				case "quit": return;
+				default: Console.WriteLine("unknown command: " + cmd); break;
+			}
+		}
+	}
+
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n && !EngineHost.Quit; i++)
+			EngineHost.Frame();
+	}
+
+	// click X Y (GUI coordinates, origin top-left) or click "TEXT" (the button or texture drawn with it).
+	public static bool Click(string arg)
+	{
+		Vector2 at;
+		if (arg.StartsWith("\""))
+		{
+			Vector2? found = GUI.Host_FindDrawn(arg.Trim('"'));
+			if (found == null)
+			{
+				Console.WriteLine("nothing drawn as " + arg);
+				return false;
+			}
+			at = found.Value;
+		}
+		else
+		{
+			string[] xy = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			at = new Vector2(float.Parse(xy[0]), float.Parse(xy[1]));
+		}
+		Input.Host_SetMouse(at.x, Screen.height - at.y);
+		Input.Host_SetButton(0, true);
+		Frames(1);
+		Input.Host_SetButton(0, false);
+		Frames(2);
+		return true;
+	}
+
+	static void Key(KeyCode key)
+	{
+		Input.Host_SetKey(key, true);
+		Frames(1);
+		Input.Host_SetKey(key, false);
+		Frames(1);
+	}
+
+	// What the last frame drew: labels, buttons and textures with their rects.
+	public static void Dump()
+	{
+		Console.WriteLine("[Dump] scene " + Application.loadedLevelName + ", frame " + Time.frameCount);
+		foreach (GUI.Host_DrawItem item in GUI.Host_Drawn)
+			Console.WriteLine("  " + item);
+	}
+}
