@@ -93,6 +93,7 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            WWW.Host_Settle();
             Input.Host_BeginFrame();
             Time.Host_Advance(DeltaTime);
             RunStarts();

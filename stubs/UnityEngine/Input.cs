@@ -77,14 +77,10 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode k) { return s_Up.Contains(k); }
         public static bool GetKey(string name) { KeyCode k; return ByName(name, out k) && GetKey(k); }
         public static bool GetKeyDown(string name) { KeyCode k; return ByName(name, out k) && GetKeyDown(k); }
-        public static bool GetKeyUp(string name) { KeyCode k; return ByName(name, out k) && GetKeyUp(k); }
-        public static bool anyKey { get { return s_Held.Count > 0 || s_Btn[0] || s_Btn[1] || s_Btn[2]; } }
         public static bool anyKeyDown { get { return s_Down.Count > 0 || s_BtnDown[0] || s_BtnDown[1] || s_BtnDown[2]; } }
 
         public static bool touchSupported { get { return false; } }
-        public static bool multiTouchEnabled { get; set; }
         public static int touchCount { get { return s_TouchActive ? 1 : 0; } }
-        public static Touch[] touches { get { return s_TouchActive ? new[] { s_Touch } : new Touch[0]; } }
         public static Touch GetTouch(int i)
         {
             if (!s_TouchActive || i != 0) throw new ArgumentException("Index out of bounds.");
@@ -93,8 +89,7 @@ namespace UnityEngine
         public static string[] GetJoystickNames() { return new string[0]; }
 
         // Axes as in Unity's default input settings, without smoothing; unknown axes read 0.
-        public static float GetAxis(string axis) { return GetAxisRaw(axis); }
-        public static float GetAxisRaw(string axis)
+        public static float GetAxis(string axis)
         {
             switch (axis)
             {
@@ -107,19 +102,14 @@ namespace UnityEngine
             }
         }
         static float Pair(KeyCode a, KeyCode b) { return GetKey(a) || GetKey(b) ? 1f : 0f; }
-        public static bool GetButton(string name) { return Button(name, GetKey, s_Btn); }
-        public static bool GetButtonDown(string name) { return Button(name, GetKeyDown, s_BtnDown); }
-        public static bool GetButtonUp(string name) { return Button(name, GetKeyUp, s_BtnUp); }
-        static bool Button(string name, Func<KeyCode, bool> key, bool[] mouse)
+        public static bool GetButton(string name)
         {
             switch (name)
             {
-                case "Jump": return key(KeyCode.Space);
-                case "Fire1": return key(KeyCode.LeftControl) || mouse[0];
-                case "Fire2": return key(KeyCode.LeftAlt) || mouse[1];
-                case "Fire3": return key(KeyCode.LeftShift) || mouse[2];
-                case "Submit": return key(KeyCode.Return);
-                case "Cancel": return key(KeyCode.Escape);
+                case "Jump": return GetKey(KeyCode.Space);
+                case "Fire1": return GetKey(KeyCode.LeftControl) || s_Btn[0];
+                case "Fire2": return GetKey(KeyCode.LeftAlt) || s_Btn[1];
+                case "Fire3": return GetKey(KeyCode.LeftShift) || s_Btn[2];
                 default: return false;
             }
         }
@@ -190,11 +180,9 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static bool fullScreen { get; set; }
         public static bool lockCursor { get; set; }
-        public static bool showCursor { get { return Cursor.visible; } set { Cursor.visible = value; } }
         public static Resolution currentResolution { get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; } }
         public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
         public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) { s_Width = w; s_Height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, bool full) { SetResolution(w, h, full, 0); }
     }
 
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }

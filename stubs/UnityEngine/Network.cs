@@ -214,7 +214,11 @@ namespace UnityEngine
             Console.WriteLine("[Java] " + s);
             if (Host_OnCall != null) Host_OnCall(cls, method, args);
         }
-        protected static T Answer<T>(string name) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default(T); }
+        protected static T Answer<T>(string name)
+        {
+            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(name);
+            return typeof(T) == typeof(string) ? (T)(object)string.Empty : default(T);
+        }
 
         public void Call(string methodName, params object[] args) { Record(m_Class, methodName, args); }
         public T Call<T>(string methodName, params object[] args) { Record(m_Class, methodName, args); return Answer<T>(methodName); }

@@ -357,7 +357,16 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            Task.Run(() => Fetch(url, postData, headers));
+            lock (s_Pending) s_Pending.Add(Task.Run(() => Fetch(url, postData, headers)));
+        }
+
+        // Requests started in one frame are answered by the next, so runs repeat.
+        static readonly List<Task> s_Pending = new List<Task>();
+        internal static void Host_Settle()
+        {
+            Task[] pending;
+            lock (s_Pending) { pending = s_Pending.ToArray(); s_Pending.Clear(); }
+            Task.WaitAll(pending, TimeSpan.FromSeconds(10));
         }
 
         async Task Fetch(string u, byte[] post, Dictionary<string, string> headers)
