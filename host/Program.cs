@@ -48,6 +48,8 @@ public static class Program
 
 	// Points the engine at the game's Resources and the PlayerPrefs file, starts the game-server stand-in
 	// on this machine and gives the game its address.
+	public static GameServerStandIn.GameServer Server;
+
 	public static GameServerStandIn.GameServer Start(string prefs)
 	{
 		EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -56,9 +58,12 @@ public static class Program
 		EngineHost.SceneBuilder = Scenes.Build;
 		EngineHost.PrefabProvider = Scenes.Prefab;
 		EngineHost.SceneNames = Scenes.Names.ToList();
-		var server = new GameServerStandIn.GameServer();
-		K1DBRequest.ServerURL = server.Start(0);
-		return server;
+		if (Server == null)
+		{
+			Server = new GameServerStandIn.GameServer();
+			K1DBRequest.ServerURL = Server.Start(0);
+		}
+		return Server;
 	}
 
 	public static void Play(TextReader input)

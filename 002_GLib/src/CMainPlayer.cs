@@ -997,7 +997,7 @@ public class CMainPlayer : CPlayer
     {
         if (cost <= m_Attr[(int)CHAR_ATTR.eSilver])
         {
-            m_Attr[(int)CHAR_ATTR.eSilver] += cost;
+            m_Attr[(int)CHAR_ATTR.eSilver] -= cost;
             return true;
         }
         return false;
@@ -1010,7 +1010,7 @@ public class CMainPlayer : CPlayer
     {
         if (cost <= m_Attr[(int)CHAR_ATTR.eGold])
         {
-            m_Attr[(int)CHAR_ATTR.eGold] += cost;
+            m_Attr[(int)CHAR_ATTR.eGold] -= cost;
             return true;
         }
         return false;
@@ -1023,7 +1023,7 @@ public class CMainPlayer : CPlayer
     {
         if (cost <= m_Attr[(int)CHAR_ATTR.eMoney])
         {
-            m_Attr[(int)CHAR_ATTR.eMoney] += cost;
+            m_Attr[(int)CHAR_ATTR.eMoney] -= cost;
             return true;
         }
         return false;
@@ -1036,7 +1036,7 @@ public class CMainPlayer : CPlayer
     {
         if (cost <= m_Attr[(int)CHAR_ATTR.eFriend])
         {
-            m_Attr[(int)CHAR_ATTR.eFriend] += cost;
+            m_Attr[(int)CHAR_ATTR.eFriend] -= cost;
             return true;
         }
         return false;

@@ -1,0 +1,39 @@
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// Test helper: the game on the engine stand-in as the host starts it, with PlayerPrefs of its own.
+public static class Game
+{
+    public static readonly string Prefs = Path.Combine(Path.GetTempPath(), "glib-tests", "PlayerPrefs.json");
+
+    public static GameServerStandIn.GameServer Server { get { return Program.Server; } }
+
+    // A fresh engine (and fresh PlayerPrefs unless keep), then the scene loaded and its first frame run.
+    public static void Start(string scene, bool keep = false)
+    {
+        EngineHost.Reset();
+        Program.Start(Prefs);
+        if (!keep)
+        {
+            PlayerPrefs.DeleteAll();
+            PlayerPrefs.Save();
+        }
+        if (scene != null)
+        {
+            Application.LoadLevel(scene);
+            EngineHost.Frame();
+        }
+    }
+
+    public static void Frames(int n)
+    {
+        Program.Frames(n);
+    }
+
+    public static bool Click(string what)
+    {
+        return Program.Click(what);
+    }
+}
