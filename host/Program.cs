@@ -1,9 +1,12 @@
 // The start: does the engine's part for the game on the engine stand-in (builds each scene's objects, runs
 // frames at a fixed step) and plays a player's script, one command a line, from a file or standard input.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json;
 using UnityEngine;
 
 public static class Program
@@ -14,6 +17,7 @@ public static class Program
 		string prefs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".glib", "PlayerPrefs.json");
 		string scene = "LogoPage";
 		bool fresh = false;
+		string execute = null;
 		for (int i = 0; i < args.Length; i++)
 		{
 			switch (args[i])
@@ -22,6 +26,7 @@ public static class Program
 				case "--android": EngineHost.Platform = RuntimePlatform.Android; break;
 				case "--prefs": prefs = args[++i]; break;
 				case "--scene": scene = args[++i]; break;
+				case "-executeMethod": execute = args[++i]; while (i + 1 < args.Length && !args[i + 1].StartsWith("--")) i++; break;
 				default: script = args[i]; break;
 			}
 		}
@@ -34,6 +39,13 @@ public static class Program
 		TextReader input = script == "-" ? Console.In : new StreamReader(script);
 		Application.LoadLevel(scene);
 		EngineHost.Frame();
+		// -executeMethod Class.Method [words]: the static method runs after the first frame, as in the editor's batch mode.
+		if (execute != null)
+		{
+			Directory.CreateDirectory(EngineHost.DataPath);
+			int dot = execute.LastIndexOf('.');
+			Type.GetType(execute.Substring(0, dot) + ", GLib").GetMethod(execute.Substring(dot + 1), BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+		}
 		try
 		{
 			Play(input);
@@ -57,7 +69,9 @@ public static class Program
 		EngineHost.PrefsPath = prefs;
 		EngineHost.SceneBuilder = Scenes.Build;
 		EngineHost.PrefabProvider = Scenes.Prefab;
-		EngineHost.SceneNames = Scenes.Names.ToList();
+		// The build's scene list (ConstData's, LogoPage first) gives the build indices; the host's other scenes follow.
+		ConstData.Load();
+		EngineHost.SceneNames = ConstData.scenes.Union(Scenes.Names).ToList();
 		if (Server == null)
 		{
 			Server = new GameServerStandIn.GameServer();
@@ -86,7 +100,8 @@ public static class Program
 				case "console": CommandLine.Execute(arg); Frames(1); break;
 				case "scene": CommonData.LoadScene(arg); Frames(2); break;
 				case "dump": Dump(); break;
-				case "quit": return;
+				case "server": ServerSet(arg); break;
+				case "quit": Application.Quit(); return;
 				default: Console.WriteLine("unknown command: " + cmd); break;
 			}
 		}
@@ -125,6 +140,33 @@ public static class Program
 		return true;
 	}
 
+	// server FIELD JSON: sets one of the game-server stand-in's public fields (players, bulletins, bonus actions, ...):
+	// a list is replaced, a dictionary gets the entries given.
+	static void ServerSet(string arg)
+	{
+		string name = arg.Split(' ')[0];
+		FieldInfo f = typeof(GameServerStandIn.GameServer).GetField(name);
+		object value = JsonSerializer.Deserialize(arg.Substring(name.Length), f.FieldType, new JsonSerializerOptions { IncludeFields = true });
+		lock (Server)
+		{
+			if (!f.IsInitOnly)
+				f.SetValue(Server, value);
+			else if (value is IDictionary)
+			{
+				IDictionary to = (IDictionary)f.GetValue(Server);
+				foreach (DictionaryEntry e in (IDictionary)value)
+					to[e.Key] = e.Value;
+			}
+			else
+			{
+				IList to = (IList)f.GetValue(Server);
+				to.Clear();
+				foreach (object o in (IList)value)
+					to.Add(o);
+			}
+		}
+	}
+
 	static void Key(KeyCode key)
 	{
 		Input.Host_SetKey(key, true);
@@ -133,11 +175,14 @@ public static class Program
 		Frames(1);
 	}
 
-	// What the last frame drew: labels, buttons and textures with their rects.
+	// What the last frame drew: labels, buttons and textures with their rects, then the shown GUITextures.
 	public static void Dump()
 	{
 		Console.WriteLine("[Dump] scene " + Application.loadedLevelName + ", frame " + Time.frameCount);
 		foreach (GUI.Host_DrawItem item in GUI.Host_Drawn)
 			Console.WriteLine("  " + item);
+		foreach (GUITexture t in UnityEngine.Object.FindObjectsOfType<GUITexture>())
+			if (t.enabled && t.gameObject.activeInHierarchy && t.texture != null)
+				Console.WriteLine("  GUITexture '" + t.name + "' [" + t.texture.name + "] " + t.pixelInset);
 	}
 }

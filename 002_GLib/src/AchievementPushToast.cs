@@ -360,7 +360,7 @@ public class AchievementPushToast : MonoBehaviour {
     /// </summary>
     private void AnimatePopUpdate()
     {
-        if (m_iCurAnimateCon >= m_iMaxKeepAnimateCon)
+        if (m_iCurAnimateCon >= m_iMaxPopAnimateCon)
         {
             if (m_PC != null)
             {

@@ -19,8 +19,9 @@ public class CArenaRewardEntry : GUtTableEntry
 	{
 		m_iArenaID = int.Parse(sRow[1]);
 		m_iDifficulty = int.Parse(sRow[2]);
-		// The table stores a percentage; for example 150 becomes 1.5.
-		m_fGoldPercentage = float.Parse(sRow[3]) / 100f;
+		// The table stores a percentage, kept as is (150 stays 150): the menus show it with "%" and the
+		// fight divides Arena_Bonus by 100.
+		m_fGoldPercentage = float.Parse(sRow[3]);
 		
 		// The loader must set m_fnCallback before _Update runs; _MakeEntry does this.
 		m_fnCallback(this);

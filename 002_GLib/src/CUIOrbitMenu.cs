@@ -80,7 +80,7 @@ public class CUIOrbitMenu : MonoBehaviour
 	}
 
 	// Screen position (origin bottom-left) of a station on the ring at the current rotation.
-	public Vector2 GetStationScreenPos(int iIndex)
+	Vector2 _StationScreenPos(int iIndex)
 	{
 		float fAngle = _Angle(iIndex);
 		float fSide = Mathf.Sin(fAngle), fDepth = Mathf.Cos(fAngle);
@@ -177,7 +177,7 @@ public class CUIOrbitMenu : MonoBehaviour
 		{
 			if (Station[i] == null || !Station[i].activeSelf)
 				continue;
-			float fDist = Vector2.Distance(point, GetStationScreenPos(i)) - Mathf.Cos(_Angle(i));
+			float fDist = Vector2.Distance(point, _StationScreenPos(i)) - Mathf.Cos(_Angle(i));
 			if (fDist <= fBest)
 			{
 				fBest = fDist;

@@ -544,9 +544,175 @@ public class CommandLine
 		} while (globalTimeScale != 1F);
 	}
 
+	// command[1] is <class.member>[....][(<methodParamType>[,...])] and the words after it are the
+	// parameters. The longest leading part that names a type is the class, the rest its members: a
+	// method is called, a field or property given parameters is set (call only), and the value is
+	// logged, member by member for dump. Watch reports the value to watchHandler every frame.
 	private static Type _Reflect(string[] command, bool dump, bool watch = false, bool autoComplete = false)
 	{
-		return null;
+		string path = command[1];
+		string[] paramTypes = null;
+		if (path.Contains("("))
+		{
+			paramTypes = path.Substring(path.IndexOf('(') + 1).TrimEnd(')').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).ToArray();
+			path = path.Substring(0, path.IndexOf('('));
+		}
+		string[] names = path.Split('.');
+		string[] args = command.Skip(2).ToArray();
+
+		Type type = null;
+		int idx = names.Length;
+		while (idx > 0 && (type = _GetType(string.Join(".", names, 0, idx))) == null)
+		{
+			--idx;
+		}
+		if (type == null)
+		{
+			Log(string.Format("Class \"{0}\" not found", path));
+			return null;
+		}
+
+		Func<string> eval = () =>
+		{
+			object obj = null;
+			Type t = type;
+			bool isType = true;
+			for (int i = idx; i < names.Length; ++i)
+			{
+				BindingFlags flags = bindingFlags & ~(isType ? BindingFlags.Instance : BindingFlags.Static);
+				FieldInfo field = t.GetField(names[i], flags);
+				PropertyInfo property = field == null ? t.GetProperty(names[i], flags) : null;
+				MethodInfo[] methods = t.GetMethods(flags).Where(m => m.Name == names[i]).ToArray();
+				bool last = i == names.Length - 1;
+				if (field != null || property != null)
+				{
+					if (last && !dump && args.Length > 0)
+					{
+						object value = _Parse(string.Join(" ", args), field != null ? field.FieldType : property.PropertyType);
+						if (field != null) field.SetValue(obj, value); else property.SetValue(obj, value, null);
+					}
+					obj = field != null ? field.GetValue(obj) : property.GetValue(obj, null);
+				}
+				else if (methods.Length > 0 && last)
+				{
+					MethodInfo method = null;
+					object[] values = null;
+					foreach (MethodInfo m in methods)
+					{
+						ParameterInfo[] ps = m.GetParameters();
+						if (ps.Length != args.Length || (paramTypes != null && !ps.Select(p => TypeName(p.ParameterType)).SequenceEqual(paramTypes, StringComparer.OrdinalIgnoreCase)))
+						{
+							continue;
+						}
+						try
+						{
+							values = ps.Select((p, n) => _Parse(args[n], p.ParameterType)).ToArray();
+						}
+						catch
+						{
+							continue;
+						}
+						method = m;
+						break;
+					}
+					if (method == null)
+					{
+						return string.Format("No overload of {0} takes these parameters:\n{1}", path, string.Join("\n", methods.Select(FormatMethod).ToArray()));
+					}
+					try
+					{
+						obj = method.Invoke(obj, values);
+					}
+					catch (TargetInvocationException e)
+					{
+						throw e.InnerException;
+					}
+				}
+				else if (t.GetNestedType(names[i], flags) != null)
+				{
+					t = t.GetNestedType(names[i], flags);
+					continue;
+				}
+				else
+				{
+					return string.Format("Member \"{0}\" of {1} not found", names[i], TypeName(t));
+				}
+				isType = false;
+				if (obj == null)
+				{
+					break;
+				}
+				t = obj.GetType();
+			}
+			if (!dump || (!isType && (obj == null || obj is string || obj is IEnumerable || obj.GetType().IsPrimitive || obj.GetType().IsEnum)))
+			{
+				return string.Format("{0} = {1}", path, isType ? TypeName(t) : Flatten(obj, true));
+			}
+			StringBuilder sb = new StringBuilder(string.Format("{0} ({1})", path, TypeName(t)));
+			BindingFlags memberFlags = bindingFlags & ~(isType ? BindingFlags.Instance : BindingFlags.Static);
+			foreach (FieldInfo f in t.GetFields(memberFlags))
+			{
+				sb.AppendFormat("\n{0}{1} = {2}", tabulator, f.Name, Flatten(f.GetValue(obj), true));
+			}
+			foreach (PropertyInfo p in t.GetProperties(memberFlags).Where(p => p.CanRead && p.GetIndexParameters().Length == 0))
+			{
+				object value;
+				try
+				{
+					value = p.GetValue(obj, null);
+				}
+				catch (Exception e)
+				{
+					value = (e.InnerException ?? e).Message;
+				}
+				sb.AppendFormat("\n{0}{1} = {2}", tabulator, p.Name, Flatten(value, true));
+			}
+			return sb.ToString();
+		};
+
+		if (watch && watchHandler != null)
+		{
+			CDaemon<CDaemon>.Instance.StartCoroutine(_Watch(string.Join(" ", command.Skip(1).ToArray()), eval));
+		}
+		else
+		{
+			Log(eval());
+		}
+		return type;
+	}
+
+	private static IEnumerator _Watch(string label, Func<string> eval)
+	{
+		while (watchHandler != null)
+		{
+			watchHandler(label, eval());
+			yield return null;
+		}
+	}
+
+	// A parameter word as the given type: "null", an array as {a,b,c}, an enum by name, anything
+	// else through Convert in the invariant culture.
+	private static object _Parse(string text, Type type)
+	{
+		if (text == "null")
+		{
+			return null;
+		}
+		if (type.IsArray)
+		{
+			string[] items = text.Trim('{', '}').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+			Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+			for (int i = 0; i < items.Length; ++i)
+			{
+				array.SetValue(_Parse(items[i].Trim(), type.GetElementType()), i);
+			}
+			return array;
+		}
+		if (type.IsEnum)
+		{
+			return Enum.Parse(type, text, true);
+		}
+		return type.IsAssignableFrom(typeof(string)) ? text : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	private static Type _GetType(string typeName)

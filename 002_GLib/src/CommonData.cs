@@ -40,7 +40,7 @@ public class CommonData
 		}
 	}
 
-	public static string URLAndroidOnlineVersion = "";
+	public static string URLAndroidOnlineVersion = "http://127.0.0.1/AKWebServ_GooglePlay/version.txt";	// a setting: the version server on this machine
 
     /// <summary>
     /// The ordinal of each member is used as an index into operator_suffixes. New members should go
@@ -929,7 +929,6 @@ public class CommonData
                 AppID = "YOUR_APPLE_APP_ID_JP";
                 break;
             case OPERATOR.OPERATOR_IS:
-                URLAndroidOnlineVersion = "http://update-server.example/AKWebServ_GooglePlay/version.txt";
                 CheckUpdate = true;
                 // For this operator only, a Taiwan mobile country code of 466 additionally enables
                 // TWM payment alongside Google Play.

@@ -1005,8 +1005,8 @@ class MainController : MonoBehaviour
 				position.y = 0.02f;
 				
 				Vector2 v2 = new Vector2(position.x, position.z);
-				// Out-of-bounds samples do not raise tryCount. This loop and the default ring loop
-				// below leave only when the point falls off screen.
+				// Out-of-bounds samples do not raise tryCount. This loop leaves only when the point
+				// falls off screen.
 				if(!rectBoundary.Contains(v2)) {
 					continue;
 				}
@@ -1053,12 +1053,16 @@ class MainController : MonoBehaviour
 			}while(cam.pixelRect.Contains(monster));
 		} else {
 			// With no ring and no area, the point goes on a 1.7-2.0 unit ring around the player,
-			// off screen.
+			// off screen; after 100 tries the last sample is kept.
 			if(area.width <= 0 || area.height <= 0) {
 			
 				do {
 					position = m_PC.Position + UnityEngine.Random.onUnitSphere * (1.7f+UnityEngine.Random.value*0.3f);
 					position.y = 0.02f;
+					
+					if((++tryCount) > 100) {
+						break;
+					}
 					
 					Vector2 v2 = new Vector2(position.x, position.z);
 					if(!rectBoundary.Contains(v2)) {

@@ -233,8 +233,8 @@ public class NPCAI : MonoBehaviour
 			return;
 		}
 		
-		//必須同時是怪物跟敵人才可以做
-		if(!pAttr.IsMonster || !pAttr.IsPvpEnemy)
+		//怪物或PVP敵人才可以做
+		if(!pAttr.IsMonster && !pAttr.IsPvpEnemy)
 		{
 			return;
 		}

@@ -136,7 +136,7 @@ public class OBBLoader : MonoBehaviour
     bool downloadStarted = false;
 
     /// <summary>
-    /// Polls every half second until the main expansion file path exists. It then opens that file
+    /// Polls every half second until the main expansion file path exists or two hours pass. It then opens that file
     /// through the WWW cache, with version 0. Only on success does it load nextScene; an error is
     /// only logged.
     /// </summary>
@@ -151,6 +151,7 @@ public class OBBLoader : MonoBehaviour
             yield return new WaitForSeconds(0.5f);
             mainPath = GooglePlayDownloader.GetMainOBBPath(expPath);
             log("waiting mainPath " + mainPath);
+            bTimeout = Time.realtimeSinceStartup - fStartSeconds > fTimeout;
 
         } while (mainPath == null && !bTimeout);
 

@@ -316,6 +316,7 @@ public class PathFindGridScanner
     //Mainly test
     private void _MakeBaseGrid(Rect rc, int rowSize, int colSize)
     {
+        m_arRectList.Clear();
         for (int i = 0; i < colSize; ++i)
         {
             for (int j = 0; j < rowSize; ++j)
@@ -645,6 +646,7 @@ public class PathFindData
         this.m_iSizeY = scanner.SizeY;
 
         //Init grid data
+        this.m_arNodeList.Clear();
         for (int i = 0; i < scanner.Size; ++i)
         {
             PathFindNode temp_node = new PathFindNode();

@@ -19,6 +19,8 @@ public class RealTimePvp : CDaemon<RealTimePvp>
 
     static string udpMagicWord = string.Format("Is there any {0} PVP server?", @"com.qualeza.iDevK1");
 
+    public static IPAddress udpBroadcastAddress = IPAddress.Loopback;
+
     static string hostOption;
 
     static string prefix { get { return string.Format("{0}{1} ", deathmatch ? "[Deathmatch]" : string.Empty, manualMatch ? "[Search]" : string.Empty); } }
@@ -259,7 +261,7 @@ public class RealTimePvp : CDaemon<RealTimePvp>
                 if (Time.realtimeSinceStartup > nextInterval)
                 {
                     nextInterval = Time.realtimeSinceStartup + interval;
-                    socket.Send(sendData, sendData.Length, new IPEndPoint(IPAddress.Broadcast, port));
+                    socket.Send(sendData, sendData.Length, new IPEndPoint(udpBroadcastAddress, port));
                 }
             }
         );

@@ -5,15 +5,16 @@ using UnityEngine;
 
 public class RemoteNotification : CDaemon<RemoteNotification>
 {
-	private const string gcmServer = "http://push-backend.example/android/register.php";
-	private const string gcmTestServer = "http://192.168.200.55/android/register.php";
+	// The registration servers are settings, pointed at this machine.
+	public static string gcmServer = "http://127.0.0.1/android/register.php";
+	public static string gcmTestServer = "http://127.0.0.1:8080/android/register.php";
 	private const string SERVER_NOTIFICATION_REGISTRATION_CLASS_NAME = "com.QualeZa.UnityPlugin.ServerPushNotification.ISGCMRegistration";
 
 	private string APPLICATION_SENDER_ID 			= "YOUR_GCM_SENDER_ID";
-	private string NOTI_SERVER_HOST					= "http://push-backend.example/android/register.php";
+	private string NOTI_SERVER_HOST					= gcmServer;
 	private string m_appid							= "k1";
 	private string m_Regid							= string.Empty;
-	private string apns_server_host					= "apns-host.example";
+	private string apns_server_host					= "127.0.0.1";
 
 	private void Awake()
 	{

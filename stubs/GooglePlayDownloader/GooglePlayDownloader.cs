@@ -1,4 +1,5 @@
-// Stand-in for the store's expansion-file and version plug-in (GooglePlayDownloader): plain; version and paths are settings.
+// Stand-in for the store's expansion-file and version plug-in (GooglePlayDownloader): plain; version and paths are settings;
+// the download puts an empty main expansion file where the store would.
 using System.IO;
 using UnityEngine;
 
@@ -23,7 +24,12 @@ public class GooglePlayDownloader
         return File.Exists(path) ? path : null;
     }
 
-    public static void FetchOBB() { Debug.Log("GooglePlayDownloader: FetchOBB"); }
+    public static void FetchOBB()
+    {
+        Debug.Log("GooglePlayDownloader: FetchOBB");
+        Directory.CreateDirectory(GetExpansionFilePath());
+        File.WriteAllText(Path.Combine(GetExpansionFilePath(), "main." + VersionCode + "." + PackageName + ".obb"), string.Empty);
+    }
     public static int GetVersionCode() { return VersionCode; }
     public static string GetVersionName() { return VersionName; }
     public static void OpenAppURL() { Application.OpenURL("market://details?id=" + PackageName); }

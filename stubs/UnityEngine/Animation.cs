@@ -237,12 +237,33 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
+        public bool isTrigger { get; set; }
+        internal virtual bool Host_Contains(Vector3 p) { return false; }
+        public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
     }
     public class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
         public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
+        internal override bool Host_Contains(Vector3 p) { Vector3 l = transform.InverseTransformPoint(p); return Mathf.Abs(l.x) <= size.x * 0.5f && Mathf.Abs(l.y) <= size.y * 0.5f && Mathf.Abs(l.z) <= size.z * 0.5f; }
+        // The ray in the box's own space (its transform's position, rotation and scale), cut against the box's three slabs.
+        public override bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default(RaycastHit);
+            Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+            float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, half = { size.x * 0.5f, size.y * 0.5f, size.z * 0.5f };
+            float near = 0f, far = maxDistance;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(ds[i]) < 1e-6f) { if (Mathf.Abs(os[i]) > half[i]) return false; continue; }
+                float t1 = (-half[i] - os[i]) / ds[i], t2 = (half[i] - os[i]) / ds[i];
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+                if (near > far) return false;
+            }
+            hitInfo = new RaycastHit { point = ray.origin + ray.direction * near, normal = -ray.direction, distance = near, collider = this };
+            return true;
+        }
     }
     public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
     public class CapsuleCollider : Collider { public float radius { get; set; } = 0.5f; }
@@ -264,11 +285,28 @@ namespace UnityEngine
             velocity = dt > 0f ? (to - from) / dt : Vector3.zero;
             return collisionFlags = f;
         }
+
+        // Each frame a controller that has come inside a trigger collider (however it was moved) sends OnTriggerEnter
+        // to the trigger's object, once until it leaves.
+        static bool s_Hooked;
+        readonly HashSet<Collider> m_Inside = new HashSet<Collider>();
+        public CharacterController() { if (!s_Hooked) { s_Hooked = true; EngineHost.FrameSystems += Triggers; } }
+        static void Triggers(float dt)
+        {
+            Collider[] triggers = FindObjectsOfType(typeof(Collider)).OfType<Collider>().Where(c => c.isTrigger && c.enabled && c.gameObject.activeInHierarchy).ToArray();
+            foreach (CharacterController cc in FindObjectsOfType(typeof(CharacterController)).OfType<CharacterController>().ToList())
+                foreach (Collider c in triggers)
+                {
+                    if (cc == null || !cc.gameObject.activeInHierarchy) break;
+                    if (!c.Host_Contains(cc.transform.position)) cc.m_Inside.Remove(c);
+                    else if (c && cc.m_Inside.Add(c)) c.gameObject.SendMessage("OnTriggerEnter", cc, SendMessageOptions.DontRequireReceiver);
+                }
+        }
         public bool SimpleMove(Vector3 speed) { Move(new Vector3(speed.x, isGrounded ? 0f : Physics.gravity.y, speed.z) * Time.deltaTime); return isGrounded; }
     }
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
 
-    // Colliders have no geometry here: casts hit nothing; OverlapSphere finds colliders by their position.
+    // The scene has no physics world: casts hit nothing (a BoxCollider's own Raycast tests its box); OverlapSphere finds colliders by their position.
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);

@@ -35,6 +35,14 @@ namespace UnityEngine
         static readonly List<PendingLoad> s_Loads = new List<PendingLoad>();
         static float s_FixedAcc;
 
+        // Type names qualified with the engine's assembly (UnityEngine) or the plug-ins' (Assembly-CSharp-firstpass) find this one.
+        static EngineHost()
+        {
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) => new AssemblyName(e.Name).Name == "UnityEngine" || new AssemblyName(e.Name).Name == "Assembly-CSharp-firstpass" ? typeof(EngineHost).Assembly : null;
+            // As in the engine, an exception left on a worker thread (a socket callback) is printed and ends only that callback.
+            System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Console.WriteLine("[Exception] (worker thread) " + e.GetType().Name + ": " + e.Message); return true; });
+        }
+
         // Clears every object, timer and queue (host settings stay), so each test starts fresh.
         public static void Reset()
         {

@@ -213,6 +213,7 @@ namespace UnityEngine
             Host_Calls.Add(s);
             Console.WriteLine("[Java] " + s);
             if (Host_OnCall != null) Host_OnCall(cls, method, args);
+            global::JavaServices.Answer(cls, method, args);
         }
         protected static T Answer<T>(string name)
         {

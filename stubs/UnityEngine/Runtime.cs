@@ -51,7 +51,7 @@ namespace UnityEngine
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isWebPlayer { get { return platform == RuntimePlatform.WindowsWebPlayer || platform == RuntimePlatform.OSXWebPlayer; } }
         public static string persistentDataPath { get { return EngineHost.DataPath; } }
-        public static string dataPath { get { return EngineHost.DataPath; } }
+        public static string dataPath { get { return Path.Combine(EngineHost.DataPath, "Assets"); } }  // as in the editor: <project>/Assets
         public static string temporaryCachePath { get { return EngineHost.DataPath; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
@@ -62,6 +62,7 @@ namespace UnityEngine
         {
             if (s_Quitting) return;
             s_Quitting = true;
+            Console.WriteLine("[Quit]");
             EngineHost.SendToAll("OnApplicationQuit", null, false);
             PlayerPrefs.Save();
             EngineHost.Quit = true;
@@ -234,7 +235,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
-            if (path == null) return null;
+            if (path == null || path.EndsWith("/")) return null; // a folder, no asset
             path = path.Replace('\\', '/').Trim('/');
             string key = type.FullName + "|" + path.ToLowerInvariant();
             Object o;
@@ -247,6 +248,7 @@ namespace UnityEngine
             else
             {
                 if (EngineHost.PrefabProvider != null) o = EngineHost.MakeAsset(() => EngineHost.PrefabProvider(path, type));
+                if (o is GameObject && typeof(Component).IsAssignableFrom(type)) o = ((GameObject)o).GetComponent(type);
                 if (o != null && !type.IsInstanceOfType(o)) o = null;
                 if (o == null)
                 {
@@ -357,11 +359,13 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            lock (s_Pending) s_Pending.Add(Task.Run(() => Fetch(url, postData, headers)));
+            lock (s_Pending) { Task prev = s_Last; s_Pending.Add(s_Last = Task.Run(async () => { await prev; await Fetch(url, postData, headers); })); }
         }
 
-        // Requests started in one frame are answered by the next, so runs repeat.
+        // Requests go out one after another in the order made, and those started in one frame are answered by the
+        // next, so runs repeat.
         static readonly List<Task> s_Pending = new List<Task>();
+        static Task s_Last = Task.CompletedTask;
         internal static void Host_Settle()
         {
             Task[] pending;

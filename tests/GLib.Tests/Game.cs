@@ -34,6 +34,6 @@ public static class Game
 
     public static bool Click(string what)
     {
-        return Program.Click(what);
+        return Program.Click("\"" + what + "\"");
     }
 }

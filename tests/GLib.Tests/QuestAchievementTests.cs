@@ -1,0 +1,56 @@
+using UnityEngine;
+using Xunit;
+
+// Daily quests advanced by a battle's kills, and an achievement's reward claimed on the achievement page.
+public class QuestAchievementTests
+{
+    static CMainPlayer Player { get { return GameObject.Find("MainPlayer").GetComponent<CMainPlayer>(); } }
+
+    [Fact]
+    public void KillCountReachingTheQuestsLimitCompletesItAndPaysOnce()
+    {
+        Game.Start("Fighting_01");
+        Game.Frames(2);
+        MPlayerPrefab.SetInt("QuestID_1", 1001);  // slay 10 foes; at level 1 it pays 100 silver
+        MPlayerPrefab.SetInt("Quest_PlayerLV", 1);
+        GameObject mc = GameObject.FindWithTag("main_control");
+        int monster = new System.Collections.Generic.List<int>(CommonData.m_pMonsterTable.m_mapEntry.Keys)[0];
+
+        int[] gain = new int[11];
+        for (int i = 0; i < 11; i++)
+        {
+            int silver = Player.Silver;
+            mc.SendMessage("MonsterDead", monster);  // what a monster's HealthController calls at 0 HP
+            gain[i] = Player.Silver - silver;
+            Assert.Equal(i >= 9, MPlayerPrefab.GetInt("Quest_1001") >= 100);
+        }
+        Assert.Equal(gain[0], gain[8]);
+        Assert.Equal(gain[0] + 100, gain[9]);
+        Assert.Equal(gain[0], gain[10]);
+        Assert.Equal(1, Player.m_AchievementCheck.CompletedQuestSize);
+    }
+
+    [Fact]
+    public void AnAchievementCompletedByItsEventsIsClaimableOnce()
+    {
+        Game.Start(null);
+        MPlayerPrefab.DeleteAll();
+        CMainPlayer pc = new GameObject("MainPlayer").AddComponent<CMainPlayer>();
+        pc.LoadData();
+        while (pc.LV < 10)
+            pc.AddExp(1000);  // level-ups count for "Veteran" (25011: reach level 10, reward 10)
+        Assert.Equal(100, MPlayerPrefab.GetInt("Achievement25011"));
+
+        Application.LoadLevel("AchievementViewPage");
+        Game.Frames(3);
+        int diamonds = Player.Money;
+        Program.Click("260 150");  // the "Completed" tab: the panel shows the one completed
+        Program.Click("600 285");  // its claim button
+        Assert.Equal(diamonds + 10 * CommonData.gemsRewardRate, Player.Money);
+        Assert.Equal(1, MPlayerPrefab.GetInt("AchievementReceived25011"));
+
+        Program.Click("600 285");
+        Program.Click("600 285");
+        Assert.Equal(diamonds + 10 * CommonData.gemsRewardRate, Player.Money);
+    }
+}
