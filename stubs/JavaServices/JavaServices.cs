@@ -12,6 +12,8 @@ public static class JavaServices
 {
 	// Only a test sets this, to have the next purchases answered paid.
 	public static bool Host_AnswerPaid;
+	// The store the player picks in the billing switcher, for IAppStore.SetPayMethod: "0" TWM, "1" Google Play.
+	public static string SwitcherChoice = "1";
 	public static string FacebookUserId = "100001", FacebookUserName = "Local Player";
 	public static string[] FacebookFriends = { "100002", "100003" };
 
@@ -52,8 +54,7 @@ public static class JavaServices
 			case "callAA": Send(method, "jcbBillingStatus", Json("code", paid ? "0" : "1", "uid", "local", "transid", order, "productID", arg, "desc", paid ? "0" : "unpaid")); break;
 			case "OfflinePurchase": Send(method, "OnIabPurchaseFinished", paid ? "30000" : "50000"); break;
 			case "purchaseItem": Send(method, "msgReceiver", Json("ret", paid ? "true" : "false", "tag", "purchase", "productID", arg, "tid", order, "receipt", "", "date", DateTime.UtcNow.ToString("u"))); break;
-			// The switcher lets the player pick a store: the stand-in picks Google Play ("1") for IAppStore.SetPayMethod.
-			case "BillingSwitcher": s_Pending.Add(() => { GameObject go = GameObject.Find("AppStore"); if (go != null) go.SendMessage("SetPayMethod", "1"); }); break;
+			case "BillingSwitcher": s_Pending.Add(() => { GameObject go = GameObject.Find("AppStore"); if (go != null) go.SendMessage("SetPayMethod", SwitcherChoice); }); break;
 
 			case "login": Send("facebook", "msgReceiver", Json("ret", "true", "tag", "session")); break;
 			case "invokeQuery":

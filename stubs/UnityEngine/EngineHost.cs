@@ -46,6 +46,7 @@ namespace UnityEngine
         // Clears every object, timer and queue (host settings stay), so each test starts fresh.
         public static void Reset()
         {
+            foreach (GameObject go in s_Objects.ToArray()) if (go.m_Transform.m_Parent == null) DestroyNow(go);
             foreach (GameObject go in s_Objects) { go.m_Destroyed = true; foreach (Component c in go.m_Comps) c.m_Destroyed = true; }
             s_Objects.Clear(); s_Behaviours.Clear(); s_StartPending.Clear(); s_Deferred.Clear(); s_DestroyQueue.Clear();
             s_Coroutines.Clear(); s_Invokes.Clear(); s_Loads.Clear(); s_Defer = s_AssetMode = 0; s_FixedAcc = 0;

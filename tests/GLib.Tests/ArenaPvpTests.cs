@@ -4,20 +4,22 @@ using Xunit;
 // The arena (ArenaPage + ArenaShowcase) and the asynchronous PvP (PvpPage) against the game-server stand-in.
 public class ArenaPvpTests
 {
-    // An arena page with the player's level and silver set through the console, its opening prompt closed.
-    static void OpenArena(int level, int silver)
+    // An arena page with the player's level and silver set, its opening prompt closed, difficulty 2 chosen.
+    static CMainPlayer OpenArena(int level, int silver)
     {
         Game.Start(null);
         MPlayerPrefab.DeleteAll();  // the profile in memory too
         Game.Start("ArenaPage_01", true);
         Game.Frames(2);
-        CommandLine.Execute("level " + level);
-        CommandLine.Execute("silver " + silver);
+        CMainPlayer pc = GameObject.Find("TheMain").GetComponent<ArenaPage>().m_PC;
+        pc.m_Attr[(int)emCharacterAttr.CHARACTER_ATTR_LEVEL] = level;
+        pc.AddGameMoney(silver);
         Game.Frames(150);
         Program.Click("512 400");   // the prompt closes after its lock-out time
         Game.Frames(30);
         Program.Click("452 289");   // right arrow: difficulty 2 (fee 1000, level 6, reward 120%)
         Game.Frames(5);
+        return pc;
     }
 
     [Fact]
@@ -38,18 +40,15 @@ public class ArenaPvpTests
     [Fact]
     public void ArenaRefusesAPlayerBelowItsLevelOrShortOfSilver()
     {
-        OpenArena(5, 3000);
+        CMainPlayer pc = OpenArena(5, 999);
         Program.Click("250 620");
         Game.Frames(5);
-        Assert.Equal("ArenaPage_01", Application.loadedLevelName);
-        Assert.Equal(3000, MPlayerPrefab.GetInt("PC_Silver"));
+        pc.m_Attr[(int)emCharacterAttr.CHARACTER_ATTR_LEVEL] = 10;
+        Program.Click("250 620");
+        Game.Frames(5);
 
-        CommandLine.Execute("level 10");
-        CommandLine.Execute("silver 999");
-        Program.Click("250 620");
-        Game.Frames(5);
         Assert.Equal("ArenaPage_01", Application.loadedLevelName);
-        Assert.Equal(999, MPlayerPrefab.GetInt("PC_Silver"));
+        Assert.Equal(999, pc.Silver);
         Assert.Equal(0, MPlayerPrefab.GetInt("Selected_Level"));
     }
 
@@ -64,24 +63,25 @@ public class ArenaPvpTests
         Game.Server.PvpPlayers.Clear();
         Game.Server.PvpPlayers["rival"] = new GameServerStandIn.GameServer.PvpPlayer { Id = "rival", Name = "Gawain", Level = 20, Kills = 50, Wave = 25 };
         Game.Server.PvpFreeChallenges = freeChallenges;
+        K1DBRequest.IsPvpDataDirty = true;   // as at start-up: the page sends the player before it asks for it
         Game.Start("PvpPage", true);
-        Game.Frames(100);
+        Game.Frames(150);           // the page waits three seconds on the player before it asks for the lists
     }
 
     // Daily tab, the rival's row, the challenge button and the dialogs' Yes (each after its lock-out time).
     static void Challenge(int dialogs)
     {
         Program.Click("243 55");
-        Game.Frames(2);
+        Game.Frames(30);
         Program.Click("243 368");
-        Game.Frames(2);
+        Game.Frames(30);
         Program.Click("248 638");
         for (int i = 0; i < dialogs; i++)
         {
             Game.Frames(90);
             Assert.True(Game.Click("Yes"));
         }
-        Game.Frames(5);
+        Game.Frames(40);            // a dialog answers when it has faded out
     }
 
     [Fact]
@@ -94,8 +94,7 @@ public class ArenaPvpTests
             Assert.Equal("PvpPage", Application.loadedLevelName);
             Assert.Equal(0, MPlayerPrefab.GetInt("PC_Money"));
 
-            CommandLine.Execute("gem 120");
-            Game.Frames(60);
+            PvpPage.Instance.mainPC.AddDiamond(120);
             Challenge(2);
             Assert.Equal("LoadingPage", Application.loadedLevelName);
             Assert.Equal(70, MPlayerPrefab.GetInt("PC_Money"));

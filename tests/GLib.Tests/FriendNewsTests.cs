@@ -33,13 +33,19 @@ public class FriendNewsTests
     {
         Game.Start("Fighting_01");
         Game.Frames(2);
-        foreach (var l in EngineHost.Log) System.Console.WriteLine("LOG " + l);
         GameObject main = GameObject.Find("MainController");
         FightingRecord record = GameObject.Find("FightingRecord").GetComponent<FightingRecord>();
-        int ended = Kill(main, record, "2000-01-02");
-        Assert.False(ServerActionChecker.Instance.Use_Camelot_Silver_Bonus);
-        Assert.Equal(CommonData.m_pMonsterTable.m_mapEntry[101].m_iSilver, ended);
-        Assert.Equal(2 * ended, Kill(main, record, "2999-12-31"));
+        try
+        {
+            int ended = Kill(main, record, "2000-01-02");
+            Assert.False(ServerActionChecker.Instance.Use_Camelot_Silver_Bonus);
+            Assert.Equal(CommonData.m_pMonsterTable.m_mapEntry[101].m_iSilver, ended);
+            Assert.Equal(2 * ended, Kill(main, record, "2999-12-31"));
+        }
+        finally
+        {
+            Game.Server.ServerActions.Clear();
+        }
     }
 
     // Kills monster 101 while the server runs a campaign event (silver and exp x2) that ends on endDate.

@@ -14,9 +14,11 @@ public static class Game
     public static void Start(string scene, bool keep = false)
     {
         EngineHost.Reset();
+        typeof(CDaemon).GetProperty("isQuitting").SetValue(null, false); // an earlier test's quit does not carry over
         Program.Start(Prefs);
         if (!keep)
         {
+            MPlayerPrefab.DeleteAll();
             PlayerPrefs.DeleteAll();
             PlayerPrefs.Save();
         }
