@@ -117,8 +117,10 @@ public class CBulltinSystem : MonoBehaviour
 		}
 
         m_liDataQueue.AddRange(data.ToArray());
-		// Pops the first queued item; the rest are shown as each dialog closes.
-		_OnBulltinClose(true);
+		// Pops the first queued item unless one is showing (its close pops the next); the rest
+		// are shown as each dialog closes.
+		if (!CUICheckDialog.IsPoping())
+			_OnBulltinClose(true);
 	}
 
 
@@ -205,7 +207,7 @@ public class CBulltinSystem : MonoBehaviour
 				CUICheckDialog.Popup(
 					tex, 
 					_OnBulltinClick,
-					_OnBulltinClick
+					_OnBulltinClose
 				);
 				CUICheckDialog.SetButtonPosType(CUICheckDialog.ButtonPosType.CENTER);
 			}

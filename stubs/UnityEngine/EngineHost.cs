@@ -43,7 +43,8 @@ namespace UnityEngine
             System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Console.WriteLine("[Exception] (worker thread) " + e.GetType().Name + ": " + e.Message); return true; });
         }
 
-        // Clears every object, timer and queue (host settings stay), so each test starts fresh.
+        // Destroys every object (OnDestroy runs, as when the app closes) and clears every timer and queue (host settings
+        // stay), so each test starts fresh.
         public static void Reset()
         {
             foreach (GameObject go in s_Objects.ToArray()) if (go.m_Transform.m_Parent == null) DestroyNow(go);

@@ -398,17 +398,14 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        static readonly List<string> s_Names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+        static readonly List<string> s_Names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Model" };
         public int value;
         public static implicit operator int(LayerMask m) { return m.value; }
         public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-        // Layers past Unity's built-in ones get the next free index the first time they are named.
+        // The project's layers: Unity's built-in ones and the game's "Model"; any other name is -1.
         public static int NameToLayer(string layerName)
         {
-            if (string.IsNullOrEmpty(layerName)) return -1;
-            int i = s_Names.IndexOf(layerName);
-            if (i < 0 && s_Names.Count < 32) { s_Names.Add(layerName); i = s_Names.Count - 1; }
-            return i;
+            return string.IsNullOrEmpty(layerName) ? -1 : s_Names.IndexOf(layerName);
         }
         public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : ""; }
     }

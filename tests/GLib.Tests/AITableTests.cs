@@ -5,9 +5,15 @@ using Xunit;
 // The AI tables (ai, ai_behavior, ai_state_change, ai_summon) as the monsters of level 1 use them in Fighting_01.
 // AI 2 (monster 301 of wave 1): behaviours 3 (first use only: skill 401), 4 (HP 0-50 %: 302, 402), 2 (near: 301, 302),
 // 1 (301); state change 1 (HP 0-50 %: attack speed x1.5); summon 1 (every 10 s one monster 201 beside it).
-// AI 1 (monster 101): behaviour 1 (301, cool-down 1 s) after a wait of 1 s.
+// AI 1 (monster 101): behaviour 2 (near: 301, 302; cool-down 1.5 s) after a wait of 1 s. The player stays invincible.
 public class AITableTests
 {
+    static void StartBattle()
+    {
+        BattleTests.StartBattle();
+        GameObject.Find("MainPlayer").GetComponent<CMainPlayer>().SetInvincible(1000f);
+    }
+
     static GameObject Monster(int id)
     {
         foreach (GameObject go in GameObject.FindGameObjectsWithTag("corpse"))
@@ -31,12 +37,15 @@ public class AITableTests
                 }
     }
 
+    // The attacks the monster starts in the next n frames.
     static List<AnimationState> Attacks(GameObject monster, int frames)
     {
         List<AnimationState> attacks = new List<AnimationState>();
+        Track(monster, attacks);
+        int playing = attacks.Count;
         for (int i = 0; i < frames; i++, Game.Frames(1))
             Track(monster, attacks);
-        return attacks;
+        return attacks.GetRange(playing, attacks.Count - playing);
     }
 
     [Fact]
@@ -57,7 +66,7 @@ public class AITableTests
     [Fact]
     public void AMonsterOfLevelOnePicksItsActionsFromTheTablesAndWaitsItsCoolDown()
     {
-        BattleTests.StartBattle();
+        StartBattle();
         GameObject first = null, third = null;
         List<AnimationState> firstAttacks = new List<AnimationState>(), thirdAttacks = new List<AnimationState>();
         List<float> starts = new List<float>();
@@ -68,10 +77,9 @@ public class AITableTests
             Track(first, firstAttacks, starts);
             Track(third, thirdAttacks);
         }
-        System.Console.WriteLine("DBG1 " + string.Join(",", starts) + " | " + string.Join(",", firstAttacks.ConvertAll(a => a.name)) + " | " + string.Join(",", thirdAttacks.ConvertAll(a => a.name)));
-        Assert.True(starts.Count >= 2);
-        for (int i = 1; i < starts.Count; i++)
-            Assert.True(starts[i] - starts[i - 1] >= 2f);   // wait 1 s + cool-down 1 s between behaviours
+        Assert.True(starts.Count >= 4);
+        for (int i = 1; i < starts.Count; i++)              // 301 then 302 (1 s clips); then wait 1 s + cool-down 1.5 s
+            Assert.InRange(starts[i] - starts[i - 1], i % 2 == 1 ? 0.95f : 3.45f, i % 2 == 1 ? 1.05f : 4f);
         Assert.True(thirdAttacks.Count >= 3);
         Assert.StartsWith("mon_skill01", thirdAttacks[0].name);                          // behaviour 3 opens, once
         Assert.DoesNotContain(thirdAttacks.GetRange(1, thirdAttacks.Count - 1), a => a.name.StartsWith("mon_skill01"));
@@ -81,7 +89,7 @@ public class AITableTests
     [Fact]
     public void AStateChangeAndItsBehaviourApplyWhileTheHpConditionHolds()
     {
-        BattleTests.StartBattle();
+        StartBattle();
         Game.Frames(120);
         GameObject monster = Monster(301);
         List<AnimationState> before = Attacks(monster, 200);
@@ -97,7 +105,6 @@ public class AITableTests
 
         attr.m_Attr[(int)emCharacterAttr.CHARACTER_ATTR_HP] = attr.MaxHP;
         List<AnimationState> high = Attacks(monster, 300);
-        System.Console.WriteLine("DBG3 " + string.Join(",", low.ConvertAll(a => a.name + a.speed)) + " | " + string.Join(",", high.ConvertAll(a => a.name + a.speed)));
         Assert.True(high.Count >= 2);
         Assert.Equal(1f, high[high.Count - 1].speed);
     }
@@ -105,7 +112,7 @@ public class AITableTests
     [Fact]
     public void ASummonFiresAtItsTime()
     {
-        BattleTests.StartBattle();
+        StartBattle();
         float born = -1f, summoned = -1f;
         for (int i = 0; i < 500 && summoned < 0f; i++)
         {
@@ -117,6 +124,6 @@ public class AITableTests
         }
         Assert.True(born > 0f);
         Assert.InRange(summoned - born, 10f, 10.2f);        // summon 1: every 10 s, one monster 201
-        Assert.Equal(Monster(301).transform.position.x, Monster(201).transform.position.x, 1);
+        Assert.True((Monster(301).transform.position - Monster(201).transform.position).magnitude < 0.3f);  // inside: beside it
     }
 }

@@ -122,8 +122,11 @@ public class ArenaPvpTests
         Game.Frames(30);
         Program.Click("248 638");
         Game.Frames(5);
-        Game.Start("PvpPage", true);
-        Game.Frames(100);
+        Game.Start("PvpPage", true);    // a new visit: the server says the reward is taken
+        Game.Frames(150);
+        Program.Click("96 55");     // the rewards tab, scrolling to the player's tier
+        Game.Frames(40);
+        Assert.Contains(GUI.Host_Drawn, d => d.Text == "Top 100%");
         Program.Click("248 638");
         Game.Frames(5);
         Assert.Equal(1000, MPlayerPrefab.GetInt("PC_Silver"));

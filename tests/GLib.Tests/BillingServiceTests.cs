@@ -19,7 +19,6 @@ public class BillingServiceTests
         Game.Frames(40);
         Program.Click("388 161");           // bank tab
         Game.Frames(20);
-        foreach (var d in EngineHost.Log) Console.WriteLine("LOG " + d);
         Assert.True(Game.Click("$0.99"));
         Game.Frames(20);
         return UnityEngine.Object.FindObjectOfType<StorePage>().m_PC;
@@ -35,6 +34,7 @@ public class BillingServiceTests
     public void PackAnsweredUnpaidCreditsNothingAndPaidCreditsOnce()
     {
         EngineHost.Platform = RuntimePlatform.Android;
+        CommonData.pcMode = false;
         try
         {
             CMainPlayer pc = OpenFirstBankPack();
@@ -57,6 +57,7 @@ public class BillingServiceTests
         {
             JavaServices.Host_AnswerPaid = false;
             EngineHost.Platform = RuntimePlatform.WindowsPlayer;
+            CommonData.pcMode = true;
         }
     }
 
@@ -107,14 +108,21 @@ public class BillingServiceTests
     public void NewerVersionOnTheLocalServerPopsTheUpdateDialog()
     {
         GooglePlayDownloader.VersionCode = 1;
-        Assert.Null(CheckVersion("2"));
-        Assert.NotNull(GUI.Host_FindDrawn(CommonData.UIContent(203001)));
-        Assert.NotNull(GUI.Host_FindDrawn(CommonData.UIContent(203003)));
-        Assert.False(CommonData.LastVersion);
+        try
+        {
+            Assert.Null(CheckVersion("2"));
+            Assert.NotNull(GUI.Host_FindDrawn(CommonData.UIContent(203001)));
+            Assert.False(CommonData.LastVersion);
 
-        Game.Frames(70);
-        Assert.True(Game.Click(CommonData.UIContent(203003)));
-        Assert.Contains(EngineHost.OpenedURLs, u => u.StartsWith("market://"));
+            Game.Frames(70);
+            Assert.True(Game.Click(CommonData.UIContent(203003)));
+            Assert.Contains(EngineHost.OpenedURLs, u => u.StartsWith("market://"));
+        }
+        finally
+        {
+            CommonData.LastVersion = true;
+            CUICheckDialog.CloseImmediate();        // the forced-update dialog stays open otherwise
+        }
     }
 
     [Fact]

@@ -38,19 +38,27 @@ public class QuestAchievementTests
         CMainPlayer pc = new GameObject("MainPlayer").AddComponent<CMainPlayer>();
         pc.LoadData();
         while (pc.LV < 10)
-            pc.AddExp(1000);  // level-ups count for "Veteran" (25011: reach level 10, reward 10)
+            pc.AddExp(1000);  // level-ups count for "Veteran" (25011: reach level 10, reward 10 gems a unit)
+        pc.AddFriendPoint(1000);  // honor counts for "Popular" (25026: 1000 honor, reward 1000 honor)
         Assert.Equal(100, MPlayerPrefab.GetInt("Achievement25011"));
+        Assert.Equal(100, MPlayerPrefab.GetInt("Achievement25026"));
 
         Application.LoadLevel("AchievementViewPage");
         Game.Frames(3);
-        int diamonds = Player.Money;
-        Program.Click("260 150");  // the "Completed" tab: the panel shows the one completed
-        Program.Click("600 285");  // its claim button
+        int diamonds = Player.Money, honor = Player.FriendPoint;
+        Program.Click("260 150");  // the "Completed" tab: Veteran first, its claim button in the panel
+        Program.Click("600 285");
         Assert.Equal(diamonds + 10 * CommonData.gemsRewardRate, Player.Money);
         Assert.Equal(1, MPlayerPrefab.GetInt("AchievementReceived25011"));
+        Game.Frames(80);
+        Program.Click("512 600");  // closes the reward prompt
+        Game.Frames(30);
+        Program.Click("600 285");  // no claim button any more
+        Assert.Equal(diamonds + 10 * CommonData.gemsRewardRate, Player.Money);
 
+        Program.Click("250 580");  // the second row, Popular
         Program.Click("600 285");
-        Program.Click("600 285");
+        Assert.Equal(honor + 1000, Player.FriendPoint);
         Assert.Equal(diamonds + 10 * CommonData.gemsRewardRate, Player.Money);
     }
 }
