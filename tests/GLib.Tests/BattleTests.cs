@@ -66,10 +66,10 @@ public class BattleTests
         Player.AddGameMoney(400 - Player.Silver);
         Program.Play(new StringReader("key Escape\nwait 5\n"));  // Escape opens the shop
         int potions = Player.GetItemCount(10001);
-        Program.Click("370 445");           // Buy on the first row: Small Potion (store 6001) for 300 silver
+        Program.Click("370 205");           // Buy on the first row: Small Potion (store 6001) for 300 silver
         Assert.Equal(100, Player.Silver);
         Assert.Equal(potions + 1, Player.GetItemCount(10001));
-        Program.Click("370 445");           // 100 silver is short
+        Program.Click("370 205");           // 100 silver is short
         Assert.Equal(100, Player.Silver);
         Assert.Equal(potions + 1, Player.GetItemCount(10001));
     }
