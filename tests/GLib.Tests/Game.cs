@@ -6,7 +6,7 @@ using UnityEngine;
 // Test helper: the game on the engine stand-in as the host starts it, with PlayerPrefs of its own.
 public static class Game
 {
-    public static readonly string Prefs = Path.Combine(Path.GetTempPath(), "glib-tests", "PlayerPrefs.json");
+    public static readonly string Prefs = Path.Combine(Path.GetTempPath(), "glib-tests", System.Diagnostics.Process.GetCurrentProcess().Id + ".json");
 
     public static GameServerStandIn.GameServer Server { get { return Program.Server; } }
 
