@@ -149,6 +149,6 @@ public class BillingServiceTests
         pc.AddGameMoney(10000);
 
         Assert.Equal(100, MPlayerPrefab.GetInt("Achievement25015"));
-        Assert.Equal(100.0, Social.Host_Achievements[CommonData.m_pAchievementTable.GPGS_ID("AK25015")]);
+        Assert.Equal(100.0, Social.Host_Achievements["AK25015"]);
     }
 }
