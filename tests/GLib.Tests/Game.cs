@@ -1,7 +1,21 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+// One test at a time, classes by name, so runs repeat.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("ByName", "GLib.Tests")]
+
+public class ByName : ITestCollectionOrderer
+{
+    public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+    {
+        return collections.OrderBy(c => c.DisplayName);
+    }
+}
 
 // Test helper: the game on the engine stand-in as the host starts it, with PlayerPrefs of its own.
 public static class Game
