@@ -51,12 +51,8 @@ public class JSONObject
 
     public static implicit operator bool(JSONObject o) { return (object)o != null; }
 
-    public int Count { get { return list.Count; } }
-    public bool IsNull() { return type == Type.NULL; }
     public bool IsString() { return type == Type.STRING; }
     public bool IsNumber() { return type == Type.NUMBER; }
-    public bool IsBool() { return type == Type.BOOL; }
-    public bool IsObject() { return type == Type.OBJECT; }
     public bool IsArray() { return type == Type.ARRAY; }
 
     public JSONObject GetField(string name)
@@ -67,7 +63,6 @@ public class JSONObject
 
     public bool HasField(string name) { return type == Type.OBJECT && keys.Contains(name); }
     public JSONObject this[string name] { get { return GetField(name); } }
-    public JSONObject this[int index] { get { return list[index]; } }
 
     public void AddField(string name, bool val) { AddField(name, new JSONObject { type = Type.BOOL, b = val }); }
     public void AddField(string name, string val) { AddField(name, val == null ? new JSONObject() : new JSONObject { type = Type.STRING, str = val }); }

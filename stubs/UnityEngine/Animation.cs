@@ -33,7 +33,6 @@ namespace UnityEngine
             return st;
         }
 
-        public AnimationClip GetClip(string name) { AnimationState s = State(name, true); return s == null ? null : s.clip; }
         public void AddClip(AnimationClip clip, string newName)
         {
             RemoveClip(newName);
@@ -53,11 +52,6 @@ namespace UnityEngine
             return true;
         }
         public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f)
-        {
-            AnimationState st = State(animation, true);
-            if (st != null) { st.weight = targetWeight; st.Begin(false); }
-        }
 
         // Queued copy of the named state: starts now (PlayNow) or once its layer has nothing else playing.
         public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
@@ -70,12 +64,8 @@ namespace UnityEngine
             else q.m_Pending = true;
             return q;
         }
-        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { return CrossFadeQueued(animation, 0f, queue, mode); }
 
         public void Stop() { foreach (AnimationState s in m_States.ToList()) s.Halt(); }
-        public void Stop(string name) { foreach (AnimationState s in m_States.Where(s => s.name == name || s.m_Base == name).ToList()) s.Halt(); }
-        public bool IsPlaying(string name) { return m_States.Any(s => s.m_On && (s.name == name || s.m_Base == name)); }
-        public void Sample() {}
 
         bool LayerBusy(AnimationState q) { return m_States.Any(s => s != q && s.m_On && s.layer == q.layer); }
         void StopOthers(AnimationState keep, PlayMode mode)
@@ -119,7 +109,7 @@ namespace UnityEngine
         internal AnimationState(Animation anim, AnimationClip clip, string name) { m_Anim = anim; this.clip = clip; this.name = name; m_Base = name; }
         internal AnimationState QueuedCopy()
         {
-            return new AnimationState(m_Anim, clip, name + " - Queued Clone") { m_Base = m_Base, m_Queued = true, layer = layer, speed = speed, wrapMode = wrapMode, weight = weight, blendMode = blendMode };
+            return new AnimationState(m_Anim, clip, name + " - Queued Clone") { m_Base = m_Base, m_Queued = true, layer = layer, speed = speed, wrapMode = wrapMode, weight = weight };
         }
 
         public string name { get; set; }
@@ -128,12 +118,9 @@ namespace UnityEngine
         public float weight { get; set; }
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
         public float time { get { return m_Time; } set { m_Time = value; m_Gen++; } }
-        public float normalizedTime { get { return length > 0f ? m_Time / length : 0f; } set { time = value * length; } }
         public bool enabled { get { return m_On; } set { if (value) Begin(m_Queued); else if (m_On) { m_On = false; m_Gen++; } } }
-        public void AddMixingTransform(Transform mix, bool recursive = true) {}
 
         WrapMode Mode
         {
@@ -210,7 +197,6 @@ namespace UnityEngine
         }
         public AnimationClip() { length = Animation.Host_DefaultClipLength; }
         public float length { get; set; }
-        public float frameRate { get; set; } = 30f;
         public WrapMode wrapMode { get; set; }
         public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events.Clear(); AddEvents(value); } }
         public void AddEvent(AnimationEvent evt) { AddEvents(new[] { evt }); }
@@ -225,14 +211,12 @@ namespace UnityEngine
         public float floatParameter;
         public string stringParameter;
         public Object objectReferenceParameter;
-        public SendMessageOptions messageOptions;
         public AnimationState animationState { get; internal set; }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
     public enum QueueMode { CompleteOthers, PlayNow }
     public enum PlayMode { StopSameLayer, StopAll }
-    public enum AnimationBlendMode { Blend, Additive }
 
     public class Collider : Component
     {
@@ -274,7 +258,6 @@ namespace UnityEngine
         public bool detectCollisions { get; set; } = true;
         public Vector3 velocity { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
-        public bool isGrounded { get { return (collisionFlags & CollisionFlags.Below) != 0; } }
         public CollisionFlags Move(Vector3 motion)
         {
             Vector3 from = transform.position, to = from + motion;
@@ -302,24 +285,16 @@ namespace UnityEngine
                     else if (c && cc.m_Inside.Add(c)) c.gameObject.SendMessage("OnTriggerEnter", cc, SendMessageOptions.DontRequireReceiver);
                 }
         }
-        public bool SimpleMove(Vector3 speed) { Move(new Vector3(speed.x, isGrounded ? 0f : Physics.gravity.y, speed.z) * Time.deltaTime); return isGrounded; }
     }
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4, CollidedSides = 1, CollidedAbove = 2, CollidedBelow = 4 }
+    public enum CollisionFlags { None = 0, Above = 2, Below = 4, CollidedBelow = 4 }
 
-    // The scene has no physics world: casts hit nothing (a BoxCollider's own Raycast tests its box); OverlapSphere finds colliders by their position.
+    // The scene has no physics world: casts hit nothing (a BoxCollider's own Raycast tests its box).
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = default(RaycastHit); return false; }
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance) { return new RaycastHit[0]; }
-        public static Collider[] OverlapSphere(Vector3 position, float radius)
-        {
-            return FindObjectsOfTypeCol().Where(c => c.enabled && (c.transform.position - position).magnitude <= radius).ToArray();
-        }
-        static IEnumerable<Collider> FindObjectsOfTypeCol() { return Object.FindObjectsOfType(typeof(Collider)).OfType<Collider>(); }
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) {}
     }
 
     public struct RaycastHit

@@ -45,15 +45,13 @@ namespace UnityEngine
         public const int NeverSleep = -1, SystemSetting = -2;
     }
 
-    public enum ShadowProjection { CloseFit, StableFit }
+    public enum ShadowProjection { CloseFit }
 
     public static class QualitySettings
     {
         public static ShadowProjection shadowProjection { get; set; }
     }
 
-    public static class Handheld {}
-    public static class iPhone {}
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 }

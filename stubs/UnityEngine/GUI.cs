@@ -114,7 +114,6 @@ namespace UnityEngine
             if (Input.GetMouseButton(0) && !Input.GetMouseButtonDown(0) && (sp.x != s_PrevMouse.x || sp.y != s_PrevMouse.y)) passes.Add(new Event(EventType.MouseDrag, sp));
             for (int b = 0; b < 3; b++)
                 if (Input.GetMouseButtonUp(b)) passes.Add(new Event(EventType.MouseUp, sp) { button = b });
-            if (Input.mouseScrollDelta.y != 0) passes.Add(new Event(EventType.ScrollWheel, sp) { delta = new Vector2(0, -3 * Input.mouseScrollDelta.y) });
             if (s_Keys == null)
             {
                 List<KeyCode> kc = new List<KeyCode>();
@@ -252,7 +251,6 @@ namespace UnityEngine
         public static bool Button(Rect position, GUIContent content, GUIStyle style) { return DoButton(position, content, style, "Button", false); }
         public static bool RepeatButton(Rect position, string text, GUIStyle style) { return DoButton(position, new GUIContent(text), style, "RepeatButton", true); }
 
-        public static bool Toggle(Rect position, bool value, string text) { return Toggle(position, value, new GUIContent(text), skin.toggle); }
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Toggle(position, value, new GUIContent(text), style); }
         public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style)
         {
@@ -341,9 +339,7 @@ namespace UnityEngine
         public KeyCode keyCode;
         public char character;
         public int button;
-        public Vector2 delta;
-        public Event() { m_Type = rawType = EventType.Ignore; }
-        public Event(Event other) { m_Type = other.m_Type; rawType = other.rawType; Host_Screen = other.Host_Screen; keyCode = other.keyCode; character = other.character; button = other.button; delta = other.delta; }
+        public Event(Event other) { m_Type = other.m_Type; rawType = other.rawType; Host_Screen = other.Host_Screen; keyCode = other.keyCode; character = other.character; button = other.button; }
         internal Event(EventType type, Vector2 screen) { m_Type = rawType = type; Host_Screen = screen; }
         public static Event current { get; set; }
         public EventType type { get { return m_Type; } set { m_Type = value; } }
@@ -352,7 +348,7 @@ namespace UnityEngine
         public void Use() { m_Type = EventType.Used; }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, DragUpdated = 9, DragPerform = 10, Ignore = 11, Used = 12, keyDown = 4, repaint = 7 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12, keyDown = 4, repaint = 7 }
     public enum FocusType { Keyboard = 1, Passive = 2 }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum TextAlignment { Left, Center, Right }

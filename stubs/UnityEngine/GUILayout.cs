@@ -198,8 +198,6 @@ namespace UnityEngine
             if (w < 0) w = p.V && p.AW >= 0 ? p.AW : m.z + vbar;
             if (h < 0) h = !p.V && p.AH >= 0 ? p.AH : m.w;
             w = Clamp(w, options, true); h = Clamp(h, options, false);
-            Event e = Event.current;
-            if (e != null && e.type == EventType.ScrollWheel && GUI.Hit(new Rect(Next(p).x, Next(p).y, w, h))) { scrollPosition.y += e.delta.y * 20; e.Use(); }
             bool showV = alwaysShowVertical || m.w > h, showH = alwaysShowHorizontal || m.z > w;
             float cw = w - (showV ? vbar : 0), ch = h - (showH ? hbar : 0);
             scrollPosition = new Vector2(Math.Max(0, Math.Min(scrollPosition.x, m.z - cw)), Math.Max(0, Math.Min(scrollPosition.y, m.w - ch)));
@@ -224,8 +222,6 @@ namespace UnityEngine
     {
         public static Rect GetRect(float width, float height) { return GUILayout.Item(null, GUIStyle.none, null, false, width, height); }
         public static Rect GetRect(float width, float height, GUIStyle style) { return GUILayout.Item(null, style, null, false, width, height); }
-        public static Rect GetRect(float width, float height, params GUILayoutOption[] options) { return GUILayout.Item(null, GUIStyle.none, options, false, width, height); }
-        public static Rect GetRect(float width, float height, GUIStyle style, params GUILayoutOption[] options) { return GUILayout.Item(null, style, options, false, width, height); }
         public static Rect GetRect(GUIContent content, GUIStyle style) { return GUILayout.Item(content, style, null, true); }
         public static Rect GetRect(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return GUILayout.Item(content, style, options, true); }
         public static Rect GetLastRect() { return GUILayout.s_Last; }

@@ -13,7 +13,6 @@ namespace UnityEngine
         static readonly bool[] s_Btn = new bool[3], s_BtnPendDown = new bool[3], s_BtnPendUp = new bool[3], s_BtnDown = new bool[3], s_BtnUp = new bool[3];
         static Vector3 s_Mouse, s_LastMouse, s_MouseDelta;
         static string s_PendText = "", s_Text = "";
-        static float s_PendScroll, s_Scroll;
         static bool s_TouchActive, s_TouchEndNext;
         static Touch s_Touch;
 
@@ -30,7 +29,6 @@ namespace UnityEngine
             (down ? s_PendDown : s_PendUp).Add(key);
         }
         public static void Host_Type(string text) { s_PendText += text; }
-        public static void Host_Scroll(float dy) { s_PendScroll += dy; }
 
         public static void Host_BeginFrame()
         {
@@ -42,7 +40,6 @@ namespace UnityEngine
                 s_BtnPendDown[i] = s_BtnPendUp[i] = false;
             }
             s_Text = s_PendText; s_PendText = "";
-            s_Scroll = s_PendScroll; s_PendScroll = 0f;
             s_MouseDelta = s_Mouse - s_LastMouse; s_LastMouse = s_Mouse;
 
             // A press and release fed between two frames gives Began this frame and Ended the next.
@@ -63,11 +60,11 @@ namespace UnityEngine
         {
             s_Down.Clear(); s_Up.Clear();
             for (int i = 0; i < 3; i++) s_BtnDown[i] = s_BtnUp[i] = false;
-            s_Text = ""; s_Scroll = 0f; s_MouseDelta = Vector3.zero;
+            s_Text = ""; s_MouseDelta = Vector3.zero;
         }
 
         public static Vector3 mousePosition { get { return s_Mouse; } }
-        public static Vector2 mouseScrollDelta { get { return new Vector2(0f, s_Scroll); } }
+        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
         public static string inputString { get { return s_Text; } }
         public static bool GetMouseButton(int b) { return s_Btn[b]; }
         public static bool GetMouseButtonDown(int b) { return s_BtnDown[b]; }
@@ -97,7 +94,6 @@ namespace UnityEngine
                 case "Vertical": return Pair(KeyCode.UpArrow, KeyCode.W) - Pair(KeyCode.DownArrow, KeyCode.S);
                 case "Mouse X": return s_MouseDelta.x;
                 case "Mouse Y": return s_MouseDelta.y;
-                case "Mouse ScrollWheel": return s_Scroll;
                 default: return 0f;
             }
         }
@@ -138,12 +134,12 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId, tapCount;
+        public int tapCount;
         public Vector2 position, deltaPosition;
         public TouchPhase phase;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public enum KeyCode
     {
@@ -168,7 +164,6 @@ namespace UnityEngine
     public static class Screen
     {
         static int s_Width = 1024, s_Height = 768;
-        public static void Host_SetSize(int w, int h) { s_Width = w; s_Height = h; }
         public static int width { get { return s_Width; } }
         public static int height { get { return s_Height; } }
         public static float dpi { get { return 96f; } }
@@ -185,8 +180,7 @@ namespace UnityEngine
         public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) { s_Width = w; s_Height = h; fullScreen = full; }
     }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
-    public enum DeviceOrientation { Unknown }
+    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3, Landscape = 3 }
 
     public static class Cursor
     {

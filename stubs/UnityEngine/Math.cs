@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): only the types and members the game calls.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -36,7 +35,6 @@ namespace UnityEngine
         }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
@@ -72,11 +70,6 @@ namespace UnityEngine
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
         public static Vector3 Project(Vector3 v, Vector3 n) { float s = Dot(n, n); return s < 1e-15f ? zero : n * (Dot(v, n) / s); }
-        public static float Angle(Vector3 a, Vector3 b)
-        {
-            float d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
-            return d < 1e-15f ? 0f : (float)Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1f, 1f)) * Mathf.Rad2Deg;
-        }
         public static Vector3 MoveTowards(Vector3 cur, Vector3 target, float maxDelta)
         {
             Vector3 d = target - cur; float m = d.magnitude;
@@ -99,7 +92,6 @@ namespace UnityEngine
     {
         public float x, y, z, w;
         public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
         public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
     }
 
@@ -170,16 +162,6 @@ namespace UnityEngine
         }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
         public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float cos = Dot(a, b);
-            if (cos < 0f) { cos = -cos; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
-            float wa, wb;
-            if (cos > 0.9995f) { wa = 1f - t; wb = t; }
-            else { double th = Math.Acos(cos), s = Math.Sin(th); wa = (float)(Math.Sin((1 - t) * th) / s); wb = (float)(Math.Sin(t * th) / s); }
-            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-        }
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -273,7 +255,6 @@ namespace UnityEngine
             return w == 0f || w == 1f ? p : p / w;
         }
         public Vector3 MultiplyPoint3x4(Vector3 v) { return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23); }
-        public Vector3 MultiplyVector(Vector3 v) { return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z); }
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             Matrix4x4 m = new Matrix4x4();
@@ -281,11 +262,6 @@ namespace UnityEngine
                 for (int c = 0; c < 4; c++)
                     m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
             return m;
-        }
-        public static Vector4 operator *(Matrix4x4 a, Vector4 v)
-        {
-            return new Vector4(a.m00 * v.x + a.m01 * v.y + a.m02 * v.z + a.m03 * v.w, a.m10 * v.x + a.m11 * v.y + a.m12 * v.z + a.m13 * v.w,
-                a.m20 * v.x + a.m21 * v.y + a.m22 * v.z + a.m23 * v.w, a.m30 * v.x + a.m31 * v.y + a.m32 * v.z + a.m33 * v.w);
         }
         public static bool operator ==(Matrix4x4 a, Matrix4x4 b)
         {
@@ -307,7 +283,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
         public Rect(Rect r) : this(r.x, r.y, r.width, r.height) { }
         public void Set(float nx, float ny, float w, float h) { x = nx; y = ny; width = w; height = h; }
         public float xMin { get { return x; } set { float m = xMax; x = value; width = m - x; } }
@@ -316,7 +291,6 @@ namespace UnityEngine
         public float yMax { get { return y + height; } set { height = value - y; } }
         public Vector2 position { get { return new Vector2(x, y); } set { x = value.x; y = value.y; } }
         public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
-        public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } set { x = value.x - width / 2f; y = value.y - height / 2f; } }
         public Vector2 min { get { return new Vector2(xMin, yMin); } set { xMin = value.x; yMin = value.y; } }
         public Vector2 max { get { return new Vector2(xMax, yMax); } set { xMax = value.x; yMax = value.y; } }
         public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
@@ -341,30 +315,16 @@ namespace UnityEngine
         public static Color yellow { get { return new Color(1, 0.921568632f, 0.0156862754f, 1); } }
         public static Color cyan { get { return new Color(0, 1, 1, 1); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
         public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
-        public static Color Lerp(Color a, Color b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
         public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
         public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
-        public static Color operator *(float d, Color a) { return a * d; }
         public static bool operator ==(Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }
         public static bool operator !=(Color a, Color b) { return !(a == b); }
-        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
         public override bool Equals(object o) { return o is Color && this == (Color)o; }
         public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
         public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
-    public struct Color32
-    {
-        public byte r, g, b, a;
-        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        static byte B(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
-        public static implicit operator Color32(Color c) { return new Color32(B(c.r), B(c.g), B(c.b), B(c.a)); }
-        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
-    }
 
     public struct Resolution
     {
@@ -372,14 +332,6 @@ namespace UnityEngine
         public override string ToString() { return string.Format("{0} x {1} @ {2}Hz", width, height, refreshRate); }
     }
 
-    public struct Bounds
-    {
-        public Vector3 center, extents;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-    }
 
     public struct Ray
     {
@@ -391,8 +343,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Epsilon = float.Epsilon;
-        public const float Infinity = float.PositiveInfinity, NegativeInfinity = float.NegativeInfinity;
+        public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
@@ -408,7 +359,6 @@ namespace UnityEngine
         public static float Acos(float f) { return (float)Math.Acos(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
@@ -419,9 +369,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_Rng = new System.Random(0);
-        static int s_Seed;
-        public static int seed { get { return s_Seed; } set { InitState(value); } }
-        public static void InitState(int s) { s_Seed = s; s_Rng = new System.Random(s); }
         public static float value { get { return (float)(s_Rng.Next(0, 16777217) / 16777216.0); } }
         public static float Range(float min, float max) { return min + (max - min) * value; }
         public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }
@@ -433,26 +380,12 @@ namespace UnityEngine
         {
             get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-4f); return v.normalized; }
         }
-        public static Vector2 insideUnitCircle
-        {
-            get { Vector2 v; do v = new Vector2(value * 2f - 1f, value * 2f - 1f); while (v.sqrMagnitude > 1f); return v; }
-        }
     }
 
+    // No keys are ever added: a curve reads 0.
     public class AnimationCurve
     {
-        readonly List<Vector2> m_Keys = new List<Vector2>();
-        public void AddKey(float time, float v) { m_Keys.Add(new Vector2(time, v)); m_Keys.Sort((a, b) => a.x.CompareTo(b.x)); }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) { AnimationCurve c = new AnimationCurve(); c.AddKey(t0, v0); c.AddKey(t1, v1); return c; }
-        // Piecewise linear between keys, clamped at the ends.
-        public float Evaluate(float t)
-        {
-            if (m_Keys.Count == 0) return 0f;
-            if (t <= m_Keys[0].x) return m_Keys[0].y;
-            for (int i = 1; i < m_Keys.Count; i++)
-                if (t <= m_Keys[i].x) { Vector2 a = m_Keys[i - 1], b = m_Keys[i]; return b.x > a.x ? a.y + (b.y - a.y) * (t - a.x) / (b.x - a.x) : b.y; }
-            return m_Keys[m_Keys.Count - 1].y;
-        }
+        public float Evaluate(float t) { return 0f; }
     }
 
     public struct CombineInstance

@@ -180,10 +180,10 @@ namespace UnityEngine
     public sealed class RPC : Attribute {}
     public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
     public enum NetworkPeerType { Disconnected, Server, Client, Connecting }
-    public enum NetworkConnectionError { NoError = 0, ConnectionFailed = 15, NATPunchthroughFailed = 73 }
-    public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
-    public enum MasterServerEvent { RegistrationFailedGameName, RegistrationFailedGameType, RegistrationFailedNoServer, RegistrationSucceeded, HostListReceived }
-    public enum NetworkStateSynchronization { Off, ReliableDeltaCompressed, Unreliable }
+    public enum NetworkConnectionError { NoError = 0, NATPunchthroughFailed = 73 }
+    public enum NetworkDisconnection { Disconnected = 19 }
+    public enum MasterServerEvent { HostListReceived = 4 }
+    public enum NetworkStateSynchronization { ReliableDeltaCompressed = 1, Unreliable = 2 }
 
     public sealed class Ping
     {
@@ -223,9 +223,7 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Record(m_Class, methodName, args); }
         public T Call<T>(string methodName, params object[] args) { Record(m_Class, methodName, args); return Answer<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) { Record(m_Class, methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { Record(m_Class, methodName, args); return Answer<T>(methodName); }
-        public T Get<T>(string fieldName) { Record(m_Class, fieldName, null); return Answer<T>(fieldName); }
         public T GetStatic<T>(string fieldName) { Record(m_Class, fieldName, null); return Answer<T>(fieldName); }
         public void Set<T>(string fieldName, T val) { Record(m_Class, fieldName + "=", new object[] { val }); }
         public IntPtr GetRawObject() { return m_Raw; }

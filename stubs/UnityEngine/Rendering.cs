@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): only the types and members the game calls.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -11,8 +10,6 @@ namespace UnityEngine
         protected int m_W, m_H;
         public virtual int width { get { return m_W; } set { m_W = value; } }
         public virtual int height { get { return m_H; } set { m_H = value; } }
-        public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public IntPtr GetNativeTexturePtr() { return new IntPtr(GetHashCode()); }
     }
 
@@ -23,14 +20,12 @@ namespace UnityEngine
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) {}
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { m_W = width; m_H = height; this.format = format; m_Px = new Color[width * height]; }
         public TextureFormat format { get; private set; }
-        public Color GetPixel(int x, int y) { return Inside(x, y) ? m_Px[y * m_W + x] : default(Color); }
         public void SetPixel(int x, int y, Color c) { if (Inside(x, y)) m_Px[y * m_W + x] = c; }
         public Color[] GetPixels() { return (Color[])m_Px.Clone(); }
         public void SetPixels(Color[] colors) { if (colors != null) Array.Copy(colors, m_Px, Math.Min(colors.Length, m_Px.Length)); }
         public void Apply() {}
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) {}
         public void ReadPixels(Rect source, int destX, int destY) {}
-        public byte[] EncodeToPNG() { return new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }; }
         // Takes the size from a PNG header; other data leaves the texture as it is.
         public bool LoadImage(byte[] data)
         {
@@ -51,10 +46,8 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Shader : Object
     {
@@ -73,15 +66,12 @@ namespace UnityEngine
         internal Material() : this(Shader.Find("Diffuse")) {}
         public Material(Shader shader) { this.shader = shader; }
         public Material(string contents) : this(Shader.Find(contents.Split('"').Length > 1 ? contents.Split('"')[1] : contents)) {}
-        public Material(Material source) { shader = source.shader; name = source.name; foreach (KeyValuePair<string, object> p in source.m_Props) m_Props[p.Key] = p.Value; }
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public bool HasProperty(string name) { return m_Props.ContainsKey(name); }
         public void SetColor(string name, Color c) { m_Props[name] = c; }
         public Color GetColor(string name) { object v; return m_Props.TryGetValue(name, out v) && v is Color ? (Color)v : Color.white; }
-        public void SetFloat(string name, float f) { m_Props[name] = f; }
-        public float GetFloat(string name) { object v; return m_Props.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
         public void SetTexture(string name, Texture t) { m_Props[name] = t; }
         public void SetTextureScale(string name, Vector2 scale) { m_Props[name + "_ST"] = scale; }
         public Texture GetTexture(string name) { object v; return m_Props.TryGetValue(name, out v) ? v as Texture : null; }
@@ -100,11 +90,10 @@ namespace UnityEngine
         public int subMeshCount { get; set; } = 1;
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true) { subMeshCount = mergeSubMeshes ? 1 : combine.Length; }
     }
-    public class MeshFilter : Component { Mesh m_Mesh; public Mesh mesh { get { return m_Mesh ?? (m_Mesh = new Mesh()); } set { m_Mesh = value; } } public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
+    public class MeshFilter : Component { Mesh m_Mesh; public Mesh mesh { get { return m_Mesh ?? (m_Mesh = new Mesh()); } set { m_Mesh = value; } } }
 
     public class Camera : Behaviour
     {
-        public static Camera current { get { return null; } }
         public static Camera main
         {
             get
@@ -115,16 +104,12 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static Camera[] allCameras { get { return FindObjectsOfType(typeof(Camera)).OfType<Camera>().Where(c => c.enabled).ToArray(); } }
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public bool allowHDR { get; set; }
         public float[] layerCullDistances { get; set; } = new float[32];
@@ -135,7 +120,6 @@ namespace UnityEngine
             set { float w = targetTexture != null ? targetTexture.width : Screen.width, h = targetTexture != null ? targetTexture.height : Screen.height; rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h); }
         }
         public float aspect { get { Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; } }
-        public void Render() {}
 
         // Fixed projection from the camera transform: looks along its forward (+z local), fieldOfView vertical.
         float HalfHeight(float z) { return orthographic ? orthographicSize : z * (float)Math.Tan(fieldOfView * 0.5f * Math.PI / 180.0); }
@@ -152,7 +136,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * new Vector3((v.x - 0.5f) * 2f * w, (v.y - 0.5f) * 2f * h, v.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-        public Vector3 ScreenToWorldPoint(Vector3 s) { Rect r = pixelRect; return ViewportToWorldPoint(new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z)); }
         public Ray ViewportPointToRay(Vector3 v)
         {
             Vector3 o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
@@ -161,7 +144,7 @@ namespace UnityEngine
         }
         public Ray ScreenPointToRay(Vector3 s) { Rect r = pixelRect; return ViewportPointToRay(new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, 0f)); }
     }
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
     public class Renderer : Component
     {
@@ -180,7 +163,6 @@ namespace UnityEngine
         public bool updateWhenOffscreen { get; set; }
         public void BakeMesh(Mesh mesh) { if (m_Mesh != null) { mesh.vertices = m_Mesh.vertices; mesh.triangles = m_Mesh.triangles; mesh.subMeshCount = m_Mesh.subMeshCount; } }
     }
-    public class MeshRenderer : Renderer {}
     public class LineRenderer : Renderer
     {
         Vector3[] m_Pos = new Vector3[0];
@@ -193,9 +175,6 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
         public void Simulate(float t, bool withChildren = true, bool restart = true) {}
     }
     public class ParticleEmitter : Component
@@ -210,17 +189,14 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get { return false; } }
         public void Play(ulong delay = 0) {}
         public void Stop() {}
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) {}
     }
-    public class AudioClip : Object { public float length { get; set; } }
-    public class AudioListener : Behaviour { public static float volume { get; set; } = 1f; public static bool pause { get; set; } }
+    public class AudioClip : Object {}
+    public class AudioListener : Behaviour {}
 
     public class GUIElement : Behaviour {}
     public class GUITexture : GUIElement
@@ -230,11 +206,11 @@ namespace UnityEngine
         public Rect pixelInset { get; set; }
     }
     public class GUIText : GUIElement { public string text { get; set; } }
-    public class Skybox : Behaviour { public Material material { get; set; } }
+    public class Skybox : Behaviour {}
 
     public static class GL
     {
-        public const int LINES = 1, TRIANGLES = 4, QUADS = 7;
+        public const int LINES = 1;
         public static void Begin(int mode) {}
         public static void End() {}
         public static void Vertex3(float x, float y, float z) {}
