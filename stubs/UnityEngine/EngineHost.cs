@@ -43,10 +43,11 @@ namespace UnityEngine
             System.Runtime.ExceptionServices.ExceptionHandling.SetUnhandledExceptionHandler(e => { Console.WriteLine("[Exception] (worker thread) " + e.GetType().Name + ": " + e.Message); return true; });
         }
 
-        // Destroys every object (OnDestroy runs, as when the app closes) and clears every timer and queue (host settings
-        // stay), so each test starts fresh.
+        // Lets the last requests land, destroys every object (OnDestroy runs, as when the app closes) and clears every timer,
+        // queue and engine state (sign-in, server, GUI, random seed; host settings stay), so each test starts fresh.
         public static void Reset()
         {
+            WWW.Host_Settle();
             foreach (GameObject go in s_Objects.ToArray()) if (go.m_Transform.m_Parent == null) DestroyNow(go);
             foreach (GameObject go in s_Objects) { go.m_Destroyed = true; foreach (Component c in go.m_Comps) c.m_Destroyed = true; }
             s_Objects.Clear(); s_Behaviours.Clear(); s_StartPending.Clear(); s_Deferred.Clear(); s_DestroyQueue.Clear();
@@ -54,6 +55,8 @@ namespace UnityEngine
             Time.Host_Reset(); Resources.Host_Clear(); PlayerPrefs.Host_Flush(); PlayerPrefs.Host_Reload();
             Application.loadedLevelName = ""; Application.loadedLevel = -1; Application.s_Quitting = false;
             Quit = false; OpenedURLs.Clear(); Log.Clear();
+            Social.Active = new SocialPlatforms.Local(); Social.Host_Achievements.Clear(); Social.Host_Scores.Clear();
+            Network.Disconnect(); GUIUtility.hotControl = GUIUtility.keyboardControl = 0; GUI.Host_Drawn.Clear(); Random.s_Rng = new System.Random(0);
         }
 
         // Builds objects as assets (prefabs): not in the scene, no messages; Instantiate makes live copies.

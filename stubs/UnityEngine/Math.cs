@@ -368,7 +368,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random s_Rng = new System.Random(0);
+        internal static System.Random s_Rng = new System.Random(0);
         public static float value { get { return (float)(s_Rng.Next(0, 16777217) / 16777216.0); } }
         public static float Range(float min, float max) { return min + (max - min) * value; }
         public static int Range(int min, int max) { return max <= min ? min : s_Rng.Next(min, max); }

@@ -8,9 +8,7 @@ public class FriendNewsTests
     [Fact]
     public void HiringAFriendWritesTheKeysTheBattleReads()
     {
-        Game.Start(null);
-        // Friend ids come from the server when no sign-in service is logged in (an earlier test may have signed in).
-        typeof(IGameCenter).GetField("m_bLoginGameCenter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+        Game.Start(null);           // signed out: friend ids come from the server
         Game.Server.Players.Clear();
         Game.Server.Players["f1"] = new GameServer.Player { Id = "f1", Name = "Arthur", Level = 12,
             Equip = new[] { 30002, 30001, 30003, 30004, 30005, 20001, 20002, 40001 } };

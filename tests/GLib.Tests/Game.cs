@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -29,18 +30,31 @@ public static class Game
     {
         EngineHost.Reset();
         typeof(CDaemon).GetProperty("isQuitting").SetValue(null, false); // an earlier test's quit does not carry over
+        // nor its sign-in: a new run signs in again on its first title screen
+        Fresh(typeof(LogoPage), "m_bFirstAuth", true);
+        Fresh(typeof(IGameCenter), "m_bLoginGameCenter", false);
+        Fresh(typeof(IGameCenter), "m_sPlayerID", null);
+        Fresh(typeof(IGameCenter), "m_sPlayerName", null);
+        Fresh(typeof(GooglePlayGames.PlayGamesPlatform), "m_Instance", null);
         Program.Start(Prefs);
         if (!keep)
         {
             MPlayerPrefab.DeleteAll();
+            MPlayerPrefab.LoadUniqueConfig("[{},{},{}]");   // the signed-in player kept in memory goes with the file
             PlayerPrefs.DeleteAll();
             PlayerPrefs.Save();
+            MPlayerPrefab.Init();                           // as the app's first start on an empty file
         }
         if (scene != null)
         {
             Application.LoadLevel(scene);
             EngineHost.Frame();
         }
+    }
+
+    static void Fresh(System.Type type, string field, object value)
+    {
+        type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
     }
 
     public static void Frames(int n)
