@@ -69,7 +69,7 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public bool HasProperty(string name) { return m_Props.ContainsKey(name); }
+        public bool HasProperty(string name) { return true; }     // a placeholder shader has every property asked for
         public void SetColor(string name, Color c) { m_Props[name] = c; }
         public Color GetColor(string name) { object v; return m_Props.TryGetValue(name, out v) && v is Color ? (Color)v : Color.white; }
         public void SetTexture(string name, Texture t) { m_Props[name] = t; }

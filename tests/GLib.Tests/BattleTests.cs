@@ -60,6 +60,17 @@ public class BattleTests
     }
 
     [Fact]
+    public void TheHealthItemButtonUsesThePotionFromTheBag()
+    {
+        StartBattle();
+        Player.SetHP(300);
+        int potions = Player.GetItemCount(10001);
+        Assert.True(Game.Click("sBtnBGTexture"));   // the HUD's potion button
+        Assert.Equal(potions - 1, Player.GetItemCount(10001));
+        Assert.Equal(600, Player.HP);               // Small Potion restores 300
+    }
+
+    [Fact]
     public void TheBattleShopTakesThePriceAndAddsTheItemOrChangesNothingWhenShort()
     {
         StartBattle();
