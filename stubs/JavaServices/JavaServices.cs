@@ -35,9 +35,9 @@ public static class JavaServices
 		switch (method)
 		{
 			case "<init>":
-				if (cls == "com.QualeZa.tools.iabWrapper") s_Receivers["purchase"] = (string)args[1];
-				else if (cls == "com.QualeZa.tools.facebookWrapper") s_Receivers["facebook"] = (string)args[1];
-				else if (cls == "com.QualeZa.tools.hamiMarketMediator") s_Receivers["purchaseItem"] = arg;
+				if (cls.EndsWith(".iabWrapper")) s_Receivers["purchase"] = (string)args[1];
+				else if (cls.EndsWith(".facebookWrapper")) s_Receivers["facebook"] = (string)args[1];
+				else if (cls.EndsWith(".hamiMarketMediator")) s_Receivers["purchaseItem"] = arg;
 				break;
 			case "StartWithUnity": s_Receivers["callAA"] = arg; break;
 			case "SetHandler": s_Receivers["OfflinePurchase"] = arg; break;

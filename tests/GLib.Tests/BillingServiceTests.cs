@@ -41,7 +41,7 @@ public class BillingServiceTests
             int money = pc.Money, logged = Game.Server.IapLog.Count;
             AndroidJavaObject.Host_Calls.Clear();
             Buy();
-            Assert.Contains("com.QualeZa.tools.iabWrapper.purchase(ak10101, 0, )", AndroidJavaObject.Host_Calls);
+            Assert.Contains(AndroidJavaObject.Host_Calls, c => c.EndsWith(".iabWrapper.purchase(ak10101, 0, )"));
             Assert.Equal(money, pc.Money);
             Assert.Equal(logged, Game.Server.IapLog.Count);
 
