@@ -45,6 +45,8 @@ public class DataTests
         string[] waves = Directory.GetFiles(EngineHost.ResourcesPath, "*.txt").Select(Path.GetFileNameWithoutExtension)
             .Where(n => n.StartsWith("level_") || n.StartsWith("arena_")).ToArray();
         Assert.NotEmpty(waves);
+        foreach (int onslaught in Enumerable.Range(1, 10))
+            Assert.Contains("level_1_" + onslaught.ToString("00"), waves);
         foreach (string name in waves)
         {
             var table = new MonsterEnterTable();
