@@ -28,8 +28,8 @@ public class JsonTests
     public void TextureSizesComeFromTextureInfo()
     {
         Game.Start(null);
-        Assert.Equal(640, Texture2DExt.WidthOrg("Common/k14_p2"));
-        Assert.Equal(400, Texture2DExt.HeightOrg("Common/k14_p2"));
+        Assert.Equal(1024, Texture2DExt.WidthOrg("Common/k14_p2"));
+        Assert.Equal(768, Texture2DExt.HeightOrg("Common/k14_p2"));
         Assert.Equal(0, Texture2DExt.WidthOrg("Common/not_listed"));
     }
 }
