@@ -95,7 +95,7 @@ public static class Program
 			{
 				case "wait": Frames(int.Parse(arg)); break;
 				case "click": Click(arg); break;
-				case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
+				case "key": Key(arg); break;
 				case "type": Input.Host_Type(arg); Frames(1); break;
 				case "console": CommandLine.Execute(arg); Frames(1); break;
 				case "scene": CommonData.LoadScene(arg); Frames(2); break;
@@ -167,8 +167,14 @@ public static class Program
 		}
 	}
 
-	static void Key(KeyCode key)
+	static void Key(string name)
 	{
+		KeyCode key;
+		if (!Enum.TryParse(name, true, out key))
+		{
+			Console.WriteLine("no key " + name);
+			return;
+		}
 		Input.Host_SetKey(key, true);
 		Frames(1);
 		Input.Host_SetKey(key, false);

@@ -47,17 +47,17 @@ public class QuestAchievementTests
         Game.Frames(3);
         int diamonds = Player.Money, honor = Player.FriendPoint;
         Program.Click("260 150");  // the "Completed" tab: Veteran first, its claim button in the panel
-        Program.Click("600 285");
+        Program.Click("910 565");
         Assert.Equal(diamonds + 10 * CommonData.gemsRewardRate, Player.Money);
         Assert.Equal(1, MPlayerPrefab.GetInt("AchievementReceived25011"));
         Game.Frames(80);
         Program.Click("512 600");  // closes the reward prompt
         Game.Frames(30);
-        Program.Click("600 285");  // no claim button any more
+        Program.Click("910 565");  // no claim button any more
         Assert.Equal(diamonds + 10 * CommonData.gemsRewardRate, Player.Money);
 
         Program.Click("250 580");  // the second row, Popular
-        Program.Click("600 285");
+        Program.Click("910 565");
         Assert.Equal(honor + 1000, Player.FriendPoint);
         Assert.Equal(diamonds + 10 * CommonData.gemsRewardRate, Player.Money);
     }
