@@ -5,8 +5,8 @@ public class CmBillingAndroid
 {
     // Result codes of the "<index>|<code>" answer: 1 paid, 2 failed, 3 cancelled.
     public const int Paid = 1, Failed = 2;
-    // Only a test sets this to make the next answers paid.
-    public static bool Host_AnswerPaid;
+    // Only a test's code gives this to make the next answers paid: the console's call sets no delegate from text.
+    public static System.Func<bool> Host_AnswerPaid;
 
     static CmBillingAndroid m_Instance;
     public static CmBillingAndroid Instance { get { return m_Instance ?? (m_Instance = new CmBillingAndroid()); } }
@@ -18,6 +18,6 @@ public class CmBillingAndroid
     public void DoBilling(bool useSms, bool repeated, string billingIndex, string objName, string method)
     {
         GameObject go = GameObject.Find(objName);
-        if (go != null) go.SendMessage(method, billingIndex + "|" + (Host_AnswerPaid ? Paid : Failed));
+        if (go != null) go.SendMessage(method, billingIndex + "|" + (Host_AnswerPaid != null && Host_AnswerPaid() ? Paid : Failed));
     }
 }

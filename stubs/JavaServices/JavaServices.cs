@@ -1,6 +1,6 @@
 // Stand-in for the Java services that the game reaches through the engine's Java bridge: the stores' billing
 // services (Google Play IAB, TStore, TWM, XiaoMi, Hami, the billing switcher) answer each purchase unpaid unless a
-// test sets Host_AnswerPaid; the Facebook wrapper signs in one local user and lists friends; the push service
+// test gives Host_AnswerPaid; the Facebook wrapper signs in one local user and lists friends; the push service
 // registers with a local id. As on a device, each answer reaches the game a frame later through its own callback:
 // SendMessage to the object named to the Java side.
 using System;
@@ -10,8 +10,8 @@ using UnityEngine;
 
 public static class JavaServices
 {
-	// Only a test sets this, to have the next purchases answered paid.
-	public static bool Host_AnswerPaid;
+	// Only a test's code gives this, to have the next purchases answered paid: the console's call sets no delegate from text.
+	public static Func<bool> Host_AnswerPaid;
 	// The store the player picks in the billing switcher, for IAppStore.SetPayMethod: "0" TWM, "1" Google Play.
 	public static string SwitcherChoice = "1";
 	public static string FacebookUserId = "100001", FacebookUserName = "Local Player";
@@ -31,7 +31,7 @@ public static class JavaServices
 	{
 		string arg = args.Length > 0 ? args[0] as string : null;
 		string order = "LOCAL." + (++s_Order);
-		bool paid = Host_AnswerPaid;
+		bool paid = Host_AnswerPaid != null && Host_AnswerPaid();
 		switch (method)
 		{
 			case "<init>":

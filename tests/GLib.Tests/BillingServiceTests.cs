@@ -45,7 +45,7 @@ public class BillingServiceTests
             Assert.Equal(money, pc.Money);
             Assert.Equal(logged, Game.Server.IapLog.Count);
 
-            JavaServices.Host_AnswerPaid = true;
+            JavaServices.Host_AnswerPaid = () => true;
             Buy();                                  // the card stays open
             Game.Frames(30);
             Assert.Equal(money + 60, pc.Money);
@@ -55,7 +55,7 @@ public class BillingServiceTests
         }
         finally
         {
-            JavaServices.Host_AnswerPaid = false;
+            JavaServices.Host_AnswerPaid = null;
             EngineHost.Platform = RuntimePlatform.WindowsPlayer;
             CommonData.pcMode = true;
         }
