@@ -117,10 +117,8 @@ public class CBulltinSystem : MonoBehaviour
 		}
 
         m_liDataQueue.AddRange(data.ToArray());
-		// Pops the first queued item unless one is showing (its close pops the next); the rest
-		// are shown as each dialog closes.
-		if (!CUICheckDialog.IsPoping())
-			_OnBulltinClose(true);
+		// Pops the first queued item; the rest are shown as each dialog closes.
+		_OnBulltinClose(true);
 	}
 
 
