@@ -85,13 +85,6 @@ namespace UnityEngine
             SendToAll("OnLevelWasLoaded", index, true);
         }
 
-        // The app going to the background (true) or coming back: OnApplicationPause(paused), OnApplicationFocus(!paused).
-        public static void SetPaused(bool paused)
-        {
-            SendToAll("OnApplicationPause", paused, true);
-            SendToAll("OnApplicationFocus", !paused, true);
-        }
-
         internal static void SendToAll(string msg, object arg, bool hasArg)
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())

@@ -27,6 +27,7 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.Events
 {
+    // Nothing calls it; kept because the game's "using UnityEngine.Events;" needs a type in this namespace.
     public delegate void UnityAction();
 }
 

@@ -22,7 +22,6 @@ namespace UnityEngine
             set { Component c = this as Component; if (c != null && !ReferenceEquals(c.m_GO, null)) c.m_GO.m_Name = value; else m_Name = value; }
         }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() { return m_Id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
         public override int GetHashCode() { return m_Id; }
@@ -41,8 +40,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
         public static void DestroyObject(Object obj) { EngineHost.QueueDestroy(obj, 0); }
         public static void DestroyObject(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -103,11 +100,9 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public Transform transform { get { return m_Transform; } }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
-        public bool CompareTag(string t) { return m_Tag == t; }
         public bool activeSelf { get { return m_Active; } }
         public bool activeInHierarchy { get { return m_Active && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GO.activeInHierarchy); } }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -154,12 +149,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() { return As<T>(GetComponentsInChildren(typeof(T), false)); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return As<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent) { Component c = t.m_GO.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
         internal static T[] As<T>(Component[] a) { T[] r = new T[a.Length]; for (int i = 0; i < a.Length; i++) r[i] = (T)(object)a[i]; return r; }
 
@@ -244,7 +233,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GO; } }
         public Transform transform { get { return m_GO.m_Transform; } }
         public string tag { get { return m_GO.tag; } set { m_GO.tag = value; } }
-        public bool CompareTag(string t) { return m_GO.CompareTag(t); }
 
         internal static Type FindType(string name)
         {
@@ -272,8 +260,6 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_GO.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_GO.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GO.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return m_GO.GetComponentInParent(type); }
-        public T GetComponentInParent<T>() { return m_GO.GetComponentInParent<T>(); }
 
         public void SendMessage(string methodName) { m_GO.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_GO.SendMessage(methodName, value); }
@@ -326,7 +312,6 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); return null; }
             return Start(it, methodName);
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return Start(routine, null); }
 
         Coroutine Start(IEnumerator routine, string method)
         {
@@ -355,8 +340,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() { EngineHost.s_Invokes.RemoveAll(i => i.Owner == this); }
         public void CancelInvoke(string methodName) { EngineHost.s_Invokes.RemoveAll(i => i.Owner == this && i.Method == methodName); }
-        public bool IsInvoking() { return EngineHost.s_Invokes.Exists(i => i.Owner == this); }
-        public bool IsInvoking(string methodName) { return EngineHost.s_Invokes.Exists(i => i.Owner == this && i.Method == methodName); }
     }
 
     public class ScriptableObject : Object
@@ -407,6 +390,5 @@ namespace UnityEngine
         {
             return string.IsNullOrEmpty(layerName) ? -1 : s_Names.IndexOf(layerName);
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_Names.Count ? s_Names[layer] : ""; }
     }
 }

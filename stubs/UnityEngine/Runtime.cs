@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float time, deltaTime, unscaledTime, unscaledDeltaTime, realtimeSinceStartup, smoothDeltaTime, timeSinceLevelLoad;
         public static float fixedDeltaTime = 0.02f, maximumDeltaTime = 1f / 3f, timeScale = 1f;
         public static int frameCount;
-        public static float fixedTime { get { return time; } }
 
         internal static void Host_Advance(float dt)
         {
@@ -36,26 +35,20 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        public static void RegisterLogCallback(LogCallback handler) { s_Registered = handler; }
-        static LogCallback s_Registered;
         internal static bool s_Quitting;
 
         public static string loadedLevelName = "";
         public static int loadedLevel = -1;
         public static int targetFrameRate = -1;
-        public static bool runInBackground;
         public static string version = "1.0", bundleIdentifier = "com.glib.game", unityVersion = "4.6.0f1";
         public static RuntimePlatform platform { get { return EngineHost.Platform; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static bool isWebPlayer { get { return platform == RuntimePlatform.WindowsWebPlayer || platform == RuntimePlatform.OSXWebPlayer; } }
         public static string persistentDataPath { get { return EngineHost.DataPath; } }
         public static string dataPath { get { return Path.Combine(EngineHost.DataPath, "Assets"); } }  // as in the editor: <project>/Assets
-        public static string temporaryCachePath { get { return EngineHost.DataPath; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static int levelCount { get { return EngineHost.SceneNames.Count; } }
 
         public static void OpenURL(string url) { EngineHost.OpenedURLs.Add(url); Console.WriteLine("[OpenURL] " + url); }
         public static void Quit()
@@ -73,17 +66,12 @@ namespace UnityEngine
         static string Name(int index) { return index >= 0 && index < EngineHost.SceneNames.Count ? EngineHost.SceneNames[index] : "#" + index; }
         public static void LoadLevel(string name) { EngineHost.QueueLoad(name, false, null); }
         public static void LoadLevel(int index) { EngineHost.QueueLoad(Name(index), false, null); }
-        public static void LoadLevelAdditive(string name) { EngineHost.QueueLoad(name, true, null); }
-        public static void LoadLevelAdditive(int index) { EngineHost.QueueLoad(Name(index), true, null); }
-        public static AsyncOperation LoadLevelAsync(string name) { AsyncOperation op = new AsyncOperation(); EngineHost.QueueLoad(name, false, op); return op; }
-        public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(Name(index)); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { AsyncOperation op = new AsyncOperation(); EngineHost.QueueLoad(name, true, op); return op; }
         public static AsyncOperation LoadLevelAdditiveAsync(int index) { return LoadLevelAdditiveAsync(Name(index)); }
 
         internal static void Host_Log(string condition, string stackTrace, LogType type)
         {
             if (logMessageReceived != null) logMessageReceived(condition, stackTrace, type);
-            if (s_Registered != null) s_Registered(condition, stackTrace, type);
         }
     }
 
@@ -109,17 +97,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, "Exception", exception, exception != null ? exception.StackTrace : null); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assert", "Assertion failed", null); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, "Assert", message, null); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void Break() { }
     }
 
@@ -330,7 +307,6 @@ namespace UnityEngine
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : 0f; } }
         public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class AssetBundle : Object
@@ -409,7 +385,6 @@ namespace UnityEngine
 
         public bool isDone { get { return m_Done; } }
         public float progress { get { return m_Done ? 1f : 0f; } }
-        public float uploadProgress { get { return m_Done ? 1f : 0f; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done ? m_Bytes : new byte[0]; } }
         public string text { get { return m_Done ? new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF') : ""; } }
@@ -419,7 +394,6 @@ namespace UnityEngine
 
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
         public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
-        public static string UnEscapeURL(string s) { return System.Net.WebUtility.UrlDecode(s); }
         public void Dispose()
         {
             if (m_Done) return;
@@ -428,51 +402,26 @@ namespace UnityEngine
         }
     }
 
-    // url-encoded fields, or multipart/form-data once binary data is added.
+    // url-encoded fields.
     public sealed class WWWForm
     {
         readonly List<string[]> m_Fields = new List<string[]>();
-        readonly List<KeyValuePair<string[], byte[]>> m_Files = new List<KeyValuePair<string[], byte[]>>();
-        const string Boundary = "glib-form-boundary-7d93a1";
 
         public void AddField(string fieldName, string value) { m_Fields.Add(new[] { fieldName, value ?? "" }); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream"); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            m_Files.Add(new KeyValuePair<string[], byte[]>(new[] { fieldName, fileName ?? "file.dat", mimeType ?? "application/octet-stream" }, contents ?? new byte[0]));
-        }
 
         public Dictionary<string, string> headers
         {
-            get
-            {
-                return new Dictionary<string, string> { { "Content-Type", m_Files.Count == 0 ? "application/x-www-form-urlencoded" : "multipart/form-data; boundary=\"" + Boundary + "\"" } };
-            }
+            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
         }
 
         public byte[] data
         {
             get
             {
-                if (m_Files.Count == 0)
-                {
-                    List<string> parts = new List<string>();
-                    foreach (string[] f in m_Fields) parts.Add(WWW.EscapeURL(f[0]) + "=" + WWW.EscapeURL(f[1]));
-                    return Encoding.UTF8.GetBytes(string.Join("&", parts));
-                }
-                MemoryStream ms = new MemoryStream();
-                Action<string> w = s => { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); };
-                foreach (string[] f in m_Fields) w("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + f[0] + "\"\r\nContent-Type: text/plain; charset=\"utf-8\"\r\n\r\n" + f[1] + "\r\n");
-                foreach (KeyValuePair<string[], byte[]> f in m_Files)
-                {
-                    w("--" + Boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Key[0] + "\"; filename=\"" + f.Key[1] + "\"\r\nContent-Type: " + f.Key[2] + "\r\n\r\n");
-                    ms.Write(f.Value, 0, f.Value.Length);
-                    w("\r\n");
-                }
-                w("--" + Boundary + "--\r\n");
-                return ms.ToArray();
+                List<string> parts = new List<string>();
+                foreach (string[] f in m_Fields) parts.Add(WWW.EscapeURL(f[0]) + "=" + WWW.EscapeURL(f[1]));
+                return Encoding.UTF8.GetBytes(string.Join("&", parts));
             }
         }
     }
