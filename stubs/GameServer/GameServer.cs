@@ -95,7 +95,7 @@ namespace GameServerStandIn
                 {
                     string body;
                     using (StreamReader reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
-                    Dictionary<string, string> form = ParseForm(body, ctx.Request.ContentType, ctx.Request.Url.Query);
+                    Dictionary<string, string> form = ParseForm(body, ctx.Request.Url.Query);
                     string sParams;
                     form.TryGetValue("Params", out sParams);
                     byte[] reply = Encoding.UTF8.GetBytes(Handle(ctx.Request.Url.AbsolutePath.Trim('/'), ParseParams(sParams)));
@@ -113,24 +113,10 @@ namespace GameServerStandIn
             }
         }
 
-        // Form fields of a urlencoded or multipart body (and of the query string).
-        public static Dictionary<string, string> ParseForm(string body, string contentType, string query)
+        // Form fields of a urlencoded body (and of the query string).
+        public static Dictionary<string, string> ParseForm(string body, string query)
         {
             Dictionary<string, string> form = new Dictionary<string, string>();
-            int b = contentType != null ? contentType.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase) : -1;
-            if (b >= 0)
-            {
-                string boundary = "--" + contentType.Substring(b + 9).Trim('"');
-                foreach (string part in body.Split(new[] { boundary }, StringSplitOptions.None))
-                {
-                    int n = part.IndexOf("name=", StringComparison.Ordinal), h = part.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                    if (n < 0 || h < n) continue;
-                    string name = part.Substring(n + 5, part.IndexOfAny(new[] { ';', '\r' }, n + 5) - n - 5).Trim('"');
-                    string value = part.Substring(h + 4);
-                    form[name] = value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value;
-                }
-                body = string.Empty;
-            }
             foreach (string pair in ((query ?? string.Empty).TrimStart('?') + "&" + body).Split('&'))
             {
                 int eq = pair.IndexOf('=');
