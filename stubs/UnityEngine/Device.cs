@@ -42,7 +42,7 @@ namespace UnityEngine
 
     public static class SleepTimeout
     {
-        public const int NeverSleep = -1, SystemSetting = -2;
+        public const int NeverSleep = -1;
     }
 
     public enum ShadowProjection { CloseFit }

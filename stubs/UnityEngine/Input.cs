@@ -172,7 +172,7 @@ namespace UnityEngine
         public static bool autorotateToLandscapeRight { get; set; }
         public static bool autorotateToPortrait { get; set; }
         public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; }
         public static bool fullScreen { get; set; }
         public static bool lockCursor { get; set; }
         public static Resolution currentResolution { get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; } }
