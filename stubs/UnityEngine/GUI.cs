@@ -307,7 +307,17 @@ namespace UnityEngine
             }
         }
 
-        public static void FocusControl(string name) { GUIUtility.keyboardControl = 0; }
+        // A name given to the next control stays with the id it takes; focus by name finds that id.
+        static string s_NextName;
+        static readonly Dictionary<string, int> s_Named = new Dictionary<string, int>();
+        internal static void Host_NameControl(int id) { if (s_NextName != null) s_Named[s_NextName] = id; s_NextName = null; }
+        public static void SetNextControlName(string name) { s_NextName = name; }
+        public static void FocusControl(string name) { int id; GUIUtility.keyboardControl = name != null && s_Named.TryGetValue(name, out id) ? id : 0; }
+        public static string GetNameOfFocusedControl()
+        {
+            foreach (KeyValuePair<string, int> n in s_Named) if (n.Value == GUIUtility.keyboardControl && n.Value != 0) return n.Key;
+            return "";
+        }
     }
 
     public class GUIUtility
@@ -315,7 +325,7 @@ namespace UnityEngine
         public static int hotControl, keyboardControl;
         static int s_IdBase, s_IdCount;
         internal static void Host_BeginCallback(int index) { s_IdBase = (index + 1) * 1000000; s_IdCount = 0; }
-        public static int GetControlID(FocusType focus) { return s_IdBase + (++s_IdCount); }
+        public static int GetControlID(FocusType focus) { int id = s_IdBase + (++s_IdCount); GUI.Host_NameControl(id); return id; }
         public static Vector2 ScreenToGUIPoint(Vector2 screenPoint) { return GUI.Host_ScreenToLocal(screenPoint); }
         public static Vector2 GUIToScreenPoint(Vector2 guiPoint) { return GUI.Host_LocalToScreen(guiPoint); }
         public static Rect ScreenToGUIRect(Rect screenRect) { Vector2 p = ScreenToGUIPoint(new Vector2(screenRect.x, screenRect.y)); return new Rect(p.x, p.y, screenRect.width, screenRect.height); }

@@ -30,6 +30,7 @@ namespace UnityEngine
 
         static readonly Stack<Group> s_Stack = new Stack<Group>();
         static readonly Dictionary<int, Vector4> s_Mem = new Dictionary<int, Vector4>();   // fixed sum, flex count, content w, content h
+        static readonly Dictionary<int, float> s_Frames = new Dictionary<int, float>();      // a scroll view's height on the last pass
         static int s_KeyBase, s_Seq;
         internal static Rect s_Last;
 
@@ -196,8 +197,11 @@ namespace UnityEngine
             float hbar = horizontalScrollbar != null && horizontalScrollbar != GUIStyle.none ? horizontalScrollbar.fixedHeight + horizontalScrollbar.margin.top : 0;
             float w = Opt(options, GUILayoutOption.T.Width, -1), h = Opt(options, GUILayoutOption.T.Height, -1);
             if (w < 0) w = p.V && p.AW >= 0 ? p.AW : m.z + vbar;
-            if (h < 0) h = !p.V && p.AH >= 0 ? p.AH : m.w;
-            w = Clamp(w, options, true); h = Clamp(h, options, false);
+            // In a column of known height a scroll view takes at most what its siblings left on the last pass.
+            float last;
+            s_Frames.TryGetValue(key, out last);
+            if (h < 0) h = !p.V && p.AH >= 0 ? p.AH : p.V && p.AH >= 0 ? Math.Min(m.w, Math.Max(0, p.AH - p.LastFixed + last)) : m.w;
+            w = Clamp(w, options, true); h = s_Frames[key] = Clamp(h, options, false);
             bool showV = alwaysShowVertical || m.w > h, showH = alwaysShowHorizontal || m.z > w;
             float cw = w - (showV ? vbar : 0), ch = h - (showH ? hbar : 0);
             scrollPosition = new Vector2(Math.Max(0, Math.Min(scrollPosition.x, m.z - cw)), Math.Max(0, Math.Min(scrollPosition.y, m.w - ch)));

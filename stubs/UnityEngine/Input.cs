@@ -145,7 +145,8 @@ namespace UnityEngine
     {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, D = 100, S = 115, T = 116, U = 117, W = 119,
+        LeftBracket = 91, Backslash = 92, RightBracket = 93,
+        A = 97, D = 100, P = 112, S = 115, T = 116, U = 117, W = 119,
         KeypadMinus = 269, KeypadPlus = 270, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
         PageUp = 280, PageDown = 281, F5 = 286, F9 = 290, F10 = 291, F11 = 292,
         RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
