@@ -417,6 +417,224 @@ public class CommandLineUI : CDaemon<CommandLineUI>
 
 		CommandLine.Initialize();
 	}
+
+	void Update()
+	{
+		// fps: the frames of each second of real time
+		++frames;
+		if (Time.realtimeSinceStartup >= startTime + 1f)
+		{
+			fps = frames / (Time.realtimeSinceStartup - startTime);
+			startTime = Time.realtimeSinceStartup;
+			frames = 0;
+		}
+
+		// NGUI's input focus is read by reflection twice a second.
+		if (nguiInputHasFocus != null && Time.realtimeSinceStartup >= checkNguiTime)
+		{
+			nguiInputFocused = (bool)nguiInputHasFocus.GetValue(null);
+			checkNguiTime = Time.realtimeSinceStartup + 0.5f;
+		}
+
+		if (bigHead)
+		{
+			foreach (var bone in FindObjectsOfType<Transform>().Where(x => bigHeadScale.ContainsKey(x.name)))
+			{
+				bone.localScale = Vector3.one * bigHeadScale[bone.name];
+			}
+		}
+
+		// Touch screens type through the on-screen keyboard, whose Done runs the input as Return
+		// does.
+		if (visible && Input.touchSupported)
+		{
+			input = keyboard.text;
+			keyDown |= keyboardDone = keyboard.done;
+			if (keyboardDone)
+			{
+				// The next access opens a fresh keyboard.
+				keyboard = null;
+			}
+		}
+
+		// A step ("\") pauses again once its frame has run, or, with the key held over half a
+		// second, once the key is released.
+		if (pressFrames > 0f && !(Input.GetKey(KeyCode.Backslash) && Time.realtimeSinceStartup > keyDownTime + 0.5f) && --pressFrames <= 0f)
+		{
+			CommandLine.GlobalTimeScale(0f);
+		}
+
+		// playback control, unless the keyboard types into the console or an NGUI input
+		if (!focused && !nguiInputFocused && (Input.GetKeyDown(KeyCode.P) || Input.GetKeyDown(KeyCode.LeftBracket) || Input.GetKeyDown(KeyCode.RightBracket) || Input.GetKeyDown(KeyCode.Backslash)))
+		{
+			keyDownTime = Time.realtimeSinceStartup;
+			// The usage shows for three seconds after each playback key.
+			displayTime = keyDownTime + 3f;
+
+			if (Input.GetKeyDown(KeyCode.P))
+			{
+				CommandLine.GlobalTimeScale(CommandLine.globalTimeScale == 0f ? 1f : 0f);
+			}
+			else if (Input.GetKeyDown(KeyCode.LeftBracket))
+			{
+				CommandLine.GlobalTimeScale(CommandLine.globalTimeScale * 0.5f);
+			}
+			else if (Input.GetKeyDown(KeyCode.RightBracket))
+			{
+				CommandLine.GlobalTimeScale(CommandLine.globalTimeScale * 2f);
+			}
+			else
+			{
+				// The scale of 1 applies a frame later, so one frame runs before the pause.
+				CommandLine.GlobalTimeScale(1f);
+				pressFrames = 1f;
+			}
+		}
+	}
+
+	void OnGUI()
+	{
+		var e = Event.current;
+		GUI.depth = guiDepth;
+		GUI.matrix = GuiMatrix;
+		guiRect.width = Screen.width / guiScale;
+		focused = visible && GUI.GetNameOfFocusedControl() == GetType().Name;
+		autoCompleteDragged = dragWatchWindow = false;
+
+		if (drawFps)
+		{
+			GUI.Label(new Rect(0f, 0f, guiRect.width, fpsStyle.fontSize), fps.ToString("0.0"), fpsStyle);
+		}
+
+		if (Time.realtimeSinceStartup < displayTime)
+		{
+			GUI.color = translucence;
+			GUI.Label(new Rect(4f, guiRect.yMax + dragHandleHeight, guiRect.width, 100f), string.Format(playbackUsage, playbackStyle.fontSize, "\n"), playbackStyle);
+			GUI.color = Color.white;
+		}
+
+		// A press on the watch window is the window's, not the console's drawn beneath it.
+		if (e.type == EventType.MouseDown)
+		{
+			clickWatchWindow = watchList.Count > 0 && watchWindowRect.Contains(e.mousePosition);
+		}
+
+		if (visible)
+		{
+			GUI.enabled = !(clickWatchWindow && e.type == EventType.MouseDown);
+			GUI.Label(new Rect(guiRect.x, guiRect.yMax, guiRect.width, dragHandleHeight), "=", dragHandleStyle);
+
+			// Return (or Done on the touch keyboard) runs the input and keeps it in the history;
+			// Up and Down recall it.
+			if (focused && e.type == EventType.KeyDown)
+			{
+				keyDown |= e.keyCode == KeyCode.Return;
+				if (e.keyCode == KeyCode.UpArrow && inputHistoryIndex > 0)
+				{
+					input = inputHistory[--inputHistoryIndex];
+				}
+				else if (e.keyCode == KeyCode.DownArrow && inputHistoryIndex < inputHistory.Count)
+				{
+					input = ++inputHistoryIndex < inputHistory.Count ? inputHistory[inputHistoryIndex] : string.Empty;
+				}
+			}
+			if (keyDown && input.Length > 0)
+			{
+				inputHistory.Add(input);
+				if (inputHistory.Count > maxInputHistoryCount)
+				{
+					inputHistory.RemoveAt(0);
+				}
+				inputHistoryIndex = inputHistory.Count;
+				CommandLine.Execute(input);
+				input = string.Empty;
+			}
+			keyDown = false;
+
+			// auto complete, looked up whenever the input changes
+			if (input != lastInput)
+			{
+				lastInput = input;
+				autoCompleteStart = input.Length;
+				autoCompleteList = new List<string>(CommandLine.AutoCompleteCommand(input, ref autoCompleteStart));
+				needDrawAutoComplete = autoCompleteList.Count > 0;
+			}
+
+			// New log lines scroll the view to its end.
+			if (lastLog != CommandLine.log)
+			{
+				lastLog = CommandLine.log;
+				scrollPosition.y = float.MaxValue;
+			}
+
+			GUILayout.BeginArea(guiRect, consoleStyle);
+			scrollPosition = GUILayoutExt.BeginScrollView(scrollPosition);
+			GUILayout.Label(lastLog);
+			GUILayoutExt.EndScrollView();
+			GUI.SetNextControlName(GetType().Name);
+			input = GUILayout.TextField(input);
+			if (e.type == EventType.Repaint)
+			{
+				autoCompletePosition = GUILayoutUtility.GetLastRect().position;
+			}
+			GUILayout.EndArea();
+
+			// Asks for the keyboard until the text field has it.
+			if (autoFocus)
+			{
+				GUI.FocusControl(GetType().Name);
+				autoFocus = !(focused = GUI.GetNameOfFocusedControl() == GetType().Name);
+			}
+
+			// The completions open above the text field; a tap on one puts it in place of the word
+			// being typed.
+			if (needDrawAutoComplete)
+			{
+				GUILayout.BeginArea(new Rect(autoCompletePosition.x, guiRect.y, guiRect.width - autoCompletePosition.x, autoCompletePosition.y));
+				autoCompleteScroll = GUILayoutExt.BeginScrollView(autoCompleteScroll);
+				for (var i = 0; i < autoCompleteList.Count; ++i)
+				{
+					if (GUILayout.Button(autoCompleteList[i], autoCompleteStyle))
+					{
+						autoCompleteIndex = i;
+						clickAutoComplete = true;
+					}
+				}
+				GUILayoutExt.EndScrollView();
+				autoCompleteDragged = GUILayoutExt.lastScrollView.dragged;
+				GUILayout.EndArea();
+			}
+			if (clickAutoComplete)
+			{
+				input = input.Substring(0, autoCompleteStart) + autoCompleteList[autoCompleteIndex];
+				clickAutoComplete = false;
+				autoFocus = true;
+			}
+			GUI.enabled = true;
+		}
+
+		// start of watch feature
+		if (watchList.Count > 0)
+		{
+			watchWindowRect = GUILayoutExt.Window(GetInstanceID(), watchWindowRect, id => {
+				foreach (var item in watchList)
+				{
+					GUILayout.BeginHorizontal();
+					if (GUILayout.Button("x"))
+					{
+						removeWatchList.Add(item.Key);
+					}
+					GUILayout.Label(item.Value);
+					GUILayout.EndHorizontal();
+				}
+				GUILayoutExt.DragWindow();
+			}, "watch");
+			// The swipe handler leaves the console alone while the window is dragged.
+			dragWatchWindow = GUILayoutExt.windowView.dragged;
+			removeWatchList.ForEach(x => watchList.Remove(x));
+		}
+		// end of watch feature
+	}
 	#endregion
 
 	#region coroutines

@@ -77,6 +77,23 @@ public class DialogConsoleTests
     }
 
     [Fact]
+    public void ConsoleWindowRunsATypedCommand()
+    {
+        Game.Start("Test");
+        CommandLine.Execute("cls");
+        CommandLineUI.Instance.Toggle();
+        Game.Frames(10);
+        Input.Host_Type("help");
+        Game.Frames(1);
+        Assert.NotNull(GUI.Host_FindDrawn("help"));
+        Input.Host_SetKey(KeyCode.Return, true);
+        Game.Frames(1);
+        Input.Host_SetKey(KeyCode.Return, false);
+        Game.Frames(1);
+        Assert.Contains(GUI.Host_Drawn, d => d.Kind == "Label" && d.Text != null && d.Text.Contains("Show or hide FPS."));
+    }
+
+    [Fact]
     public void GemCheatChangesThePlayersMoney()
     {
         Game.Start("ArenaPage_01");
