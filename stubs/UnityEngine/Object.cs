@@ -22,6 +22,7 @@ namespace UnityEngine
             set { Component c = this as Component; if (c != null && !ReferenceEquals(c.m_GO, null)) c.m_GO.m_Name = value; else m_Name = value; }
         }
         public HideFlags hideFlags { get; set; }
+        public int GetInstanceID() { return m_Id; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && m_Destroyed); }
         public override int GetHashCode() { return m_Id; }
