@@ -95,6 +95,7 @@ public static class Program
 			{
 				case "wait": Frames(int.Parse(arg)); break;
 				case "click": Click(arg); break;
+				case "drag": Drag(arg); break;
 				case "key": Key(arg); break;
 				case "type": Input.Host_Type(arg); Frames(1); break;
 				case "console": CommandLine.Execute(arg); Frames(1); break;
@@ -138,6 +139,24 @@ public static class Program
 		Input.Host_SetButton(0, false);
 		Frames(2);
 		return true;
+	}
+
+	// drag X1 Y1 X2 Y2 [FRAMES] (GUI coordinates): presses at the first point, moves to the second over the frames
+	// (10 unless given), releases there.
+	static void Drag(string arg)
+	{
+		float[] v = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+		int frames = v.Length > 4 ? (int)v[4] : 10;
+		Input.Host_SetMouse(v[0], Screen.height - v[1]);
+		Input.Host_SetButton(0, true);
+		for (int i = 1; i <= frames; i++)
+		{
+			Frames(1);
+			Input.Host_SetMouse(v[0] + (v[2] - v[0]) * i / frames, Screen.height - (v[1] + (v[3] - v[1]) * i / frames));
+		}
+		Frames(1);
+		Input.Host_SetButton(0, false);
+		Frames(2);
 	}
 
 	// server FIELD JSON: sets one of the game-server stand-in's public fields (players, bulletins, bonus actions, ...):
