@@ -656,6 +656,24 @@ public class HUDController : MonoBehaviour
                 OnHealthItemBtnClick();
             }            
 
+            // On the touch layout a touch that begins is hit-tested once against the HUD buttons.
+            // The shop button answers in OnGUI, and the joystick (10) reads its own touches.
+            if (!CommonData.pcMode && MGameInput.IsTouchBegan())
+            {
+                switch (CheckButton(MGameInput.PositionFromLeftTop.x, MGameInput.PositionFromLeftTop.y))
+                {
+                    case 1: OnAttackBtnClick(); break;
+                    case 2: if (skillItemBtn.Visible) OnSkillItemBtnClick(); else OnSkillBtnClick(); break;
+                    case 3: if (knightItemBtn.Visible) OnKnightItemBtnClick(); else OnKnightBtnClick(); break;
+                    case 4: OnHealthItemBtnClick(); break;
+                    case 5: OnSkillItemBtnClick(); break;
+                    case 6: OnKnightItemBtnClick(); break;
+                    case 7: OnChangeBtnClick(); break;
+                    case 11: OnAutoFightingBtnClick(); break;
+                    case 12: OnDodgeBtnClick(); break;
+                }
+            }
+
             // Shift+U toggles the whole HUD. This check sits outside the chain above, so it can
             // fire in the same frame as another key.
             if (Input.GetKeyDown(KeyCode.U))

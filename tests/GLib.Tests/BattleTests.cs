@@ -71,6 +71,28 @@ public class BattleTests
     }
 
     [Fact]
+    public void OnAPhoneTapsOnTheHudButtonsAttackAndUseThePotion()
+    {
+        EngineHost.Platform = RuntimePlatform.Android;
+        CommonData.pcMode = false;
+        try
+        {
+            StartBattle();
+            for (int i = 0; i < 400 && MPlayerPrefab.GetInt("Level_1_Wave") < 2; i++)
+                Program.Play(new StringReader("click 904 646\nwait 3\n"));  // the attack button
+            Assert.Equal(2, MPlayerPrefab.GetInt("Level_1_Wave"));
+            Player.SetHP(300);
+            Program.Click("966 285");           // the potion button
+            Assert.Equal(600, Player.HP);
+        }
+        finally
+        {
+            EngineHost.Platform = RuntimePlatform.WindowsPlayer;
+            CommonData.pcMode = true;
+        }
+    }
+
+    [Fact]
     public void TheBattleShopTakesThePriceAndAddsTheItemOrChangesNothingWhenShort()
     {
         StartBattle();
