@@ -1195,6 +1195,9 @@ class MainController : MonoBehaviour
 			controllerHUD.AddSilver(iRewardSilver);
 			
 			m_PC.AddGameMoney(iRewardSilver);
+			// Gold quests read the silver of one level, or of any level under 0.
+			MPlayerPrefab.SetInt("Daily_Gold_0", MPlayerPrefab.GetInt("Daily_Gold_0", 0) + iRewardSilver);
+			MPlayerPrefab.SetInt("Daily_Gold_" + pFightingRecord.iScene_Level, MPlayerPrefab.GetInt("Daily_Gold_" + pFightingRecord.iScene_Level, 0) + iRewardSilver);
 			
 			m_PC.m_AchievementCheck.UpdateQuestGold(MPlayerPrefab.GetInt("Quest_PlayerLV", 1));
 			// Quest rewards are processed here and again after the kill records, because both

@@ -31,6 +31,28 @@ public class QuestAchievementTests
     }
 
     [Fact]
+    public void SilverFromKillsReachingTheGoldQuestsAmountCompletesItAndPaysOnce()
+    {
+        Game.Start("Fighting_01");
+        Game.Frames(2);
+        MPlayerPrefab.SetInt("QuestID_1", 1005);  // collect 500 silver; at level 1 it pays 100 silver
+        MPlayerPrefab.SetInt("Quest_PlayerLV", 1);
+        GameObject mc = GameObject.FindWithTag("main_control");
+        int monster = new System.Collections.Generic.List<int>(CommonData.m_pMonsterTable.m_mapEntry.Keys)[0];
+
+        int silver = Player.Silver, kills = 1;
+        mc.SendMessage("MonsterDead", monster);
+        int gain = Player.Silver - silver;
+        Assert.Equal(gain * 100 / 500, MPlayerPrefab.GetInt("Quest_1005"));   // the first kill's silver counts
+        for (; MPlayerPrefab.GetInt("Quest_1005") < 100; kills++)
+            mc.SendMessage("MonsterDead", monster);
+        Assert.Equal((500 + gain - 1) / gain, kills);                           // done on the kill that reaches 500
+        mc.SendMessage("MonsterDead", monster);
+        Assert.Equal(silver + (kills + 1) * gain + 100, Player.Silver);
+        Assert.Equal(1, Player.m_AchievementCheck.CompletedQuestSize);
+    }
+
+    [Fact]
     public void AnAchievementCompletedByItsEventsIsClaimableOnce()
     {
         Game.Start(null);
