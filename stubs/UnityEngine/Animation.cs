@@ -252,10 +252,12 @@ namespace UnityEngine
     public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
     public class CapsuleCollider : Collider { public float radius { get; set; } = 0.5f; }
 
-    // Moves its transform; the ground is the plane y = 0.
+    // Moves its transform; the ground is the plane y = 0. A move into another non-trigger collider keeps its place
+    // across the ground, and another controller is kept at the two radii (along the ground).
     public class CharacterController : Collider
     {
         public bool detectCollisions { get; set; } = true;
+        public float radius { get; set; } = 0.5f;
         public Vector3 velocity { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
         public CollisionFlags Move(Vector3 motion)
@@ -263,6 +265,15 @@ namespace UnityEngine
             Vector3 from = transform.position, to = from + motion;
             CollisionFlags f = CollisionFlags.None;
             if (to.y <= 0f) { to.y = 0f; f = CollisionFlags.Below; }
+            foreach (Collider c in FindObjectsOfType(typeof(Collider)).OfType<Collider>().Where(c => c != this && c.enabled && !c.isTrigger && c.gameObject.activeInHierarchy))
+            {
+                CharacterController other = c as CharacterController;
+                Vector3 away = Vector3.Scale(to - c.transform.position, new Vector3(1f, 0f, 1f));
+                if (other != null && away.magnitude < radius + other.radius)
+                    to += away.normalized * (radius + other.radius - away.magnitude);
+                else if (other == null && c.Host_Contains(to))
+                    to = new Vector3(from.x, to.y, from.z);
+            }
             transform.position = to;
             float dt = Time.deltaTime;
             velocity = dt > 0f ? (to - from) / dt : Vector3.zero;

@@ -84,4 +84,14 @@ public class BattleTests
         Assert.Equal(100, Player.Silver);
         Assert.Equal(potions + 1, Player.GetItemCount(10001));
     }
+
+    [Fact]
+    public void ThePlayerWalksNoFurtherThanTheArenaWall()
+    {
+        StartBattle();
+        Input.Host_SetKey(KeyCode.RightArrow, true);
+        Game.Frames(300);                   // about a unit a second from x = 1: 10 on an open plane
+        Input.Host_SetKey(KeyCode.RightArrow, false);
+        Assert.InRange(Player.Position.x, 3f, 4f);  // the wall's face is at x = 4
+    }
 }
