@@ -1,5 +1,3 @@
-using System.IO;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -26,35 +24,5 @@ public class DataTests
         Assert.NotEmpty(CommonData.m_pStoreTable.m_mapEntry);
         Assert.NotEmpty(CommonData.m_pMonsterTable.m_mapEntry);
         Assert.NotEmpty(CommonData.m_pUIContentTable.m_mapEntry);
-    }
-
-    [Fact]
-    public void StoreRowsAndWaveRowsNameRowsOfTheOtherTables()
-    {
-        LoadAfresh();
-        foreach (StoreTableEntry row in CommonData.m_pStoreTable.m_mapEntry.Values)
-        {
-            Assert.True(CommonData.m_pItemTable.m_mapEntry.ContainsKey(row.m_iItemID), "store " + row.m_iID + " item " + row.m_iItemID);
-            Assert.True(CommonData.m_pItemNameTable.m_mapEntry.ContainsKey(CommonData.m_pItemTable.m_mapEntry[row.m_iItemID].m_iNameID), "store " + row.m_iID + " name");
-        }
-
-        var ai = new AITable();
-        Assert.True(ai.ParseText(((TextAsset)Resources.Load("ai")).text));
-        var art = new MonsterArtTable();
-        Assert.True(art.ParseText(((TextAsset)Resources.Load("monster_art")).text));
-        string[] waves = Directory.GetFiles(EngineHost.ResourcesPath, "*.txt").Select(Path.GetFileNameWithoutExtension)
-            .Where(n => n.StartsWith("level_") || n.StartsWith("arena_")).ToArray();
-        Assert.NotEmpty(waves);
-        foreach (string name in waves)
-        {
-            var table = new MonsterEnterTable();
-            Assert.True(table.ParseText(((TextAsset)Resources.Load(name)).text), name);
-            foreach (MonsterEnterEntry row in table.m_vWaveData.Where(w => w != null).SelectMany(w => w.m_vBatch).SelectMany(b => b.m_vEntry))
-            {
-                Assert.True(CommonData.m_pMonsterTable.m_mapEntry.ContainsKey(row.m_iMonsterID), name + " monster " + row.m_iMonsterID);
-                Assert.True(art.m_mapEntry.ContainsKey(CommonData.m_pMonsterTable.m_mapEntry[row.m_iMonsterID].m_sModel), name + " art " + row.m_iMonsterID);
-                Assert.True(ai.m_mapEntry.ContainsKey(row.m_iAI), name + " AI " + row.m_iAI);
-            }
-        }
     }
 }

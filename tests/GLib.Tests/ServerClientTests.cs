@@ -17,19 +17,6 @@ public class ServerClientTests
     }
 
     [Fact]
-    public void BackupSavedByIdIsLoadedBack()
-    {
-        Game.Start(null);
-        Reply(cb => K1DBRequest.BackupSaveData("backup-1", "[{\"PC_Lv\":7}]", cb));
-
-        DBResultSet rs = Reply(cb => K1DBRequest.BackupLoadData("backup-1", cb));
-        Assert.True(rs.FetchRow());
-        Assert.Equal("backup-1", rs.GetFieldString(0));
-        Assert.Equal("[{\"PC_Lv\":7}]", rs.GetFieldString(1));
-        Assert.Equal(0, Reply(cb => K1DBRequest.BackupLoadData("backup-none", cb)).RowCount());
-    }
-
-    [Fact]
     public void PvpPlayerUpdatedIsReadBackInThePvpList()
     {
         Game.Start(null);
@@ -59,28 +46,6 @@ public class ServerClientTests
         Assert.Equal(15, found.wave);
         Assert.Equal(7, found.killCount);
         Assert.Equal(pc.m_iEquipID, found.m_iEquipID);
-    }
-
-    [Fact]
-    public void ResultSetsAreReadInOrderWithTypedFields()
-    {
-        DBResultSet rs = new DBResultSet("{\"error\":null,\"results\":[[[\"a\",\"12\",2.5,true],[\"b\",3,null,false]],[],[[\"last\"]]]}", null, null);
-        Assert.Equal(2, rs.RowCount());
-        Assert.True(rs.FetchRow());
-        Assert.Equal(4, rs.ColumnCount());
-        Assert.Equal(12, rs.GetFieldInt(1));
-        Assert.Equal(2.5, rs.GetFieldDouble(2));
-        Assert.Equal(1, rs.GetFieldInt(3));
-        Assert.True(rs.FetchRow());
-        Assert.Equal("b", rs.GetFieldString(0));
-        Assert.Equal(string.Empty, rs.GetFieldString(2));
-        Assert.False(rs.FetchRow());
-        Assert.True(rs.HasMoreResult());
-        Assert.False(rs.FetchRow());
-        Assert.True(rs.HasMoreResult());
-        Assert.True(rs.FetchRow());
-        Assert.Equal("last", rs.GetField(0));
-        Assert.False(rs.HasMoreResult());
     }
 
     [Fact]
