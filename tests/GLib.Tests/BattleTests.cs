@@ -1,8 +1,9 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The battle of level 1 in Fighting_01 as the host plays it, the damage rules it rests on, and its shop.
+// The battle of level 1 in Fighting_01 as the host plays it, the damage rules it rests on, its shop and the score page after it.
 public class BattleTests
 {
     static CMainPlayer Player { get { return GameObject.Find("MainPlayer").GetComponent<CMainPlayer>(); } }
@@ -83,5 +84,38 @@ public class BattleTests
         Program.Click("370 205");           // 100 silver is short
         Assert.Equal(100, Player.Silver);
         Assert.Equal(potions + 1, Player.GetItemCount(10001));
+    }
+
+    // The label drawn on the same line as the given one.
+    static string Beside(string label)
+    {
+        float y = GUI.Host_FindDrawn(label).Value.y;
+        return GUI.Host_Drawn.Last(d => d.Kind == "Label" && d.Text != label && d.Rect.y + d.Rect.height / 2 == y).Text;
+    }
+
+    [Fact]
+    public void TheScorePageShowsTheFightsRecordAndKillsAndReturnsToTheShop()
+    {
+        Game.Start("Fighting_01");
+        Game.Frames(2);
+        GameObject main = GameObject.Find("MainController");
+        main.SendMessage("MonsterDead", 101);   // two soldiers and a general, as their HealthControllers report
+        main.SendMessage("MonsterDead", 101);
+        main.SendMessage("MonsterDead", 301);
+        FightingRecord record = GameObject.Find("FightingRecord").GetComponent<FightingRecord>();
+        string silver = record.iSilver.ToString(), exp = record.iExp.ToString();
+
+        CommonData.LoadScene("Score");
+        Game.Frames(2);
+        Assert.Equal(silver, Beside("Silver bonus"));
+        Assert.Equal(exp, Beside("EXP bonus"));
+        Assert.Equal("3", Beside("Kills"));
+        Assert.Equal("Kills:2", Beside("Soldier"));
+        Assert.Equal("Kills:1", Beside("General"));
+        Game.Frames(100);
+        Program.Click("512 600");           // the page's prompt
+        Game.Frames(40);
+        Assert.True(Game.Click("Return"));
+        Assert.Equal("ShopPage", Application.loadedLevelName);
     }
 }

@@ -1,8 +1,10 @@
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The PathFindTest scene: PathFinder scans the box under "Collider" into its 120x120 grid over -10..10.
+// The PathFindTest scene: PathFinder scans the box under "Collider" into its 120x120 grid over -10..10. Then the other
+// debug scenes and Testing.PlayLevelUp.
 public class DebugSceneTests
 {
     static PathFinder Start()
@@ -40,5 +42,32 @@ public class DebugSceneTests
         Assert.Equal(120 * 120, data.Size);
         Assert.True(finder.CheckObstacle(Vector3.zero));
         Assert.False(finder.CheckObstacle(new Vector3(-3, 0, 0)));
+    }
+
+    [Fact]
+    public void TheOtherDebugScenesShowTheirEffectToastAndObjectsAndPlayLevelUpMarksThePlayer()
+    {
+        Game.Start("SFXTest");
+        Game.Frames(2);
+        Assert.Equal("level_up(Clone)", GameObject.Find("Character").transform.GetChild(0).name);   // the effect bound to the posing character
+
+        Game.Start("AchievementTester");
+        Game.Frames(2);
+        Assert.Null(GUI.Host_FindDrawn("Achievement unlocked!"));
+        Assert.True(Game.Click("Test toast"));
+        Game.Frames(30);
+        Assert.NotNull(GUI.Host_FindDrawn("Achievement unlocked!"));
+
+        Game.Start("MDetected");
+        Game.Frames(1);
+        Assert.NotNull(GUI.Host_FindDrawn("O0: MDetected"));   // the scene's objects listed
+        Program.Play(new StringReader("key F11\n"));
+        Assert.Equal("LogoPage", Application.loadedLevelName);
+
+        Game.Start("Fighting_01");
+        Game.Frames(2);
+        Assert.Null(GameObject.Find("level_up(Clone)"));
+        Testing.PlayLevelUp();
+        Assert.Equal("char_move_avatar(Clone)", GameObject.Find("level_up(Clone)").transform.parent.name);
     }
 }

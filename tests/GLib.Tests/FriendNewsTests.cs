@@ -1,8 +1,9 @@
+using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// Friends (FriendPage), and the server's bonus events (ServerActionChecker) as the battle pays them.
+// Friends (FriendPage), the news (CBulltinSystem) and the server's bonus events (ServerActionChecker) as the battle pays them.
 public class FriendNewsTests
 {
     [Fact]
@@ -26,6 +27,35 @@ public class FriendNewsTests
         Assert.Equal("Arthur", friend.m_sName);
         Assert.Equal(12, friend.LV);
         Assert.Equal(20002, friend.m_iEquipID[6]);     // eEquipType.EQUIP_WEAPON_B
+    }
+
+    [Fact]
+    public void NewsShowTheLocalBulletinThenTheServersInTheirOrder()
+    {
+        Game.Start(null);
+        Game.Server.Bulletins.Add(new[] { "", "", "{\"data\":[{\"PicLocal\":\"Common/k14_p5\"},{\"PicLocal\":\"Common/k14_p6\"}]}" });
+        try
+        {
+            Application.LoadLevel("MainPage");
+            Game.Frames(30);
+            Program.Click("705 350");               // the ring turns to 2.4_OtherPage
+            Game.Frames(40);
+            Program.Click("512 461");               // OtherMenu
+            Game.Frames(40);
+            Program.Click("260 380");               // its news column
+            Game.Frames(60);
+            foreach (string picture in new[] { "H000", "k14_p5", "k14_p6" })
+            {
+                Assert.Equal(new[] { picture }, new[] { "H000", "k14_p5", "k14_p6" }.Where(p => GUI.Host_FindDrawn(p) != null));
+                Game.Click(picture);                // a tap on the picture closes it
+                Game.Frames(100);
+            }
+        }
+        finally
+        {
+            Game.Server.Bulletins.Clear();
+            CommonData.DownloadBulletin = true;     // as a new start has it
+        }
     }
 
     [Fact]

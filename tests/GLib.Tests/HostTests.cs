@@ -1,7 +1,11 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The start: the host runs LogoPage, the first scene, through its story and title.
+// The start: the host runs LogoPage, the first scene, through its story and title; the expansion-file loader before
+// it; and the editor's batch entry (Cmd.Call) as the host runs it.
 public class HostTests
 {
     [Fact]
@@ -23,5 +27,50 @@ public class HostTests
         Program.Click("512 600");
         Game.Frames(180);
         Assert.Equal("MainPage", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TheExpansionFileFoundTheLoaderGoesOnToLogoPage()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "glib-tests", "obb-" + Process.GetCurrentProcess().Id);
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "main." + GooglePlayDownloader.VersionCode + "." + GooglePlayDownloader.PackageName + ".obb"), string.Empty);
+        GooglePlayDownloader.ExpansionFilePath = folder;
+        try
+        {
+            Game.Start("OBBLoader");
+            Game.Frames(30);
+            Assert.Equal("LogoPage", Application.loadedLevelName);
+        }
+        finally
+        {
+            GooglePlayDownloader.ExpansionFilePath = null;
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public void BatchEntryCallSetsTheMemberAndWritesCmdLog()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "glib-tests", "cmd-" + Process.GetCurrentProcess().Id);
+        ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--fresh", "--prefs", Path.Combine(folder, "prefs.json"),
+            "--scene", "empty", "-executeMethod", "Cmd.Call", "Time.timeScale", "0.5" })
+            start.ArgumentList.Add(arg);
+        try
+        {
+            using (Process host = Process.Start(start))
+            {
+                host.StandardInput.WriteLine("console dump Time.timeScale");
+                host.StandardInput.WriteLine("quit");
+                Assert.Contains("Time.timeScale = <color=yellow>0.5</color>", host.StandardOutput.ReadToEnd());
+                host.WaitForExit();
+            }
+            Assert.Contains("Time.timeScale = <color=yellow>0.5</color>", File.ReadAllText(Path.Combine(folder, "data", "CmdLog")));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -47,29 +48,54 @@ public class StoreTests
         Assert.Equal(logged + 1, MPlayerPrefab.GetInt("Expend_4001", 0));
     }
 
+    // With only these payment methods (as an operator's ReadyForKey leaves them) the logo page sets the store up; on
+    // ShopPage an item the player is short of diamonds for (store row 4006, 20 diamonds) buys the smallest diamond pack
+    // (10101) through that store, which answers unpaid: the answer reaches StorePage.BuyMoneyItemFailed (it lifts the
+    // HUD's exit block) and nothing is paid.
+    static void BuyUnpaid(string storesCall, params CommonData.EPayment[] payments)
+    {
+        Game.Start(null);
+        Assert.True(CommonData.ReadyToUse);         // loaded before the payment methods are set
+        CommonData.PaymentMethod.Clear();
+        foreach (CommonData.EPayment payment in payments)
+            CommonData.PaymentMethod[payment] = true;
+        CommonData.LoadScene("LogoPage");
+        Game.Frames(100);
+        CommonData.LoadScene("ShopPage");
+        Game.Frames(2);
+        CMainPlayer pc = OpenShop(0);
+        pc.ExpendMoney(pc.Money);
+        MPlayerHUD hud = GameObject.Find("PlayerHUD").GetComponent<MPlayerHUD>();
+        hud.m_bStopExit = true;
+        AndroidJavaObject.Host_Calls.Clear();
+        Object.FindObjectOfType<StorePage>().StorePageBuyItem(4006);
+        Game.Frames(5);
+        Assert.Contains(EngineHost.Log.Concat(AndroidJavaObject.Host_Calls), l => l.Contains(storesCall));
+        Assert.False(hud.m_bStopExit);
+        Assert.Equal(0, pc.Money);
+    }
+
     [Fact]
-    public void InAppPurchaseAnsweredUnpaidCreditsNothing()
+    public void EachOperatorsStoreAnswersUnpaidIntoTheStorePage()
     {
         EngineHost.Platform = RuntimePlatform.Android;
+        CommonData.pcMode = false;
         try
         {
-            Load("LogoPage");                           // LogoPage makes the "AppStore" object and sets up Google Play billing
-            CommonData.LoadScene("ShopPage");
-            Game.Frames(2);
-            CMainPlayer pc = OpenShop(100);
-            int potions = pc.GetItemCount(10001), diamonds = pc.Money;
-            AndroidJavaObject.Host_Calls.Clear();
-            BuyPotion();                                // too little silver: the smallest silver pack (store row 10104) is bought
-            Assert.Contains(AndroidJavaObject.Host_Calls, c => c.Contains(".purchase(ak10104"));
-            Game.Frames(30);
-            Assert.Equal(100, pc.Silver);
-            Assert.Equal(diamonds, pc.Money);
-            Assert.Equal(potions, pc.GetItemCount(10001));
+            BuyUnpaid(".popPurchaseDlgWrapper(010101)", CommonData.EPayment.TSTORE);
+            BuyUnpaid(".purchaseItem(com.CHT.ApocalypseKnights.01)", CommonData.EPayment.CHT);             // Hami
+            BuyUnpaid("[ChinaMobile] purchase item(10101) result: failed", CommonData.EPayment.CMGC);
+            BuyUnpaid(".OfflinePurchase(com.xiaomi.ApocalypseKnights.code1", CommonData.EPayment.XiaoMI);
+            JavaServices.SwitcherChoice = "0";      // in the billing switcher the player picks TWM
+            BuyUnpaid(".callAA(INT08110000060)", CommonData.EPayment.GOOGLEPLAY, CommonData.EPayment.TWM);
         }
         finally
         {
+            JavaServices.SwitcherChoice = "1";
+            CommonData.PaymentMethod.Clear();
+            CommonData.PaymentMethod[CommonData.EPayment.GOOGLEPLAY] = true;
             EngineHost.Platform = RuntimePlatform.WindowsPlayer;
-            CommonData.pcMode = true;                   // as the desktop loads it, should this test have loaded the data
+            CommonData.pcMode = true;                   // as the desktop loads it
         }
     }
 
