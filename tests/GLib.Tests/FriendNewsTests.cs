@@ -1,8 +1,10 @@
+using System.Collections.Generic;
+using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// Friends (FriendPage), and the server's bonus events (ServerActionChecker) as the battle pays them.
+// Friends (FriendPage), the news (CBulltinSystem) and the server's bonus events (ServerActionChecker) as the battle pays them.
 public class FriendNewsTests
 {
     [Fact]
@@ -26,6 +28,43 @@ public class FriendNewsTests
         Assert.Equal("Arthur", friend.m_sName);
         Assert.Equal(12, friend.LV);
         Assert.Equal(20002, friend.m_iEquipID[6]);     // eEquipType.EQUIP_WEAPON_B
+    }
+
+    [Fact]
+    public void NewsShowTheLocalBulletinThenEachOfTheServersOneAtATime()
+    {
+        Game.Start(null);
+        Game.Server.Bulletins.Add(new[] { "", "", "{\"data\":[{\"PicLocal\":\"Common/k14_p5\"},{\"PicLocal\":\"Common/k14_p6\"}]}" });
+        try
+        {
+            Application.LoadLevel("MainPage");
+            Game.Frames(30);
+            Program.Click("705 350");               // the ring turns to 2.4_OtherPage
+            Game.Frames(40);
+            Program.Click("512 461");               // OtherMenu
+            Game.Frames(40);
+            Program.Click("260 380");               // its news column
+            Game.Frames(60);
+            string[] pictures = { "H000", "k14_p5", "k14_p6" };
+            List<string> shown = new List<string>();
+            for (int i = 0; i <= pictures.Length; i++)
+            {
+                string[] drawn = pictures.Where(p => GUI.Host_FindDrawn(p) != null).ToArray();
+                Assert.Equal(i < pictures.Length ? 1 : 0, drawn.Length);   // one at a time, then none
+                if (drawn.Length == 0)
+                    break;
+                shown.Add(drawn[0]);
+                Game.Click(drawn[0]);               // a tap on the picture closes it
+                Game.Frames(100);
+            }
+            Assert.Equal("H000", shown[0]);
+            Assert.Equal(pictures, shown.OrderBy(p => p));
+        }
+        finally
+        {
+            Game.Server.Bulletins.Clear();
+            CommonData.DownloadBulletin = true;     // as a new start has it
+        }
     }
 
     [Fact]
