@@ -144,21 +144,18 @@ namespace UnityEngine
             return FromBasis(r, u, f);
         }
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-        // Columns of a rotation matrix to quaternion.
+        // Columns of a rotation matrix to quaternion, worked in double and rounded once, so an orthonormal basis gives
+        // a unit quaternion (e.g. a quarter turn: 0.70710677, not above it).
         internal static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)
         {
-            float m00 = c0.x, m10 = c0.y, m20 = c0.z, m01 = c1.x, m11 = c1.y, m21 = c1.z, m02 = c2.x, m12 = c2.y, m22 = c2.z;
-            float tr = m00 + m11 + m22; Quaternion q;
-            if (tr > 0f) { float s = (float)Math.Sqrt(tr + 1f) * 2f; q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s); }
-            else if (m00 > m11 && m00 > m22) { float s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f; q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s); }
-            else if (m11 > m22) { float s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f; q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s); }
-            else { float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f; q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s); }
-            return Normalize(q);
-        }
-        static Quaternion Normalize(Quaternion q)
-        {
-            float m = (float)Math.Sqrt(Dot(q, q));
-            return m < 1e-6f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+            double m00 = c0.x, m10 = c0.y, m20 = c0.z, m01 = c1.x, m11 = c1.y, m21 = c1.z, m02 = c2.x, m12 = c2.y, m22 = c2.z;
+            double tr = m00 + m11 + m22, s; double[] q;
+            if (tr > 0) { s = Math.Sqrt(tr + 1) * 2; q = new[] { (m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25 * s }; }
+            else if (m00 > m11 && m00 > m22) { s = Math.Sqrt(1 + m00 - m11 - m22) * 2; q = new[] { 0.25 * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s }; }
+            else if (m11 > m22) { s = Math.Sqrt(1 + m11 - m00 - m22) * 2; q = new[] { (m01 + m10) / s, 0.25 * s, (m12 + m21) / s, (m02 - m20) / s }; }
+            else { s = Math.Sqrt(1 + m22 - m00 - m11) * 2; q = new[] { (m02 + m20) / s, (m12 + m21) / s, 0.25 * s, (m10 - m01) / s }; }
+            double m = Math.Sqrt(q[0] * q[0] + q[1] * q[1] + q[2] * q[2] + q[3] * q[3]);
+            return m < 1e-6 ? identity : new Quaternion((float)(q[0] / m), (float)(q[1] / m), (float)(q[2] / m), (float)(q[3] / m));
         }
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
         public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }

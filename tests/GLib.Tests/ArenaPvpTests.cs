@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -107,6 +109,28 @@ public class ArenaPvpTests
             typeof(CommonData).Assembly.GetType("MainController").GetField("pvp").SetValue(null, false);
             Game.Server.PvpFreeChallenges = 10;
         }
+    }
+
+    // A level-35 player (the level PVPMenu opens at) fights the five rivals the challenge saved with auto-fight on; the fifth
+    // bout ends the game with its result. Honor: 5 per rival's level per bout number (rival 20, 20, 20, the player's 1, 20).
+    [Fact]
+    public void PvpChallengePlaysItsFiveBoutsToTheResult()
+    {
+        OpenPvp(10);
+        MPlayerPrefab.SetInt("PC_Lv", 35);
+        Challenge(1);
+        Game.Frames(150);
+        Program.Play(new StringReader("key T"));
+        for (int i = 0; i < 150 && !GUI.Host_Drawn.Any(d => d.Text == "PvP - bout 5"); i++)
+        {
+            if (Time.timeScale == 0f)
+                Program.Click("512 400");   // a prompt waits for a tap
+            Game.Frames(30);
+        }
+
+        Assert.Equal(5, MPlayerPrefab.GetInt("Record_PvP_Kill"));
+        Game.Frames(300);
+        Assert.Contains(GUI.Host_Drawn, d => d.Text == "Honor: 1120 ");
     }
 
     [Fact]
