@@ -6,21 +6,28 @@ public class QuestAchievementTests
 {
     static CMainPlayer Player { get { return GameObject.Find("MainPlayer").GetComponent<CMainPlayer>(); } }
 
-    [Fact]
-    public void KillCountReachingTheQuestsLimitCompletesItAndPaysOnce()
+    // A battle with the given daily quest assigned at level 1; MonsterDead with this monster is what a monster's
+    // HealthController calls at 0 HP.
+    static readonly int monster = 101;
+    static GameObject Battle(int quest)
     {
         Game.Start("Fighting_01");
         Game.Frames(2);
-        MPlayerPrefab.SetInt("QuestID_1", 1001);  // slay 10 foes; at level 1 it pays 100 silver
+        MPlayerPrefab.SetInt("QuestID_1", quest);
         MPlayerPrefab.SetInt("Quest_PlayerLV", 1);
-        GameObject mc = GameObject.FindWithTag("main_control");
-        int monster = new System.Collections.Generic.List<int>(CommonData.m_pMonsterTable.m_mapEntry.Keys)[0];
+        return GameObject.FindWithTag("main_control");
+    }
+
+    [Fact]
+    public void KillCountReachingTheQuestsLimitCompletesItAndPaysOnce()
+    {
+        GameObject mc = Battle(1001);  // slay 10 foes; at level 1 it pays 100 silver
 
         int[] gain = new int[11];
         for (int i = 0; i < 11; i++)
         {
             int silver = Player.Silver;
-            mc.SendMessage("MonsterDead", monster);  // what a monster's HealthController calls at 0 HP
+            mc.SendMessage("MonsterDead", monster);
             gain[i] = Player.Silver - silver;
             Assert.Equal(i >= 9, MPlayerPrefab.GetInt("Quest_1001") >= 100);
         }
@@ -33,12 +40,7 @@ public class QuestAchievementTests
     [Fact]
     public void SilverFromKillsReachingTheGoldQuestsAmountCompletesItAndPaysOnce()
     {
-        Game.Start("Fighting_01");
-        Game.Frames(2);
-        MPlayerPrefab.SetInt("QuestID_1", 1005);  // collect 500 silver; at level 1 it pays 100 silver
-        MPlayerPrefab.SetInt("Quest_PlayerLV", 1);
-        GameObject mc = GameObject.FindWithTag("main_control");
-        int monster = new System.Collections.Generic.List<int>(CommonData.m_pMonsterTable.m_mapEntry.Keys)[0];
+        GameObject mc = Battle(1005);  // collect 500 silver; at level 1 it pays 100 silver
 
         int silver = Player.Silver, kills = 1;
         mc.SendMessage("MonsterDead", monster);
