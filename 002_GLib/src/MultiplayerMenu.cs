@@ -267,9 +267,9 @@ public class MultiplayerMenu : MonoBehaviour
         // into the fight. Without it the match would be lost.
         Object.DontDestroyOnLoad(oPVP);
         LoadingPage.m_bBlock = true;
-        MPlayerPrefab.SetInt("Selected_Level", m_iLevel);
-        MPlayerPrefab.SetInt("Selected_Onslaught", m_iOnslaught);
-        MPlayerPrefab.SetInt("Selected_Wave", iFirstWave);
+        MPlayerPrefab.SetInt("Selected_Multiplayer_Level", m_iLevel);
+        MPlayerPrefab.SetInt("Selected_Multiplayer_Onslaught", m_iOnslaught);
+        MPlayerPrefab.SetInt("Selected_Multiplayer_Wave", iFirstWave);
         if (isServer)
         {
             // The host listens on port 25000 with room for 15 connections.

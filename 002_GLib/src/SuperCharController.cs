@@ -1008,12 +1008,12 @@ internal class SuperCharController:MonoBehaviour
                 Vector3 dir = dv.normalized;
                 // Acos gives only 0..180, so the side check below picks the half. A target nearer
                 // the left axis maps to 360 minus the angle, e.g. 30 degrees left becomes 330.
-                float angleDir = Mathf.Acos(Vector3.Dot(dir, transform.forward)) * Mathf.Rad2Deg;
+                float angleDir = Mathf.Acos(Mathf.Clamp(Vector3.Dot(dir, transform.forward), -1f, 1f)) * Mathf.Rad2Deg;
 
                 float angleDirOpp = angleDir;
                 Vector3 tLeft = transform.right * -1f;
-                float angleDirLeft = Mathf.Acos(Vector3.Dot(dir, tLeft)) * Mathf.Rad2Deg;
-                float angleDirRight = Mathf.Acos(Vector3.Dot(dir, transform.right))* Mathf.Rad2Deg;
+                float angleDirLeft = Mathf.Acos(Mathf.Clamp(Vector3.Dot(dir, tLeft), -1f, 1f)) * Mathf.Rad2Deg;
+                float angleDirRight = Mathf.Acos(Mathf.Clamp(Vector3.Dot(dir, transform.right), -1f, 1f))* Mathf.Rad2Deg;
                 if (angleDirLeft < angleDirRight) angleDirOpp = 360f - angleDirOpp;
                 
                 // If the start plus the sweep passes 360, the range wraps past forward. The second

@@ -8,6 +8,19 @@ using Xunit;
 
 public class LanPvpTests
 {
+    // MultiplayerMenu: onslaught 1, section 3 hosts the fight, which starts at the section's first wave.
+    [Fact]
+    public void MultiplayerMenuHostsTheFightAtTheSectionsFirstWave()
+    {
+        Game.Start("MultiplayerMenu");
+        Game.Frames(30);
+        Program.Click("260 380");
+        Game.Frames(30);
+        Assert.True(Game.Click("Section 3"));
+        Game.Frames(200);
+        Assert.Contains(GUI.Host_Drawn, d => d.Text == "1 - 21");
+    }
+
     // A second host process opens a room in MultiplayerPage; this process's RealTimePvp finds it on loopback.
     [Fact]
     public void RoomListHoldsTheOtherProcessRoomUntilItExpires()
