@@ -96,9 +96,9 @@ public class PvpController : MonoBehaviour {
   void OnServerInitialized() {
     MainController.multiplayer = true;
     LoadingPage.m_bBlock = false; // Give a chance to app controller
-    var iLevel = MPlayerPrefab.GetInt("Selected_Level");
-    var iOnslaught = MPlayerPrefab.GetInt("Selected_Onslaught");
-    var iBeginWave = MPlayerPrefab.GetInt("Selected_Wave");
+    var iLevel = MPlayerPrefab.GetInt("Selected_Multiplayer_Level");
+    var iOnslaught = MPlayerPrefab.GetInt("Selected_Multiplayer_Onslaught");
+    var iBeginWave = MPlayerPrefab.GetInt("Selected_Multiplayer_Wave");
     CDaemon.UntilCall(
       () => mainController
       , () => GetComponent<NetworkView>().RPC("StartGame", RPCMode.OthersBuffered, iLevel, iOnslaught, iBeginWave));
@@ -122,9 +122,9 @@ public class PvpController : MonoBehaviour {
   [RPC]
   private void StartGame(int iLevel, int iOnslaught, int iBeginWave) {
     MainController.multiplayer = true;
-    MPlayerPrefab.SetInt("Selected_Level", iLevel);
-    MPlayerPrefab.SetInt("Selected_Onslaught", iOnslaught);
-    MPlayerPrefab.SetInt("Selected_Wave", iBeginWave);
+    MPlayerPrefab.SetInt("Selected_Multiplayer_Level", iLevel);
+    MPlayerPrefab.SetInt("Selected_Multiplayer_Onslaught", iOnslaught);
+    MPlayerPrefab.SetInt("Selected_Multiplayer_Wave", iBeginWave);
     CDaemon.UntilCall(
       () => !blockStartGame
       , () => LoadingPage.m_bBlock = false);
