@@ -127,7 +127,7 @@ public class CUIOrbitMenu : MonoBehaviour
 
 		Vector2 vMove = mouse - m_vPressPos;
 		float fMove = m_bHorizontal ? vMove.x : -vMove.y;
-		if (!m_bDragging && Mathf.Abs(fMove) > m_fDragThreshold)
+		if (!m_bDragging && vMove.magnitude > m_fDragThreshold)
 		{
 			m_bDragging = true;
 		}

@@ -663,8 +663,26 @@ public class HUDController : MonoBehaviour
                 switch (CheckButton(MGameInput.PositionFromLeftTop.x, MGameInput.PositionFromLeftTop.y))
                 {
                     case 1: OnAttackBtnClick(); break;
-                    case 2: if (skillItemBtn.Visible) OnSkillItemBtnClick(); else OnSkillBtnClick(); break;
-                    case 3: if (knightItemBtn.Visible) OnKnightItemBtnClick(); else OnKnightBtnClick(); break;
+                    case 2:
+                        if (skillItemBtn.Visible)
+                        {
+                            OnSkillItemBtnClick();
+                        }
+                        else
+                        {
+                            OnSkillBtnClick();
+                        }
+                        break;
+                    case 3:
+                        if (knightItemBtn.Visible)
+                        {
+                            OnKnightItemBtnClick();
+                        }
+                        else
+                        {
+                            OnKnightBtnClick();
+                        }
+                        break;
                     case 4: OnHealthItemBtnClick(); break;
                     case 5: OnSkillItemBtnClick(); break;
                     case 6: OnKnightItemBtnClick(); break;

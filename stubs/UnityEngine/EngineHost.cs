@@ -57,6 +57,7 @@ namespace UnityEngine
             Quit = false; OpenedURLs.Clear(); Log.Clear();
             Social.Active = new SocialPlatforms.Local(); Social.Host_Achievements.Clear(); Social.Host_Scores.Clear();
             Network.Disconnect(); GUIUtility.hotControl = GUIUtility.keyboardControl = 0; GUI.Host_Drawn.Clear(); Random.s_Rng = new System.Random(0);
+            GUI.s_NextName = null; GUI.s_Named.Clear(); GUILayout.s_Mem.Clear(); GUILayout.s_Frames.Clear();
         }
 
         // Builds objects as assets (prefabs): not in the scene, no messages; Instantiate makes live copies.

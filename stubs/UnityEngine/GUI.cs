@@ -308,8 +308,8 @@ namespace UnityEngine
         }
 
         // A name given to the next control stays with the id it takes; focus by name finds that id.
-        static string s_NextName;
-        static readonly Dictionary<string, int> s_Named = new Dictionary<string, int>();
+        internal static string s_NextName;
+        internal static readonly Dictionary<string, int> s_Named = new Dictionary<string, int>();
         internal static void Host_NameControl(int id) { if (s_NextName != null) s_Named[s_NextName] = id; s_NextName = null; }
         public static void SetNextControlName(string name) { s_NextName = name; }
         public static void FocusControl(string name) { int id; GUIUtility.keyboardControl = name != null && s_Named.TryGetValue(name, out id) ? id : 0; }

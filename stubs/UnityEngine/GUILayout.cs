@@ -29,8 +29,8 @@ namespace UnityEngine
         }
 
         static readonly Stack<Group> s_Stack = new Stack<Group>();
-        static readonly Dictionary<int, Vector4> s_Mem = new Dictionary<int, Vector4>();   // fixed sum, flex count, content w, content h
-        static readonly Dictionary<int, float> s_Frames = new Dictionary<int, float>();      // a scroll view's height on the last pass
+        internal static readonly Dictionary<int, Vector4> s_Mem = new Dictionary<int, Vector4>();   // fixed sum, flex count, content w, content h
+        internal static readonly Dictionary<int, float> s_Frames = new Dictionary<int, float>();      // a scroll view's height on the last pass
         static int s_KeyBase, s_Seq;
         internal static Rect s_Last;
 

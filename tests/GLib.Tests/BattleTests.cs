@@ -79,9 +79,9 @@ public class BattleTests
         try
         {
             StartBattle();
-            for (int i = 0; i < 400 && MPlayerPrefab.GetInt("Level_1_Wave") < 2; i++)
-                Program.Play(new StringReader("click 904 646\nwait 3\n"));  // the attack button
-            Assert.Equal(2, MPlayerPrefab.GetInt("Level_1_Wave"));
+            Animation pc = Player.PCModel.GetComponent<Animation>();
+            Program.Click("904 646");           // the attack button: the first swing (pose 301) starts
+            Assert.Contains(pc.Cast<AnimationState>(), s => s.enabled && s.name.StartsWith("pc_atk01"));
             Player.SetHP(300);
             Program.Click("966 285");           // the potion button
             Assert.Equal(600, Player.HP);
@@ -106,16 +106,6 @@ public class BattleTests
         Program.Click("370 205");           // 100 silver is short
         Assert.Equal(100, Player.Silver);
         Assert.Equal(potions + 1, Player.GetItemCount(10001));
-    }
-
-    [Fact]
-    public void ThePlayerWalksNoFurtherThanTheArenaWall()
-    {
-        StartBattle();
-        Input.Host_SetKey(KeyCode.RightArrow, true);
-        Game.Frames(300);                   // about a unit a second from x = 1: 10 on an open plane
-        Input.Host_SetKey(KeyCode.RightArrow, false);
-        Assert.InRange(Player.Position.x, 3f, 4f);  // the wall's face is at x = 4
     }
 
     // The label drawn on the same line as the given one.

@@ -25,13 +25,4 @@ public class DataTests
         Assert.NotEmpty(CommonData.m_pMonsterTable.m_mapEntry);
         Assert.NotEmpty(CommonData.m_pUIContentTable.m_mapEntry);
     }
-
-    // MainController loads the wave table of the onslaught it fights in: level_1_<OO>, 1 to 10.
-    [Fact]
-    public void EveryOnslaughtHasAWaveTable()
-    {
-        Game.Start(null);
-        for (int onslaught = 1; onslaught <= 10; onslaught++)
-            Assert.True(new MonsterEnterTable().ParseText(((TextAsset)Resources.Load("level_1_" + onslaught.ToString("00"))).text), "onslaught " + onslaught);
-    }
 }

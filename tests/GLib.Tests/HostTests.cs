@@ -30,17 +30,21 @@ public class HostTests
     }
 
     [Fact]
-    public void TheExpansionFileFoundTheLoaderGoesOnToLogoPage()
+    public void TheLoaderFetchesAMissingExpansionFileAndGoesOnToLogoPageWithoutFetchingOneInPlace()
     {
         string folder = Path.Combine(Path.GetTempPath(), "glib-tests", "obb-" + Process.GetCurrentProcess().Id);
         Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "main." + GooglePlayDownloader.VersionCode + "." + GooglePlayDownloader.PackageName + ".obb"), string.Empty);
         GooglePlayDownloader.ExpansionFilePath = folder;
         try
         {
-            Game.Start("OBBLoader");
-            Game.Frames(30);
-            Assert.Equal("LogoPage", Application.loadedLevelName);
+            foreach (bool inPlace in new[] { false, true })     // the first run's fetch puts it in place for the second
+            {
+                Game.Start("OBBLoader");
+                Game.Frames(30);
+                Assert.Equal("LogoPage", Application.loadedLevelName);
+                Assert.Equal(!inPlace, EngineHost.Log.Contains("[Log] GooglePlayDownloader: FetchOBB"));
+                Assert.NotNull(GooglePlayDownloader.GetMainOBBPath(folder));
+            }
         }
         finally
         {

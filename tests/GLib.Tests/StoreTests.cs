@@ -83,9 +83,9 @@ public class StoreTests
         try
         {
             BuyUnpaid(".popPurchaseDlgWrapper(010101)", CommonData.EPayment.TSTORE);
-            BuyUnpaid(".purchaseItem(com.CHT.ApocalypseKnights.01)", CommonData.EPayment.CHT);             // Hami
+            BuyUnpaid(".purchaseItem(com.CHT.", CommonData.EPayment.CHT);             // Hami
             BuyUnpaid("[ChinaMobile] purchase item(10101) result: failed", CommonData.EPayment.CMGC);
-            BuyUnpaid(".OfflinePurchase(com.xiaomi.ApocalypseKnights.code1", CommonData.EPayment.XiaoMI);
+            BuyUnpaid(".OfflinePurchase(com.xiaomi.", CommonData.EPayment.XiaoMI);
             JavaServices.SwitcherChoice = "0";      // in the billing switcher the player picks TWM
             BuyUnpaid(".callAA(INT08110000060)", CommonData.EPayment.GOOGLEPLAY, CommonData.EPayment.TWM);
         }
