@@ -26,6 +26,7 @@ public static class Program
 				case "--android": EngineHost.Platform = RuntimePlatform.Android; break;
 				case "--prefs": prefs = args[++i]; break;
 				case "--scene": scene = args[++i]; break;
+				case "--gamepad": Input.Host_Gamepad = args[++i]; break;
 				case "-executeMethod": execute = args[++i]; while (i + 1 < args.Length && !args[i + 1].StartsWith("--")) i++; break;
 				default: script = args[i]; break;
 			}
@@ -97,6 +98,7 @@ public static class Program
 				case "click": Click(arg); break;
 				case "drag": Drag(arg); break;
 				case "key": Key(arg); break;
+				case "axis": Input.Host_SetAxis(arg.Substring(1, arg.LastIndexOf('"') - 1), float.Parse(arg.Substring(arg.LastIndexOf('"') + 1))); Frames(1); break;
 				case "type": Input.Host_Type(arg); Frames(1); break;
 				case "console": CommandLine.Execute(arg); Frames(1); break;
 				case "scene": CommonData.LoadScene(arg); Frames(2); break;

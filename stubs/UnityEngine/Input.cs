@@ -15,6 +15,8 @@ namespace UnityEngine
         static string s_PendText = "", s_Text = "";
         static bool s_TouchActive, s_TouchEndNext;
         static Touch s_Touch;
+        static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
+        public static string Host_Gamepad;
 
         public static void Host_SetMouse(float x, float y) { s_Mouse = new Vector3(x, y, 0f); }
         public static void Host_SetButton(int button, bool down)
@@ -29,6 +31,7 @@ namespace UnityEngine
             (down ? s_PendDown : s_PendUp).Add(key);
         }
         public static void Host_Type(string text) { s_PendText += text; }
+        public static void Host_SetAxis(string name, float value) { s_Axes[name] = value; }
 
         public static void Host_BeginFrame()
         {
@@ -83,9 +86,10 @@ namespace UnityEngine
             if (!s_TouchActive || i != 0) throw new ArgumentException("Index out of bounds.");
             return s_Touch;
         }
-        public static string[] GetJoystickNames() { return new string[0]; }
+        public static string[] GetJoystickNames() { return Host_Gamepad == null ? new string[0] : new[] { Host_Gamepad }; }
 
-        // Axes as in Unity's default input settings, without smoothing; unknown axes read 0.
+        // Axes as in Unity's default input settings, without smoothing; a pad's axes ("X axis", "3rd axis"...) read what
+        // the host set, unknown axes 0.
         public static float GetAxis(string axis)
         {
             switch (axis)
@@ -94,7 +98,7 @@ namespace UnityEngine
                 case "Vertical": return Pair(KeyCode.UpArrow, KeyCode.W) - Pair(KeyCode.DownArrow, KeyCode.S);
                 case "Mouse X": return s_MouseDelta.x;
                 case "Mouse Y": return s_MouseDelta.y;
-                default: return 0f;
+                default: float v; return s_Axes.TryGetValue(axis, out v) ? v : 0f;
             }
         }
         static float Pair(KeyCode a, KeyCode b) { return GetKey(a) || GetKey(b) ? 1f : 0f; }
@@ -110,7 +114,7 @@ namespace UnityEngine
             }
         }
 
-        // Unity's key names: "a", "1", "up", "left shift", "page up", "[+]", "f5"...
+        // Unity's key names: "a", "1", "up", "left shift", "page up", "[+]", "f5", "joystick button 3"...
         static Dictionary<string, KeyCode> s_Names;
         static bool ByName(string name, out KeyCode k)
         {
@@ -124,7 +128,7 @@ namespace UnityEngine
                     else if (s.EndsWith("Arrow")) s = s.Substring(0, s.Length - 5);
                     else if (c == KeyCode.KeypadPlus) s = "[+]";
                     else if (c == KeyCode.KeypadMinus) s = "[-]";
-                    s = System.Text.RegularExpressions.Regex.Replace(s.Replace("Control", "Ctrl"), "(?<=[a-z])(?=[A-Z])", " ");
+                    s = System.Text.RegularExpressions.Regex.Replace(s.Replace("Control", "Ctrl"), "(?<=[a-z])(?=[A-Z0-9])", " ");
                     s_Names[s.ToLowerInvariant()] = c;
                 }
             }
@@ -150,6 +154,9 @@ namespace UnityEngine
         KeypadMinus = 269, KeypadPlus = 270, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
         PageUp = 280, PageDown = 281, F5 = 286, F9 = 290, F10 = 291, F11 = 292,
         RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
+        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5, JoystickButton6,
+        JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11, JoystickButton12, JoystickButton13,
+        JoystickButton14, JoystickButton15, JoystickButton16, JoystickButton17, JoystickButton18, JoystickButton19,
     }
 
     // No on-screen keyboard on the host: Open gives a plain object the game can read and write.
