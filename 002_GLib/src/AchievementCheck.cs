@@ -202,6 +202,7 @@ public class AchievementCheck
 		foreach(QuestTableEntry entry in CommonData.m_pQuestTable.m_mapEntry.Values)
 		{
 			list.Add(entry);
+			MPlayerPrefab.DeleteKey("Quest_" + entry.m_iQuestID);
 		}
 		
 		List<int> ansList = new List<int>();
