@@ -165,7 +165,7 @@ public class ArenaShowcase : MonoBehaviour
             if (m_iArena == 2)
             {
                 // This label is replaced with " FREE" below when a free entry remains. The cost
-                // shown is for the difficulty selected at start.
+                // shown otherwise follows the currently selected difficulty.
                 m_sCostLabel = string.Empty + " " + m_aSilverCost[m_iCurDifficulty-1];
                 CMiscEntry cMiscEntry = CommonData.m_pMiscTable.m_mapEntry[10015];
                 if( cMiscEntry != null )
@@ -520,7 +520,7 @@ public class ArenaShowcase : MonoBehaviour
 
         int a = m_iCurDifficulty - 1;
         GUI.Label(m_rRewardRect, " X " + m_aGoldReward[a] + "%");
-        GUI.Label(m_rCostRect, m_sCostLabel);
+        GUI.Label(m_rCostRect, m_bFreeToPlay ? m_sCostLabel : string.Empty + " " + m_aSilverCost[a]);
 
         if (GUI.Button(m_rButtonRect, string.Empty, "EntryBtn"))
         {
