@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -227,9 +228,9 @@ public class BscDataParser
     bool _ParseFrameDataFloatValue(string strVar, string strValue, ref BscFrameData data)
     {
         int     ipIndex   = int.Parse(strVar.Substring(2));
-        // float.Parse uses the current culture, so a decimal point may be read differently on
-        // devices whose locale uses a comma.
-        float   ipValue   = float.Parse(strValue);
+        // float.Parse uses the invariant culture, so a decimal point is read the same on every
+        // device.
+        float   ipValue   = float.Parse(strValue, CultureInfo.InvariantCulture);
         if (ipIndex <= 0 || ipIndex > 5)
         {
             return false;
@@ -293,7 +294,7 @@ public class BscDataParser
         // characters throws in Substring.
         if (strVar == "frame")
         {
-            float   f = float.Parse(strValue);
+            float   f = float.Parse(strValue, CultureInfo.InvariantCulture);
             data.Frame = f;
             bRet = true;
         }
@@ -398,9 +399,8 @@ public class BscDataParser
         }
         bool    bRet  = true;
         m_TempFullData = new BscFullData();
-        // The extra -1 drops the character just before '=', so "name =" gives "name". With "name="
-        // the last letter of the name is lost.
-        m_TempFullData.m_ActionName     = text.Substring(stIndex,eqIndex - stIndex -1).Trim();
+        // Takes everything before '=' and trims it, so both "name =" and "name=" give "name".
+        m_TempFullData.m_ActionName     = text.Substring(stIndex,eqIndex - stIndex).Trim();
         int     scopeTagStart = 0;
         int     scopeTagEnd   = 0;
         if (!_FindScopeEnd(text, eqIndex + 1, ref scopeTagStart, ref scopeTagEnd))
@@ -417,10 +417,10 @@ public class BscDataParser
         {
             bool haveData = false;
             // Stops when only spaces, braces or line breaks are left, so trailing whitespace does
-            // not count as another type block. Tabs are not skipped here.
+            // not count as another type block. Tabs are skipped as well.
             for (int i = dataStIndex; i < scopeTagEnd; i++)
             {
-                if (text[i] != ' ' && text[i] != '}' && text[i] != '\r' && text[i] != '\n')
+                if (text[i] != ' ' && text[i] != '}' && text[i] != '\r' && text[i] != '\n' && text[i] != '\t')
                 {
                     haveData = true;
                     break;
