@@ -63,8 +63,8 @@ public sealed class CDaemon : CDaemon<CDaemon>
     /// </summary>
     public static event Action calledFromMainThread
     {
-        add { mainThreadActions.Add(value); }
-        remove { mainThreadActions.Remove(value); }
+        add { lock (mainThreadActions) mainThreadActions.Add(value); }
+        remove { lock (mainThreadActions) mainThreadActions.Remove(value); }
     }
 
     #region lifeCyleFuncs
@@ -137,17 +137,21 @@ public sealed class CDaemon : CDaemon<CDaemon>
             frameCount += 1;
 
         //actions
-        foreach (var item in mainThreadActions)
+        Action[] actions;
+        lock (mainThreadActions)
+        {
+            actions = mainThreadActions.ToArray();
+            mainThreadActions.Clear();
+        }
+        foreach (var item in actions)
         {
             if (item == null)
                 continue;
 
-            // Exceptions from actions are swallowed so one failing action does not stop the rest
-            // or the clearing.
+            // Exceptions from actions are swallowed so one failing action does not stop the rest.
             try { item(); }
             catch { }
         }
-        mainThreadActions.Clear();
     }
 
     #region OnGUI
