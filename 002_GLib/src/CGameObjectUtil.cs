@@ -112,12 +112,12 @@ public class CGameObjectUtil : MonoBehaviour
             // The main material is also part of materials, so one renderer with a single textured
             // material adds 2 to that texture's count. _ReleaseCounter and _ReleaseRes mirror this
             // double step, which keeps the totals balanced.
-            if(objGo.GetComponent<Renderer>().material && objGo.GetComponent<Renderer>().material.mainTexture)
+            if(objGo.GetComponent<Renderer>().sharedMaterial && objGo.GetComponent<Renderer>().sharedMaterial.mainTexture)
             {
-                _Counter(s_mapTexCounter, objGo.GetComponent<Renderer>().material.mainTexture.name);
+                _Counter(s_mapTexCounter, objGo.GetComponent<Renderer>().sharedMaterial.mainTexture.name);
             }
 
-            foreach (Material material in objGo.GetComponent<Renderer>().materials)
+            foreach (Material material in objGo.GetComponent<Renderer>().sharedMaterials)
             {
                 if(material.mainTexture)
                 {
@@ -304,12 +304,12 @@ public class CGameObjectUtil : MonoBehaviour
 
         if (objGo.GetComponent<Renderer>())
         {
-            if (objGo.GetComponent<Renderer>().material && objGo.GetComponent<Renderer>().material.mainTexture)
+            if (objGo.GetComponent<Renderer>().sharedMaterial && objGo.GetComponent<Renderer>().sharedMaterial.mainTexture)
             {
-                _DeCounter(s_mapTexCounter, objGo.GetComponent<Renderer>().material.mainTexture.name);
+                _DeCounter(s_mapTexCounter, objGo.GetComponent<Renderer>().sharedMaterial.mainTexture.name);
             }
 
-            foreach (Material material in objGo.GetComponent<Renderer>().materials)
+            foreach (Material material in objGo.GetComponent<Renderer>().sharedMaterials)
             {
                 if (material.mainTexture)
                 {
@@ -355,20 +355,20 @@ public class CGameObjectUtil : MonoBehaviour
 
         if (objGo.GetComponent<Renderer>())
         {
-            if (objGo.GetComponent<Renderer>().material && objGo.GetComponent<Renderer>().material.mainTexture)
+            if (objGo.GetComponent<Renderer>().sharedMaterial && objGo.GetComponent<Renderer>().sharedMaterial.mainTexture)
             {
-                int n = _DeCounter(s_mapTexCounter, objGo.GetComponent<Renderer>().material.mainTexture.name);
+                int n = _DeCounter(s_mapTexCounter, objGo.GetComponent<Renderer>().sharedMaterial.mainTexture.name);
                 if (n <= 0)
                 {
-                    Console.Write("tex releaseed : " + objGo.GetComponent<Renderer>().material.mainTexture.name + "\n");
+                    Console.Write("tex releaseed : " + objGo.GetComponent<Renderer>().sharedMaterial.mainTexture.name + "\n");
                     // The loop below decrements this texture once more, since it also appears in
                     // materials. A texture at 2 therefore drops to 1 here and 0 there, and only
                     // the second step unloads it.
-                    Resources.UnloadAsset(objGo.GetComponent<Renderer>().material.mainTexture);
+                    Resources.UnloadAsset(objGo.GetComponent<Renderer>().sharedMaterial.mainTexture);
                 }
             }
 
-            foreach (Material material in objGo.GetComponent<Renderer>().materials)
+            foreach (Material material in objGo.GetComponent<Renderer>().sharedMaterials)
             {
                 if (material.mainTexture)
                 {
