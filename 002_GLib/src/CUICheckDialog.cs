@@ -307,7 +307,7 @@ public class CUICheckDialog:MonoBehaviour
                     m_fFadeTimer = 0;
                     Initalize();
                     // Gamepad input for the game is locked while the dialog is up. It is released
-                    // when FadeOut begins.
+                    // when FadeOut begins or on CloseImmediate.
                     CGamePadController.lockControl = true;
                 }
                 break;
@@ -325,12 +325,15 @@ public class CUICheckDialog:MonoBehaviour
                 {
                     m_state = State.Hide;
                     Uninitalize();
+                    System.Action<bool> fnInactivated = m_fnOnInactivated;
+                    System.Action<bool> fnClosed = m_fnOnClosed;
+                    bool bResult = m_bResult;
                     // The click callback fires before the close callback, and both fire after the
                     // statics are reset.
-                    if (m_fnOnInactivated != null)
-                        m_fnOnInactivated(m_bResult);
-                    if (m_fnOnClosed != null)
-                        m_fnOnClosed(m_bResult);
+                    if (fnInactivated != null)
+                        fnInactivated(bResult);
+                    if (fnClosed != null)
+                        fnClosed(bResult);
                 }
                 break;
         }
@@ -492,10 +495,6 @@ public class CUICheckDialog:MonoBehaviour
                 PlaySound.PlayGlobalSound("ui_retune_01");
             }
         }
-        // A full-screen empty button is drawn after the real buttons so clicks cannot reach the
-        // GUI underneath.
-        GUI.Button(m_rMaskRect, string.Empty, GUIStyle.none);
-
         if (onGuiCallback != null)
         {
             // The callback draws in coordinates relative to customRect.
@@ -503,6 +502,10 @@ public class CUICheckDialog:MonoBehaviour
             onGuiCallback();
             GUI.EndGroup();
         }
+
+        // A full-screen empty button is drawn after the real buttons and the callback's GUI so
+        // clicks cannot reach the GUI underneath.
+        GUI.Button(m_rMaskRect, string.Empty, GUIStyle.none);
     }
 
     /// <summary>
@@ -538,11 +541,15 @@ public class CUICheckDialog:MonoBehaviour
             m_fFadeTimer = m_fFadeTerm;
             m_bResult = true;
             m_state = State.Hide;
+            CGamePadController.lockControl = false;
             Uninitalize();
-            if (m_fnOnInactivated != null)
-                m_fnOnInactivated(m_bResult);
-            if (m_fnOnClosed != null)
-                m_fnOnClosed(m_bResult);
+            System.Action<bool> fnInactivated = m_fnOnInactivated;
+            System.Action<bool> fnClosed = m_fnOnClosed;
+            bool bResult = m_bResult;
+            if (fnInactivated != null)
+                fnInactivated(bResult);
+            if (fnClosed != null)
+                fnClosed(bResult);
         }
 
     }
