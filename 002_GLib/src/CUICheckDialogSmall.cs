@@ -312,7 +312,7 @@ public class CUICheckDialogSmall : MonoBehaviour
 		{
 			if (m_pTextFieldStyle == null)
 			{
-				m_pTextFieldStyle = GUI.skin.label;
+				m_pTextFieldStyle = new GUIStyle(GUI.skin.label);
 				m_pTextFieldStyle.font = CUICommon.GetFont("0_ENG_1");
 				m_pTextFieldStyle.normal.background = (Texture2D)m_tTextField;
 				m_pTextFieldStyle.contentOffset = new Vector2(5, 0);
