@@ -347,13 +347,13 @@ public class CUIScrollMenu : MonoBehaviour
 			if ( m_rContentRect.xMin > 0 ) {
 				fTargetX = 0.0f;
 			} else if ( m_rContentRect.xMax < m_rFrameRect.width ) {
-				fTargetX = m_rFrameRect.width;
+				fTargetX = m_rFrameRect.width - m_rContentRect.width;
 			}
 
 			if ( m_rContentRect.yMin > 0 ) {
 				fTargetY = 0.0f;
 			} else if ( m_rContentRect.yMax < m_rFrameRect.height ) {
-				fTargetY = m_rFrameRect.height;
+				fTargetY = m_rFrameRect.height - m_rContentRect.height;
 			}
 		}
 
