@@ -100,12 +100,12 @@ public class CUIFadeInOut : MonoBehaviour
 	
 	private float _FadeFactor()
 	{
-		// A zero term would divide by zero below, so zero is treated as fully visible whatever the
-		// state.
-		if (m_state == State.Show || m_fFadeTerm == 0.0f)
+		// A zero term would divide by zero below, so a zero term ends the fade at once: fully
+		// visible when fading in, hidden when fading out.
+		if (m_state == State.Show || (m_fFadeTerm == 0.0f && m_state == State.FadeIn))
 			return 1.0f;
 
-		if (m_state == State.Hide)
+		if (m_state == State.Hide || m_fFadeTerm == 0.0f)
 			return 0.0f;
 
 		float fAlpha = Mathf.Clamp01(m_fFadeTimer / m_fFadeTerm);
