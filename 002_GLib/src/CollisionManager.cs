@@ -59,9 +59,11 @@ public class LineDrawingManager
             {
                 Vector2 t = v2 - v1;
                 int nCounter = 0;
-                // Stamps a square every tenth of the width, e.g. width 10 steps 1 pixel; the 1000
-                // cap also ends the loop when width is 0.
-                for (float j = width * 0.1f; (t.magnitude > j) && (nCounter < 1000); nCounter++)
+                // Stamps a square every tenth of the width, e.g. width 10 steps 1 pixel; the step
+                // cap follows the segment length and is 0 when width is 0.
+                float fStep = width * 0.1f;
+                int nMax = (fStep > 0) ? Mathf.CeilToInt(t.magnitude / fStep) : 0;
+                for (float j = fStep; (t.magnitude > j) && (nCounter < nMax); nCounter++)
                 {
                     v1 += t * (j / t.magnitude);
                     t = v2 - v1;
