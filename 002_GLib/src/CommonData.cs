@@ -7,7 +7,7 @@ public class CommonData
 	public static string[] KR_ALLOWLANG = { "ENG", "KR" };
 	public static string[] JP_ALLOWLANG = { "ENG", "JP" };
 	public static string[] EU_ALLOWLANG = { "ENG", "DE", "FR" };
-	public static string[] TW_ALLOWLANG = { "ENG", "TW", "CN" };
+	public static string[] TW_ALLOWLANG = { "ENG", "TW" };
 	public static string[] WO_ALLOWLANG = { "ENG", "CN" };
 	public static string[] IS_ALLOWLANG = { "ENG", "TW", "CN", "TH", "JP", "KR" };
 	public static string[] TW_TWM_ALLOWLANG = { "ENG", "TW", "CN" };
