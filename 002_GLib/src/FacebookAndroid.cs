@@ -77,7 +77,7 @@ public class FacebookAndroid : Facebook
     {
         if (UsingFQL) 
         {
-            _TransFQL(graphPath, (param != null) ? param["tag"] : string.Empty);
+            _TransFQL(graphPath, (param != null && param.ContainsKey("tag")) ? param["tag"] : string.Empty);
         }
 
         yield break;
