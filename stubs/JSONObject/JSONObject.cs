@@ -67,6 +67,7 @@ public class JSONObject
     public void AddField(string name, bool val) { AddField(name, new JSONObject { type = Type.BOOL, b = val }); }
     public void AddField(string name, string val) { AddField(name, val == null ? new JSONObject() : new JSONObject { type = Type.STRING, str = val }); }
     public void AddField(string name, int val) { AddField(name, new JSONObject { type = Type.NUMBER, n = val }); }
+    public void AddField(string name, long val) { AddField(name, new JSONObject { type = Type.NUMBER, n = val }); }
     // Through the float's shortest text, so 0.1f is kept as 0.1 rather than 0.100000001490116.
     public void AddField(string name, float val)
     {

@@ -90,11 +90,11 @@ public abstract class GUtJsSerializer
 	}
 		
 	/// <summary>
-	/// Goes through a float cast, so the field holds a float number.
+	/// Passes the long to AddField as it is, so the field holds a number.
 	/// </summary>
 	public override bool Serialize( string name, ref long i )
 	{
-		m_jsObj.AddField( name, (float)i );
+		m_jsObj.AddField( name, i );
 		return true;
 	}
 		
