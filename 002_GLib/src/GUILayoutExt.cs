@@ -735,7 +735,7 @@ public class GUILayoutExt
 					// The swipe delta is in screen space; it is mapped through the inverse GUI
 					// matrix so scaled or rotated GUIs scroll with the finger. swipeDirection
 					// zeroes axes whose scrollbar style is none.
-					scrollView.scrollPosition -= Vector2.Scale((Vector2)GUI.matrix.inverse.MultiplyPoint(swipeInstance.delta), swipeDirection);
+					scrollView.scrollPosition -= Vector2.Scale((Vector2)GUI.matrix.inverse.MultiplyVector(swipeInstance.delta), swipeDirection);
 				}
 				else if (swipeInstance.state == Swipe.states.touch_stationary)
 				{
@@ -768,7 +768,7 @@ public class GUILayoutExt
 				// second, and the clamp to maxSpeed caps any fling at 10 seconds.
 				scrollView.velocity = Mathf.Max(0, scrollView.velocity.magnitude - deceleration * Time.unscaledDeltaTime) * scrollView.velocity.normalized;
 				var deltaVelocity = scrollView.velocity * Time.unscaledDeltaTime;
-				scrollView.scrollPosition -= (Vector2)GUI.matrix.inverse.MultiplyPoint(deltaVelocity);
+				scrollView.scrollPosition -= (Vector2)GUI.matrix.inverse.MultiplyVector(deltaVelocity);
 
 				// Past an edge the speed halves on every repaint, so overscroll dies out within a
 				// few frames while Stretch shows the rubber band.
@@ -1043,7 +1043,7 @@ public class GUILayoutExt
 
 			if (windowView.dragged && CDaemon<Swipe>.Instance.state == Swipe.states.touch_moved)
 			{
-				screenRect.position += (Vector2)GUI.matrix.inverse.MultiplyPoint(CDaemon<Swipe>.Instance.delta);
+				screenRect.position += (Vector2)GUI.matrix.inverse.MultiplyVector(CDaemon<Swipe>.Instance.delta);
 			}
 		}
 

@@ -251,6 +251,7 @@ namespace UnityEngine
             float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
             return w == 0f || w == 1f ? p : p / w;
         }
+        public Vector3 MultiplyVector(Vector3 v) { return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z); }
         public Vector3 MultiplyPoint3x4(Vector3 v) { return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z + m03, m10 * v.x + m11 * v.y + m12 * v.z + m13, m20 * v.x + m21 * v.y + m22 * v.z + m23); }
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
