@@ -340,8 +340,15 @@ public class PauseControllerSFXTest : MonoBehaviour
                     anim.enabled = true;
                 }
             }
-            // The slow record is dropped without restoring speeds, so states slowed before the
-            // pause keep their slowed speed afterwards.
+            _vPauseAnimations.Clear();
+            // Slowed states get their recorded speeds back before the slow record is dropped.
+            foreach (CSlowAnimeState slow_anim_state in _vSlowAnimations)
+            {
+                if (slow_anim_state.pAnimetionState)
+                {
+                    slow_anim_state.pAnimetionState.speed = slow_anim_state.fSpeed;
+                }
+            }
             _vSlowAnimations.Clear();
 
             Animation[] anims = FindObjectsOfType(typeof(Animation)) as Animation[];
