@@ -172,6 +172,15 @@ public class GhostTrail : MonoBehaviour
             }
 
             m_MainColor = new Color[m_iPartNum][];
+            for (int j = 0; j < m_iPartNum; ++j)
+            {
+                Material[] mats = GhostObjs[0].SkinnedMeshes[j].materials;
+                m_MainColor[j] = new Color[mats.Length];
+                for (int k = 0; k < mats.Length; ++k)
+                {
+                    m_MainColor[j][k] = mats[k].GetColor("_TintColor");
+                }
+            }
 
             // Maps every bone name under this object's "Reference" to its live transform;
             // duplicate names keep the last one visited.
@@ -230,7 +239,7 @@ public class GhostTrail : MonoBehaviour
                 for (int i = 0; i < MaxGameObjPreCached; ++i)
                 {
                     float fTimer = GhostObjs[i].GhostAliveTimer;
-                    if (fTimer > fMax)
+                    if (GhostObjs[i].GhostObj.activeSelf == true && fTimer > fMax)
                     {
                         iIndex = i;
                         fMax = fTimer;
@@ -428,7 +437,7 @@ public class GhostTrail : MonoBehaviour
 
     public void Play(GhostGenParam param)
     {
-        if (m_bInit == false)
+        if (m_bInit == false && GhostContainer == null)
         {
             // Play calls Init with false, so a ghost set up this way always uses the non-female
             // avatar resource.
