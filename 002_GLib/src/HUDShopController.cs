@@ -422,9 +422,8 @@ public class HUDShopController : MonoBehaviour
 		CUICommon.DrawLabel(m_rItemTip,pEntry.m_sTip,"SmallcaseTip");
 		if(isSelected)
 		{
-			// Parts 0 to 2 show an Equip button, others a Use button; _EquipItem still acts only
-			// on part 0.
-			if(pEntry.m_iPart<3)
+			// Part 0 shows an Equip button, others a Use button; _EquipItem acts only on part 0.
+			if(pEntry.m_iPart<1)
 			{
 				if(GUI.Button(m_rLButton,string.Empty,"EquipBtn"))
 				{
