@@ -207,6 +207,18 @@ public class HUDWaveClear : MonoBehaviour
                 {
                     waveNumberRect[0].x = waveClearRect.x + 45 + waveHeadWidth * 1.5f;
                 }
+                else if (MutiLanguage.GetCurLanguage() == "JP")
+                {
+                    waveNumberRect[0].x = waveClearRect.x + 70 + waveHeadWidth * 1.5f;
+                }
+                else if (MutiLanguage.GetCurLanguage() == "DE")
+                {
+                    waveNumberRect[0].x = waveClearRect.x + 50 + waveHeadWidth * 1.5f;
+                }
+                else if (MutiLanguage.GetCurLanguage() == "FR")
+                {
+                    waveNumberRect[0].x = waveClearRect.x + 78 + waveHeadWidth * 1.5f;
+                }
                 else
                 {
                     waveNumberRect[0].x = waveClearRect.x + waveHeadWidth * 1.5f;
