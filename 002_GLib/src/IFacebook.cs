@@ -157,7 +157,7 @@ public class IFacebook : MonoBehaviour
                 {
                     if (friendInfo.GetField("uid").IsNumber())
                     {
-                        data.Add(friendInfo.GetField("uid").n.ToString());
+                        data.Add(new GLib.GUtJsSerializeRead(friendInfo).ReadLong("uid", 0).ToString());
                     }
                     else
                     {
