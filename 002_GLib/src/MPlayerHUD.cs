@@ -146,7 +146,10 @@ public class MPlayerHUD : MonoBehaviour
 			// once; the early return keeps the HUD from drawing over the loading image.
 			if( !WaitForExist )
 			{
-				m_PC.m_AchievementCheck.SaveAchievementPercent();
+				if( m_PC != null )
+				{
+					m_PC.m_AchievementCheck.SaveAchievementPercent();
+				}
 					
 				MPlayerPrefab.SetString( "NextLoadingPage", BackScene );
 				
