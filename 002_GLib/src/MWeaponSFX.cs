@@ -30,9 +30,9 @@ public class MWeaponSFX : MonoBehaviour {
 		string tagTrailDummy = "trail_dummy";
 		if(bMixed)
 			tagTrailDummy = "mixed_trail_dummy";
-		// Searches the whole scene for a tagged object, not just children. With no match, nothing
+		// Searches this weapon's own hierarchy for a tagged object. With no match, nothing
 		// is attached.
-		GameObject objTrailDummy = GameObject.FindGameObjectWithTag(tagTrailDummy);
+		GameObject objTrailDummy = FindChildWithTag(tagTrailDummy);
 		if(objTrailDummy)
 		{
 			objDragAtk = (GameObject)Instantiate(dragAtkPrefab);
@@ -41,5 +41,15 @@ public class MWeaponSFX : MonoBehaviour {
 				objDragAtk.transform.parent = objTrailDummy.transform;
 			}
 		}
+	}
+
+	private GameObject FindChildWithTag(string tag)
+	{
+		foreach(Transform t in GetComponentsInChildren<Transform>(true))
+		{
+			if(t.CompareTag(tag))
+				return t.gameObject;
+		}
+		return null;
 	}
 }

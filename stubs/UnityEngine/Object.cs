@@ -234,6 +234,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_GO; } }
         public Transform transform { get { return m_GO.m_Transform; } }
         public string tag { get { return m_GO.tag; } set { m_GO.tag = value; } }
+        public bool CompareTag(string tag) { return m_GO.tag == tag; }
 
         internal static Type FindType(string name)
         {
