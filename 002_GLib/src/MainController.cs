@@ -300,6 +300,7 @@ class MainController : MonoBehaviour
 					pFightingRecord.iScene_Level = MPlayerPrefab.GetInt("Selected_Multiplayer_Level", 1);
 					pFightingRecord.iScene_StartOnslaught = MPlayerPrefab.GetInt("Selected_Multiplayer_Onslaught", 1);
 					pFightingRecord.iScene_StartWave = MPlayerPrefab.GetInt("Selected_Multiplayer_Wave", 1);
+					pFightingRecord.iScene_Onslaught = pFightingRecord.iScene_StartOnslaught;
 					pFightingRecord.iScene_Wave = pFightingRecord.iScene_StartWave;
 				}
 				else if (MPlayerPrefab.GetInt("Selected_Continue", 0) > 0) {
@@ -826,6 +827,8 @@ class MainController : MonoBehaviour
 		if (pvp && sound.ToLower().Contains("bossmusic"))
 		{
 			StartCoroutine(PvpRoutine(go = CreatePvpEnemy(pvpSerial)));
+			if (go == null)
+				return;
 		}
 		else
 		{
