@@ -104,9 +104,10 @@ public class MainPage : MonoBehaviour
             // Strips the time of day and adds one day, giving the next UTC+8 midnight. Example:
             // 13:30 UTC is 21:30 UTC+8, so this yields 00:00 of the next UTC+8 day.
             DateTime dtUTC8Midnight = dtUTC8.Subtract(dtUTC8.TimeOfDay).AddDays(1);
-            // Six hours before that midnight is 18:00 UTC+8, which is 10:00 UTC. The value still
-            // carries the UTC kind, so ToLocalTime below converts it correctly to device time.
-            DateTime dtPvpFinishAtLocalTime = dtUTC8Midnight.AddHours(-6);
+            // Six hours before that midnight is 18:00 UTC+8; taking off the eight-hour shift gives
+            // 10:00 UTC. The value carries the UTC kind, so ToLocalTime below converts it to device
+            // time.
+            DateTime dtPvpFinishAtLocalTime = dtUTC8Midnight.AddHours(-6).AddHours(-8);
             LocalNotificationManager.Send(30008, CommonData.UIContent(30008), dtPvpFinishAtLocalTime.ToLocalTime());
         }
 
