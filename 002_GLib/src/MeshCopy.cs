@@ -26,7 +26,7 @@ public class MeshCopy : MonoBehaviour
         System.Collections.Generic.List<Matrix4x4> matrices = new System.Collections.Generic.List<Matrix4x4>();
         for (int i = 0; i < boneList.Count; i++)
         {
-            matrices.Add(boneList[i].worldToLocalMatrix * transform.worldToLocalMatrix);
+            matrices.Add(boneList[i].worldToLocalMatrix * transform.localToWorldMatrix);
         }
         x.sharedMesh.bindposes = matrices.ToArray();
         x.sharedMesh.boneWeights = s.sharedMesh.boneWeights;
