@@ -123,9 +123,9 @@ public class MonsterEnterTable : GUtTableLoader
 	
 	public MonsterEnterBatchData GetMonsterEnterData(int wave_num, int batch_num)
 	{
-		// Only the upper bounds are checked; a wave or batch of 0 or less, or a wave with no rows,
+		// Only the upper bounds and waves with no rows are checked; a wave or batch of 0 or less
 		// makes the lookup throw.
-		if(wave_num > m_vWaveData.Length)
+		if(wave_num > m_vWaveData.Length || m_vWaveData[wave_num-1] == null)
 			return null;
 		
 		if(batch_num > m_vWaveData[wave_num-1].m_vBatch.Count)
