@@ -148,7 +148,7 @@ class NPCAnimation : AnimationHandler
 		}
 
 		// 卡住上下落地的碰撞
-		if(pNpcController.IsJumping() && lastJump.time > landBounceTime) {
+		if(pNpcController.IsJumping() && lastJump && lastJump.time > landBounceTime) {
 			lastJump.speed = 0f;
 		}
 
