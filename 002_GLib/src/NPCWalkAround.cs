@@ -130,7 +130,18 @@ class NPCWalkAround : MonoBehaviour {
 		if (bMoving && !bLockMove) {
 			// Inside FixedUpdate, Time.deltaTime is the fixed step. At the default 0.3 speed and a
 			// 0.02 s step, that is 0.006 units per step.
-			_ExecuteMove(bBackToPosition, fCurRealSpeed * Time.deltaTime);
+			if (bBackToPosition) {
+				Vector3 backDir = BackPostion - transform.position;
+				backDir.y = 0.0f;
+				Vector3 backMove = backDir.normalized * (fCurRealSpeed * Time.deltaTime);
+				if (pCharController) {
+					pCharController.Move(backMove);
+				} else {
+					transform.position += backMove;
+				}
+			} else {
+				_ExecuteMove(false, fCurRealSpeed * Time.deltaTime);
+			}
         }
 
 		// 不在动作范围中
