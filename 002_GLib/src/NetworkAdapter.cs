@@ -136,7 +136,7 @@ public class NetworkAdapter: CDaemon<NetworkAdapter>
 			}
 		}
 		
-		socket = new UdpClient();
+		socket = new UdpClient(0);
 		socket.BeginReceive(ServerCallback, null);
 		
 		Network.InitializeServer(connections, networkPort = GetFreePort(), false);
@@ -216,11 +216,12 @@ public class NetworkAdapter: CDaemon<NetworkAdapter>
 		catch (Exception e)
 		{
 			//from Win 10 socket fix
-			if (e is ObjectDisposedException || e is SocketException)
+			if (e is ObjectDisposedException)
 				return;
-			Debug.LogException(e);
+			if (!(e is SocketException))
+				Debug.LogException(e);
 		}
-		// Re-arms the receive. Disposed or socket errors return early and end the loop.
+		// Re-arms the receive. Disposed errors return early and end the loop.
 		socket.BeginReceive(ServerCallback, result.AsyncState);
 	}
 #endregion 
@@ -305,9 +306,10 @@ public class NetworkAdapter: CDaemon<NetworkAdapter>
 		catch (Exception e)
 		{
 			//from Win 10 socket fix
-			if (e is ObjectDisposedException || e is SocketException)
+			if (e is ObjectDisposedException)
 				return;
-			Debug.LogException(e);
+			if (!(e is SocketException))
+				Debug.LogException(e);
 		}
 		socket.BeginReceive(ClientCallback, result.AsyncState);
 	}
@@ -346,9 +348,10 @@ public class NetworkAdapter: CDaemon<NetworkAdapter>
 		catch (Exception e)
 		{
 			//from Win 10 socket fix
-			if (e is ObjectDisposedException || e is SocketException)
+			if (e is ObjectDisposedException)
 				return;
-			Debug.LogException(e);
+			if (!(e is SocketException))
+				Debug.LogException(e);
 		}
 		socket.BeginReceive(PeerCallback, result.AsyncState);
 	}
