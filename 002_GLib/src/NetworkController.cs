@@ -391,10 +391,6 @@ public class NetworkController : MonoBehaviour {
   /// dropped.
   /// </summary>
   void OnFailedToConnect(NetworkConnectionError error) {
-    Destroy(gameObject);
-    LoadingPage.m_bBlock = false;
-    CommonData.LoadScene("MainPage");
-
     Debug.Log(string.Format("NetworkConnectionError: {0}", error));
     if (lastHost != null && error != NetworkConnectionError.NoError) {
       var proxy = new CJsonValue(lastHost.comment).Get<string>("proxy").Split(':');
@@ -411,10 +407,16 @@ public class NetworkController : MonoBehaviour {
       else {
         lastHost = null;
         guiHandler = null;
+        Destroy(gameObject);
+        LoadingPage.m_bBlock = false;
+        CommonData.LoadScene("MainPage");
       }
     }
     else {
       guiHandler = null;
+      Destroy(gameObject);
+      LoadingPage.m_bBlock = false;
+      CommonData.LoadScene("MainPage");
     }
     connecting = false;
   }
