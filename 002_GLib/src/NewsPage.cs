@@ -78,9 +78,9 @@ public class NewsPage : MonoBehaviour
         {
             return;
         }
-        // Detaching each child with parent = null shrinks childCount at once, so this forward loop
-        // steps past the sibling that moves into slot i; some rows may survive one clear.
-        for (int i = 0; i < dragPointParent.transform.childCount; ++i)
+        // Detaching each child with parent = null shrinks childCount at once, so this loop runs
+        // backward and no unvisited sibling shifts into an already visited slot.
+        for (int i = dragPointParent.transform.childCount - 1; i >= 0; --i)
         {
             Transform child = dragPointParent.transform.GetChild(i);
             if (child == null)
