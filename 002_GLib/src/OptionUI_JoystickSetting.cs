@@ -64,6 +64,8 @@ public class OptionUI_JoystickSetting : MonoBehaviour
 		
         if(GUI.Button(r, name))
         {
+            StopAllCoroutines();
+            UpdateJoystickName();
             StartCoroutine(_GetJoystickButtonDown(key));
         }
     }
@@ -113,6 +115,8 @@ public class OptionUI_JoystickSetting : MonoBehaviour
 		m_bShowSetting = bShow;
 		if (bShow)
 			UpdateJoystickName();
+		else
+			StopAllCoroutines();
 	}
 	
 	void UpdateJoystickName()
@@ -174,8 +178,8 @@ public class OptionUI_JoystickSetting : MonoBehaviour
 	
 	/// <summary>
 	/// Shows a waiting label on the chosen action, then polls until any gamepad button is pressed.
-	/// It binds that button to the action and shows its name. There is no timeout, so the loop ends
-	/// only on a press.
+	/// It binds that button to the action and shows its name. There is no timeout; the loop ends on
+	/// a press, or is stopped when another action is clicked or the panel closes.
 	/// </summary>
 	IEnumerator _GetJoystickButtonDown(CGamePadController.EKeyMap key)
 	{
