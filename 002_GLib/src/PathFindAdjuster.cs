@@ -83,14 +83,17 @@ public class PathFindAdjuster
 			}
 			
 			// A span overlapping the previous one but reaching further trims the previous span to
-			// end where this one starts, so spans stay ordered and never overlap.
+			// end where this one starts, when that shorter line is clear, so spans stay ordered and never overlap.
+			int p0 = m_InfoList[m_CombineInfoList[m_CombineInfoList.Count - 1].m_StInfoIndex].m_Node.m_iIndexInList;
+			int p1 = m_InfoList[info.m_StInfoIndex].m_Node.m_iIndexInList;
 			if (info.m_StInfoIndex < m_CombineInfoList[m_CombineInfoList.Count - 1].m_EdInfoIndex &&
-			    info.m_EdInfoIndex > m_CombineInfoList[m_CombineInfoList.Count - 1].m_EdInfoIndex)
+			    info.m_EdInfoIndex > m_CombineInfoList[m_CombineInfoList.Count - 1].m_EdInfoIndex &&
+			    !m_Data.HaveObstacle(m_Data.GetRow(p0), m_Data.GetCol(p0), m_Data.GetRow(p1), m_Data.GetCol(p1)))
 			{
 				m_CombineInfoList[m_CombineInfoList.Count - 1].m_EdInfoIndex = info.m_StInfoIndex;
 				m_CombineInfoList.Add(info);
 			}
-			else if (info.m_StInfoIndex > m_CombineInfoList[m_CombineInfoList.Count - 1].m_EdInfoIndex)
+			else if (info.m_StInfoIndex >= m_CombineInfoList[m_CombineInfoList.Count - 1].m_EdInfoIndex)
 			{
 				m_CombineInfoList.Add(info);
 			}
