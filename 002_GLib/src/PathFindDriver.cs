@@ -218,7 +218,7 @@ public class PathFindGridScanner
                         {
                             // Converts a cell counted from the low x/z corner into the reversed
                             // list order used by m_arRectList.
-                            int index = m_arRectList.Count - ((iy + 1) * m_iGridSizeX + ix + 1);
+                            int index = m_arRectList.Count - (iy * m_iGridSizeX + ix + 1);
                             m_arObstacleIndex.Add(index);
                         }
                     }
@@ -400,7 +400,7 @@ public class PathFindGridScanner
                 {
                     if (this._ObstacleRayTest(boxCollider, ix, iy))
                     {
-                        int index = m_arRectList.Count - ((iy + 1) * m_iGridSizeX + ix + 1);
+                        int index = m_arRectList.Count - (iy * m_iGridSizeX + ix + 1);
                         obstacle_grid.Add(index);
                     }
                 }
@@ -532,7 +532,7 @@ public class PathFindData
             return -1;
         }
         // Rows count down from the high x edge. With the default grid, posX = 9.9 gives (19.9 /
-        // 0.167) = 119, so row 0. A position exactly on xMin gives SizeX, which is off the grid.
+        // 0.167) = 119, so row 0. A position exactly on xMin gives SizeX - 1, the last row.
         return m_iSizeX - 1 - (int)((posX - m_RECT.xMin) / m_NodePreSizeX);
     }
 
@@ -719,11 +719,13 @@ public class PathFindData
         //Get obstacle grid
         for (int i = 0; i < scanner.m_arObstacleList.Count; ++i)
         {
-            int x_s = GetRowByPositionX(scanner.m_arObstacleList[i].xMin);
+            // Off the grid both lookups give -1, which serves as the high end but not the low one,
+            // so the low x and z edges are clamped to the grid, though never past the high edges.
+            int x_s = GetRowByPositionX(Mathf.Min(Mathf.Max(scanner.m_arObstacleList[i].xMin, m_RECT.xMin), scanner.m_arObstacleList[i].xMax));
             int z_s = GetColByPositionZ(scanner.m_arObstacleList[i].yMin);
             int x_e = GetRowByPositionX(scanner.m_arObstacleList[i].xMax);
             // The scanner's rect y is its upper z edge, so the lower edge is y - height.
-            int z_e = GetColByPositionZ(scanner.m_arObstacleList[i].yMin + scanner.m_arObstacleList[i].height * -1);
+            int z_e = GetColByPositionZ(Mathf.Min(Mathf.Max(scanner.m_arObstacleList[i].yMin + scanner.m_arObstacleList[i].height * -1, m_RECT.yMin), scanner.m_arObstacleList[i].yMin));
             EnableObstacle(x_s, z_s, x_e, z_e, true);
         }
 
@@ -733,8 +735,8 @@ public class PathFindData
             // Rows and cols run opposite to world x and z, so x + radius gives the smaller row.
             int x_min = GetRowByPositionX(scanner.m_arSphereObstacleList[i].x + rangle);
             int z_min = GetColByPositionZ(scanner.m_arSphereObstacleList[i].z + rangle);
-            int x_max = GetRowByPositionX(scanner.m_arSphereObstacleList[i].x - rangle);
-            int z_max = GetColByPositionZ(scanner.m_arSphereObstacleList[i].z - rangle);
+            int x_max = GetRowByPositionX(Mathf.Max(scanner.m_arSphereObstacleList[i].x - rangle, m_RECT.xMin));
+            int z_max = GetColByPositionZ(Mathf.Max(scanner.m_arSphereObstacleList[i].z - rangle, m_RECT.yMin));
 
             Vector3 shpere_center = new Vector3(scanner.m_arSphereObstacleList[i].x, 0, scanner.m_arSphereObstacleList[i].z);
             float range = scanner.m_arSphereObstacleList[i].y;
