@@ -34,7 +34,7 @@ public class CPoseRateEntry : GUtTableEntry
 		m_sPoseName = sRow[1].Replace("\"", string.Empty);
         m_iAttackRate = int.Parse(sRow[2]);
         m_iPenetrateRate = int.Parse(sRow[3]);
-        m_fHitBackDistance = float.Parse(sRow[4]);
+        m_fHitBackDistance = float.Parse(sRow[4], System.Globalization.CultureInfo.InvariantCulture);
     }
 }
 public class CPoseRateTable : GUtTableLoader
