@@ -649,7 +649,7 @@ public class QuestPage : MonoBehaviour
         string[] splitSplit = label.m_CustomStyle.font.name.Split('_');
         if(splitSplit.Length >= 2)
         {
-            if(curFontName == "arial")
+            if(curFontName == "0_ENG")
                 label.m_CustomStyle.font = Resources.Load("Font/" + curFontName + "_" + splitSplit[splitSplit.Length-1]) as Font;
             else
                 label.m_CustomStyle.font = Resources.Load("Font/" + curFontName) as Font;
