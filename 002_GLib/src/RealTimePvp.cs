@@ -29,6 +29,8 @@ public class RealTimePvp : CDaemon<RealTimePvp>
 
     static Dictionary<string, Room> roomList;
 
+    Action<string, NetworkMessageInfo> lobbyMsgHandler;
+
     public static Dictionary<string, Room> RoomList
     {
         get
@@ -70,7 +72,10 @@ public class RealTimePvp : CDaemon<RealTimePvp>
 
         if (guestJoinRoom != null)
         {
-            PvpController.Instance.remoteMessageHandler += (json, networkMessageInfo) =>
+            if (lobbyMsgHandler != null)
+                PvpController.Instance.remoteMessageHandler -= lobbyMsgHandler;
+
+            lobbyMsgHandler = (json, networkMessageInfo) =>
             {
                 var node = CJsonValue.Parse(json);
 
@@ -86,6 +91,7 @@ public class RealTimePvp : CDaemon<RealTimePvp>
                     });
                 }
             };
+            PvpController.Instance.remoteMessageHandler += lobbyMsgHandler;
 
 
             NetworkController.Instance.registerHost = false;
@@ -219,7 +225,13 @@ public class RealTimePvp : CDaemon<RealTimePvp>
             
             udpServer.BeginReceive(result =>
             {
-                clientRequestData = udpServer.EndReceive(result, ref clientEndPoint);
+                try
+                {
+                    clientRequestData = udpServer.EndReceive(result, ref clientEndPoint);
+                }
+                catch (ObjectDisposedException) { }
+                // A reset reported after a reply to a closed port only re-arms the receive.
+                catch (SocketException) { clientRequestData = new byte[0]; }
 
             }, null);
 
@@ -273,13 +285,19 @@ public class RealTimePvp : CDaemon<RealTimePvp>
 
             socket.BeginReceive(result =>
             {
-                recvData = socket.EndReceive(result, ref serverEndPoint);
+                try
+                {
+                    recvData = socket.EndReceive(result, ref serverEndPoint);
+                }
+                catch (ObjectDisposedException) { }
+                // A reset reported after a query to a closed port only re-arms the receive.
+                catch (SocketException) { recvData = new byte[0]; }
             }, null);
             
             while (recvData == null && manualMatch)
                 yield return null;
 
-            if (recvData != null)
+            if (recvData != null && recvData.Length > 0)
             {
                 var recvText = Encoding.UTF8.GetString(recvData);
                 var hostData = HostDataHelper.JsonToHostData(recvText);
