@@ -224,7 +224,7 @@ public class ScorePage : MonoBehaviour {
 		string[] fontNames = label.m_CustomStyle.font.name.Split('_');
 		if(fontNames.Length >=2 )
 		{
-			if(curCountry == "arial")
+			if(curCountry == "0_ENG")
 				label.m_CustomStyle.font = Resources.Load("Font/" + curCountry + "_" + fontNames[fontNames.Length - 1]) as Font;
 			else
 				label.m_CustomStyle.font = Resources.Load("Font/" + curCountry) as Font;
