@@ -215,7 +215,7 @@ class SuperCharAnimationOnlyHuman : AnimationHandler
                 GetComponent<Animation>().CrossFade(anim_wait);
         }
 		
-        if(marioController.IsJumping())
+        if(marioController.IsJumping() && lastJump != null)
         {
             // Past landBounceTime the jump clip is held on its current frame, speed 0, until
             // DidLand sets it back to 1.
@@ -295,7 +295,8 @@ class SuperCharAnimationOnlyHuman : AnimationHandler
     // 착지
     void DidLand()
     {
-        lastJump.speed = 1f;
+        if(lastJump != null)
+            lastJump.speed = 1f;
     }
 
     void OnEventAttackPoint(AnimationEvent evt)
