@@ -35,14 +35,14 @@ internal class SuperCorpseAnimation : MonoBehaviour {
 		// OnAttackFlush to sibling components.
 		newEvent.time = 0.7f;
 		newEvent.functionName = "OnEventAttack";
-		// AddEvent changes the shared clip asset, so each spawned corpse that runs Start adds
-		// another copy of this event.
-		GetComponent<Animation>()["mon_atk_000"].clip.AddEvent(newEvent);
+		// AddEvent changes the shared clip asset, so the event is only added when the clip does
+		// not already carry it.
+		AddEventOnce(GetComponent<Animation>()["mon_atk_000"].clip, newEvent);
 		
 		newEvent = new AnimationEvent();
 		newEvent.time = 0.7f;
 		newEvent.functionName = "OnEventAttack";
-		GetComponent<Animation>()["mon_atk_001"].clip.AddEvent(newEvent);
+		AddEventOnce(GetComponent<Animation>()["mon_atk_001"].clip, newEvent);
 		
 		
 		AnimationState animAtk000 = GetComponent<Animation>()["mon_atk_000"];
@@ -92,7 +92,17 @@ internal class SuperCorpseAnimation : MonoBehaviour {
 		newEventMove.functionName = "OnEventMoveEed";
 		// Each time the art-move clip reaches 2.0 s, the root is moved forward by the distance its
 		// APControl child has drifted.
-		GetComponent<Animation>()["mon_move_artmove"].clip.AddEvent(newEventMove);
+		AddEventOnce(GetComponent<Animation>()["mon_move_artmove"].clip, newEventMove);
+	}
+	
+	static void AddEventOnce(AnimationClip clip, AnimationEvent evt)
+	{
+		foreach (AnimationEvent existing in clip.events)
+		{
+			if (existing.functionName == evt.functionName && Mathf.Approximately(existing.time, evt.time))
+				return;
+		}
+		clip.AddEvent(evt);
 	}
 	
 	void OnEventMoveEed()
