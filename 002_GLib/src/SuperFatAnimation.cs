@@ -252,7 +252,9 @@ internal class SuperFatAnimation : MonoBehaviour {
 	
 	void OnEventAttackSkill()
 	{
-		SendMessage("OnFireSkillAll",SendMessageOptions.DontRequireReceiver);
+		// The jump reuses this clip, so its events only hit while the skill is active.
+		if(bAtkSkill)
+			SendMessage("OnFireSkillAll",SendMessageOptions.DontRequireReceiver);
 	}
 	
 	void OnEventAttackLast()
