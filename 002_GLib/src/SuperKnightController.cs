@@ -104,9 +104,9 @@ class SuperKnightController : MonoBehaviour {
 		// Choose target speed (only use the relevant one (airborne or grounded))
 		if(!grounded)curSmooth = curSmooth * 0.5f;
 			
-		// Speed eases toward stick deflection times speed. In the air, curSmooth is halved, so it
-		// eases half as fast.
-		moveSpeed = Mathf.Lerp (moveSpeed, UIdirection.magnitude * speed, curSmooth);
+		// Speed eases toward stick deflection times speed, plus 15%. In the air, curSmooth is
+		// halved, so it eases half as fast.
+		moveSpeed = Mathf.Lerp (moveSpeed, UIdirection.magnitude * speed * 1.15f, curSmooth);
 
 	}
 	
@@ -116,7 +116,6 @@ class SuperKnightController : MonoBehaviour {
 		
 		
 		UpdateSmoothedMovementDirection();
-		moveSpeed = moveSpeed * 1.15f;
 		//rush Update
 		rushUpdate();
 		
