@@ -352,11 +352,15 @@ public class UIDragPoint : UIBase {
 			}
 			int iMoveIndex = 0;
 			CalDragEndHValue(iSpeed, ref iMoveIndex);
-			// A flick that would not change the index starts no recovery at all.
+			// A flick that would not change the index snaps back to the current index.
 			if (iMoveIndex != m_iCurMoveHIndex)
 			{
 				// 进行快速滚动
 				ManualHDrag(m_iQuickHDragRecoverFrame, iSpeed);
+			}
+			else
+			{
+				ManualHDrag(m_iQuickHDragRecoverFrame, 0);
 			}
 			
 		}
