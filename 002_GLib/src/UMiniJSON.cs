@@ -366,6 +366,8 @@ public class CJsonHelper
 
                             sb.Append((char)Convert.ToInt32(sbUni.ToString(), 16));
                         }
+                        else
+                            sb.Append(ch);
                     }
                     else
                         sb.Append(ch);
