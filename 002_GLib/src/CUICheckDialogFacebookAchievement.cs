@@ -380,9 +380,7 @@ public class CUICheckDialogFacebookAchievement : MonoBehaviour
 		{
 			if( m_pTextFieldStyle == null )
 			{
-				// This assigns the skin's shared label style rather than a copy, so the font,
-				// background and offset set here apply to every GUI.skin.label in the same skin.
-				m_pTextFieldStyle = GUI.skin.label;
+				m_pTextFieldStyle = new GUIStyle(GUI.skin.label);
 				m_pTextFieldStyle.font = CUICommon.GetFont( "0_ENG_1" );
 				m_pTextFieldStyle.normal.background = (Texture2D)m_tTextField;
 				m_pTextFieldStyle.contentOffset = new Vector2( 5,0);
