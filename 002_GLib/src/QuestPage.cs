@@ -131,7 +131,7 @@ public class QuestPage : MonoBehaviour
         if (goListPoint == null)
             return;
 
-        for (int i = 0; i < goListPoint.transform.childCount; ++i)
+        for (int i = goListPoint.transform.childCount - 1; i >= 0; --i)
         {
             Transform tfChild = goListPoint.transform.GetChild(i);
             if(tfChild == null)
