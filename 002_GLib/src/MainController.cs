@@ -1380,7 +1380,7 @@ class MainController : MonoBehaviour
 		
 		// A batch time of 0 is raised to half a second, so the first batch is not spawned on the
 		// very first frame.
-		if(nextBatchData.m_fTime == 0) {
+		if(nextBatchData != null && nextBatchData.m_fTime == 0) {
 			nextBatchData.m_fTime = 0.5f;
 		}
 		
