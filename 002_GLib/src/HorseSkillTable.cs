@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class HorseSkillEntry:GUtTableEntry
 {
@@ -13,9 +14,9 @@ public class HorseSkillEntry:GUtTableEntry
 	public override void _Update(string[] sRow)
 	{
 		m_iHorseID = int.Parse(sRow[0]);
-		m_fAtkRange = float.Parse(sRow[1]);
-		m_fHitFactor = float.Parse(sRow[2]);
-		m_fRushFactor = float.Parse(sRow[3]);
+		m_fAtkRange = float.Parse(sRow[1], CultureInfo.InvariantCulture);
+		m_fHitFactor = float.Parse(sRow[2], CultureInfo.InvariantCulture);
+		m_fRushFactor = float.Parse(sRow[3], CultureInfo.InvariantCulture);
 		m_sUniqueSFX = sRow[4];
 		m_sRunSFX = sRow[5];
 	}
