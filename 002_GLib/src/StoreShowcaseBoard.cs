@@ -132,8 +132,7 @@ public class StoreTableEntry : GUtTableEntry, IComparable
 	public int m_iOriginalNums;
 
 	/// <summary>
-	/// Expects at least 12 columns; int.Parse and float.Parse throw on missing or non-numeric cells
-	/// and use the current culture.
+	/// Expects at least 12 columns; int.Parse and float.Parse throw on missing or non-numeric cells.
 	/// </summary>
 	public override void _Update(string[] sRow)
 	{
@@ -145,10 +144,10 @@ public class StoreTableEntry : GUtTableEntry, IComparable
 		m_iNums = int.Parse(sRow[5]);
 		m_iOrderID = int.Parse(sRow[6]);
 		m_iMoneyType = int.Parse(sRow[7]);
-		m_fCost = float.Parse(sRow[8]);
+		m_fCost = float.Parse(sRow[8], System.Globalization.CultureInfo.InvariantCulture);
 		m_iState = int.Parse(sRow[9]);
 		m_iEnable = int.Parse(sRow[10]);
-		m_fOriginalCost = float.Parse(sRow[11]);
+		m_fOriginalCost = float.Parse(sRow[11], System.Globalization.CultureInfo.InvariantCulture);
 		// For bank rows (type 5) the original-count field takes column 11 truncated to int instead
 		// of the stock column.
 		m_iOriginalNums = ((m_iType != 5) ? m_iNums : ((int)m_fOriginalCost));
