@@ -13,7 +13,7 @@ public class AISummonEntry : GUtTableEntry
 	// 0 SummonID, 1 Time f (s), 2 Inside (0/1), 3 MonsterID, 4 MonsterAI, 5 Number
 	public override void _Update(string[] sRow)
 	{
-		m_fTime			= float.Parse(sRow[1]);
+		m_fTime			= float.Parse(sRow[1], System.Globalization.CultureInfo.InvariantCulture);
 		m_bInside		= int.Parse(sRow[2]) != 0;
 		m_iMonsterID	= int.Parse(sRow[3]);
 		m_iMonsterAI	= int.Parse(sRow[4]);
