@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class MonsterArtEntry : GUtTableEntry
 {
@@ -21,10 +22,10 @@ public class MonsterArtEntry : GUtTableEntry
 		// in _MakeEntry.
 		m_sModel			= sRow[0].Replace("\"", string.Empty);
 		m_iWeaponType		= int.Parse(sRow[1]);
-		m_fDeadTime			= float.Parse(sRow[2]);
-		m_fHitBackDistance	= float.Parse(sRow[3]);
-		m_fHitBackTime		= float.Parse(sRow[4]);
-		m_fArtMoveSpeed		= float.Parse(sRow[5]);
+		m_fDeadTime			= float.Parse(sRow[2], CultureInfo.InvariantCulture);
+		m_fHitBackDistance	= float.Parse(sRow[3], CultureInfo.InvariantCulture);
+		m_fHitBackTime		= float.Parse(sRow[4], CultureInfo.InvariantCulture);
+		m_fArtMoveSpeed		= float.Parse(sRow[5], CultureInfo.InvariantCulture);
 	}
 }
 
