@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 // The condition columns that behaviours and state changes share: a row applies while the HP rate
 // (0-100) and the distance to the target lie inside its inclusive ranges.
@@ -26,8 +27,8 @@ public class AIConditionEntry : GUtTableEntry
 	{
 		m_iHPMin	= int.Parse(sRow[1]);
 		m_iHPMax	= int.Parse(sRow[2]);
-		m_fDistMin	= float.Parse(sRow[3]);
-		m_fDistMax	= float.Parse(sRow[4]);
+		m_fDistMin	= float.Parse(sRow[3], CultureInfo.InvariantCulture);
+		m_fDistMax	= float.Parse(sRow[4], CultureInfo.InvariantCulture);
 		m_iFirst	= int.Parse(sRow[5]);
 	}
 }
@@ -47,9 +48,9 @@ public class AIBehaviorEntry : AIConditionEntry
 	public override void _Update(string[] sRow)
 	{
 		_UpdateCondition(sRow);
-		m_fCDTime			= float.Parse(sRow[6]);
-		m_fGoBack			= float.Parse(sRow[7]);
-		m_fAttackRangeParam	= float.Parse(sRow[8]);
+		m_fCDTime			= float.Parse(sRow[6], CultureInfo.InvariantCulture);
+		m_fGoBack			= float.Parse(sRow[7], CultureInfo.InvariantCulture);
+		m_fAttackRangeParam	= float.Parse(sRow[8], CultureInfo.InvariantCulture);
 		for( int i = 9; i < sRow.Length; ++i )
 		{
 			if( sRow[i].Length == 0 ) break;
