@@ -21,7 +21,7 @@ public class CArenaRewardEntry : GUtTableEntry
 		m_iDifficulty = int.Parse(sRow[2]);
 		// The table stores a percentage, kept as is (150 stays 150): the menus show it with "%" and the
 		// fight divides Arena_Bonus by 100.
-		m_fGoldPercentage = float.Parse(sRow[3]);
+		m_fGoldPercentage = float.Parse(sRow[3], System.Globalization.CultureInfo.InvariantCulture);
 		
 		// The loader must set m_fnCallback before _Update runs; _MakeEntry does this.
 		m_fnCallback(this);
