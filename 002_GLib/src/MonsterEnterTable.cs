@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class MonsterEnterEntry : GUtTableEntry
@@ -34,15 +35,15 @@ public class MonsterEnterEntry : GUtTableEntry
 		m_iTime				= int.Parse(sRow[5]);
 		m_iAI				= int.Parse(sRow[6]); 
 		m_iEnterType		= int.Parse(sRow[7]);
-		m_fRMin				= float.Parse(sRow[8]);
-		m_fRMax				= float.Parse(sRow[9]);
-		m_EnterRect.x		= float.Parse(sRow[10]);
-		m_EnterRect.y		= float.Parse(sRow[11]);
+		m_fRMin				= float.Parse(sRow[8], CultureInfo.InvariantCulture);
+		m_fRMax				= float.Parse(sRow[9], CultureInfo.InvariantCulture);
+		m_EnterRect.x		= float.Parse(sRow[10], CultureInfo.InvariantCulture);
+		m_EnterRect.y		= float.Parse(sRow[11], CultureInfo.InvariantCulture);
 		// Columns 12 and 13 are far corner coordinates, turned into size; x 2 with column 12 at 5
 		// gives width 3. A far corner below the near one gives negative size.
-		m_EnterRect.width	= float.Parse(sRow[12])-m_EnterRect.x;
-		m_EnterRect.height	= float.Parse(sRow[13])-m_EnterRect.y;
-		m_fPopRate			= float.Parse(sRow[14]);
+		m_EnterRect.width	= float.Parse(sRow[12], CultureInfo.InvariantCulture)-m_EnterRect.x;
+		m_EnterRect.height	= float.Parse(sRow[13], CultureInfo.InvariantCulture)-m_EnterRect.y;
+		m_fPopRate			= float.Parse(sRow[14], CultureInfo.InvariantCulture);
 		m_iOnStage			= int.Parse(sRow[15]);
 		m_sSound			= sRow[16];
 	}
