@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using UnityEngine;
@@ -187,9 +188,9 @@ public class CUIHtml
 						while (reader.MoveToNextAttribute())
 						{
 							if (reader.Name.ToLower() == "x")
-								x = (float)Convert.ToDouble(reader.Value);
+								x = (float)Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
 							else if (reader.Name.ToLower() == "y")
-								y = (float)Convert.ToDouble(reader.Value);
+								y = (float)Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
 						}
 						_Offset(x, y);
 					}
@@ -200,7 +201,7 @@ public class CUIHtml
 						{
 							if (reader.Name.ToLower() == "px")
 							{
-								px = (float)Convert.ToDouble(reader.Value);
+								px = (float)Convert.ToDouble(reader.Value, CultureInfo.InvariantCulture);
 							}
 						}
 						_Space(px);
