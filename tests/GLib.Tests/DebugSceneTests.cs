@@ -28,6 +28,8 @@ public class DebugSceneTests
             for (float t = 0; t <= 1; t += 0.02f)
                 Assert.False(finder.CheckObstacle(Vector3.Lerp(machine.m_ResList[i - 1], machine.m_ResList[i], t)));
         Assert.True(finder.CheckObstacle(Vector3.zero));
+        Assert.True(finder.CheckObstacle(new Vector3(0, 0, -0.45f)));   // the box's own cells, not the next z row
+        Assert.False(finder.CheckObstacle(new Vector3(0, 0, 0.75f)));
     }
 
     [Fact]

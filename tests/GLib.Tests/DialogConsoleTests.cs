@@ -30,6 +30,19 @@ public class DialogConsoleTests
         Assert.Equal("LogoPage", Application.loadedLevelName);
     }
 
+    // A click callback that opens the next dialog, as the store's serial-number dialog does.
+    [Fact]
+    public void ADialogOpenedByAClickCallbackWaitsForItsOwnAnswer()
+    {
+        Game.Start("OptionPage");
+        bool? second = null;
+        CUICheckDialog.Popup("First", string.Empty, "OK", null, b => CUICheckDialog.Popup("Second", string.Empty, "OK", null, null, r => second = r));
+        Answer("OK");
+        Assert.Null(second);
+        Answer("OK");
+        Assert.True(second);
+    }
+
     [Fact]
     public void ArenaPromptPopsOncePerId()
     {

@@ -16,5 +16,9 @@ public class GamepadTests
 
         Program.Play(new StringReader("scene JoystickSetting\nclick 410 86\nkey JoystickButton5\n"));  // the attack row, then button 5
         Assert.Equal(CGamePadController.Button.JOY5, CDaemon<CGamePadController>.Instance.GetKey(CGamePadController.EKeyMap.EBUTTON_ATK));
+
+        Program.Play(new StringReader("click 410 86\nclick 410 182\nkey JoystickButton6\n"));  // the attack row, then the skill row
+        Assert.Equal(CGamePadController.Button.JOY6, CDaemon<CGamePadController>.Instance.GetKey(CGamePadController.EKeyMap.EBUTTON_SKILL));
+        Assert.Equal(CGamePadController.Button.JOY5, CDaemon<CGamePadController>.Instance.GetKey(CGamePadController.EKeyMap.EBUTTON_ATK));
     }
 }

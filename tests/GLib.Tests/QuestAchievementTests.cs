@@ -35,6 +35,9 @@ public class QuestAchievementTests
         Assert.Equal(gain[0] + 100, gain[9]);
         Assert.Equal(gain[0], gain[10]);
         Assert.Equal(1, Player.m_AchievementCheck.CompletedQuestSize);
+
+        AchievementCheck.ReassignQuest(1);                  // the next day's quests start from zero progress
+        Assert.Equal(0, MPlayerPrefab.GetInt("Quest_1001"));
     }
 
     [Fact]

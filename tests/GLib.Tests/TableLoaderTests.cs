@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 public class TableLoaderTests
@@ -28,5 +29,23 @@ public class TableLoaderTests
         var table = new CItemNameTable();
         table.ParseText("5,A，B,t\n");
         Assert.Equal("A，B", table.m_mapEntry[5].m_sName);
+    }
+
+    // The data files write decimals with a point, whatever the device's locale.
+    [Fact]
+    public void DecimalsReadTheSameUnderACommaLocale()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var table = new CPoseRateTable();
+            table.ParseText("1,pc_atk01,10000,10000,0.3\n");
+            Assert.Equal(0.3f, table.m_mapEntry["pc_atk01"].m_fHitBackDistance);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }
