@@ -872,13 +872,13 @@ public class StorePage : MonoBehaviour
             {
                 switch (money_type)
                 {
-                    case 1:
+                    case (int)PAYMENT_TYPE.ePaySilver:
                         syscontent = 100202;
                         break;
-                    case 3:
+                    case (int)PAYMENT_TYPE.ePayMoney:
                         syscontent = 100203;
                         break;
-                    case 4:
+                    case (int)PAYMENT_TYPE.ePayFriendPoint:
                         syscontent = 100204;
                         break;
                 }
