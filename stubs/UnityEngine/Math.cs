@@ -125,7 +125,7 @@ namespace UnityEngine
                 else
                 {
                     float m00 = 1f - 2f * (y * y + z * z), m20 = 2f * (x * z - w * y);
-                    ax = m12 < 0f ? (float)Math.PI / 2f : -(float)Math.PI / 2f; ay = (float)Math.Atan2(-m20, m00); az = 0f;
+                    ax = m12 < 0f ? Mathf.PI / 2f : -Mathf.PI / 2f; ay = (float)Math.Atan2(-m20, m00); az = 0f;
                 }
                 return new Vector3(Wrap360(ax * Mathf.Rad2Deg), Wrap360(ay * Mathf.Rad2Deg), Wrap360(az * Mathf.Rad2Deg));
             }
