@@ -7,10 +7,10 @@ namespace UnityEngine
 {
     public sealed class GUILayoutOption
     {
-        internal enum T { Width, Height, MinWidth, MaxWidth, MinHeight, MaxHeight }
-        internal readonly T type;
+        internal enum Type { Width, Height, MinWidth, MaxWidth, MinHeight, MaxHeight }
+        internal readonly Type type;
         internal readonly float value;
-        internal GUILayoutOption(T type, float value) { this.type = type; this.value = value; }
+        internal GUILayoutOption(Type type, float value) { this.type = type; this.value = value; }
     }
 
     public class GUILayout
@@ -67,7 +67,7 @@ namespace UnityEngine
             return content;
         }
 
-        static float Opt(GUILayoutOption[] o, GUILayoutOption.T t, float def)
+        static float Opt(GUILayoutOption[] o, GUILayoutOption.Type t, float def)
         {
             if (o != null) foreach (GUILayoutOption x in o) if (x != null && x.type == t) return x.value;
             return def;
@@ -75,8 +75,8 @@ namespace UnityEngine
 
         static float Clamp(float v, GUILayoutOption[] o, bool w)
         {
-            v = Math.Max(v, Opt(o, w ? GUILayoutOption.T.MinWidth : GUILayoutOption.T.MinHeight, float.MinValue));
-            return Math.Min(v, Opt(o, w ? GUILayoutOption.T.MaxWidth : GUILayoutOption.T.MaxHeight, float.MaxValue));
+            v = Math.Max(v, Opt(o, w ? GUILayoutOption.Type.MinWidth : GUILayoutOption.Type.MinHeight, float.MinValue));
+            return Math.Min(v, Opt(o, w ? GUILayoutOption.Type.MaxWidth : GUILayoutOption.Type.MaxHeight, float.MaxValue));
         }
 
         static Vector2 Next(Group p) { return p.V ? new Vector2(p.X, p.Cur) : new Vector2(p.Cur, p.Y); }
@@ -93,10 +93,10 @@ namespace UnityEngine
             Group p = Top;
             s = s ?? GUIStyle.none;
             Vector2 cs = fw >= 0 ? new Vector2(fw, fh) : s.CalcSize(c);
-            float w = Opt(o, GUILayoutOption.T.Width, -1);
+            float w = Opt(o, GUILayoutOption.Type.Width, -1);
             if (w < 0) w = stretch && p.V && s.stretchWidth && s.fixedWidth <= 0 && p.AW >= 0 ? Math.Max(p.AW, cs.x) : cs.x;
             w = Clamp(w, o, true);
-            float h = Opt(o, GUILayoutOption.T.Height, -1);
+            float h = Opt(o, GUILayoutOption.Type.Height, -1);
             if (h < 0) h = stretch && !p.V && s.stretchHeight && s.fixedHeight <= 0 && p.AH >= 0 ? p.AH : (fh < 0 && s.wordWrap ? s.CalcHeight(c, w) : cs.y);
             h = Clamp(h, o, false);
             Vector2 n = Next(p);
@@ -107,12 +107,12 @@ namespace UnityEngine
 
         static GUIContent C(string t) { return new GUIContent(t); }
 
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.T.Width, width); }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.T.Height, height); }
-        public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.T.MinWidth, minWidth); }
-        public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.T.MaxWidth, maxWidth); }
-        public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(GUILayoutOption.T.MinHeight, minHeight); }
-        public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(GUILayoutOption.T.MaxHeight, maxHeight); }
+        public static GUILayoutOption Width(float width) { return new GUILayoutOption(GUILayoutOption.Type.Width, width); }
+        public static GUILayoutOption Height(float height) { return new GUILayoutOption(GUILayoutOption.Type.Height, height); }
+        public static GUILayoutOption MinWidth(float minWidth) { return new GUILayoutOption(GUILayoutOption.Type.MinWidth, minWidth); }
+        public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(GUILayoutOption.Type.MaxWidth, maxWidth); }
+        public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(GUILayoutOption.Type.MinHeight, minHeight); }
+        public static GUILayoutOption MaxHeight(float maxHeight) { return new GUILayoutOption(GUILayoutOption.Type.MaxHeight, maxHeight); }
 
         public static void Label(string text, params GUILayoutOption[] options) { Label(C(text), GUI.skin.label, options); }
         public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { GUI.Label(Item(content, style, options, true), content, style); }
@@ -148,8 +148,8 @@ namespace UnityEngine
         {
             Group p = Top;
             Vector2 n = Next(p);
-            float aw = Opt(options, GUILayoutOption.T.Width, p.V ? (p.AW >= 0 ? Math.Max(0, p.AW) : -1) : -1);
-            float ah = Opt(options, GUILayoutOption.T.Height, p.V ? -1 : p.AH);
+            float aw = Opt(options, GUILayoutOption.Type.Width, p.V ? (p.AW >= 0 ? Math.Max(0, p.AW) : -1) : -1);
+            float ah = Opt(options, GUILayoutOption.Type.Height, p.V ? -1 : p.AH);
             Push(vertical, 0, new Rect(n.x, n.y, 0, 0), style, options, aw, ah);
         }
 
@@ -160,7 +160,7 @@ namespace UnityEngine
             if (g.Kind != 0 || s_Stack.Count == 0) return;
             Group p = Top;
             float w = content.x + g.Style.padding.horizontal, h = content.y + g.Style.padding.vertical;
-            float ow = Opt(g.Opt, GUILayoutOption.T.Width, -1), oh = Opt(g.Opt, GUILayoutOption.T.Height, -1);
+            float ow = Opt(g.Opt, GUILayoutOption.Type.Width, -1), oh = Opt(g.Opt, GUILayoutOption.Type.Height, -1);
             if (ow >= 0) w = ow; else if (p.V && p.AW >= 0) w = Math.Max(w, p.AW);
             if (oh >= 0) h = oh; else if (!p.V && p.AH >= 0) h = Math.Max(h, p.AH);
             Rect r = new Rect(g.Outer.x, g.Outer.y, Clamp(w, g.Opt, true), Clamp(h, g.Opt, false));
@@ -195,7 +195,7 @@ namespace UnityEngine
             s_Mem.TryGetValue(key, out m);
             float vbar = verticalScrollbar != null && verticalScrollbar != GUIStyle.none ? verticalScrollbar.fixedWidth + verticalScrollbar.margin.left : 0;
             float hbar = horizontalScrollbar != null && horizontalScrollbar != GUIStyle.none ? horizontalScrollbar.fixedHeight + horizontalScrollbar.margin.top : 0;
-            float w = Opt(options, GUILayoutOption.T.Width, -1), h = Opt(options, GUILayoutOption.T.Height, -1);
+            float w = Opt(options, GUILayoutOption.Type.Width, -1), h = Opt(options, GUILayoutOption.Type.Height, -1);
             if (w < 0) w = p.V && p.AW >= 0 ? p.AW : m.z + vbar;
             // In a column of known height a scroll view takes at most what its siblings left on the last pass.
             float last;
