@@ -325,15 +325,7 @@ public class CUICheckDialog:MonoBehaviour
                 {
                     m_state = State.Hide;
                     Uninitalize();
-                    System.Action<bool> fnInactivated = m_fnOnInactivated;
-                    System.Action<bool> fnClosed = m_fnOnClosed;
-                    bool bResult = m_bResult;
-                    // The click callback fires before the close callback, and both fire after the
-                    // statics are reset.
-                    if (fnInactivated != null)
-                        fnInactivated(bResult);
-                    if (fnClosed != null)
-                        fnClosed(bResult);
+                    _FireCallbacks();
                 }
                 break;
         }
@@ -543,15 +535,24 @@ public class CUICheckDialog:MonoBehaviour
             m_state = State.Hide;
             CGamePadController.lockControl = false;
             Uninitalize();
-            System.Action<bool> fnInactivated = m_fnOnInactivated;
-            System.Action<bool> fnClosed = m_fnOnClosed;
-            bool bResult = m_bResult;
-            if (fnInactivated != null)
-                fnInactivated(bResult);
-            if (fnClosed != null)
-                fnClosed(bResult);
+            _FireCallbacks();
         }
 
+    }
+
+    /// <summary>
+    /// The click callback fires before the close callback, and both fire after the statics are
+    /// reset. Both are read first, so a callback that pops the next dialog keeps that dialog's own.
+    /// </summary>
+    private void _FireCallbacks()
+    {
+        System.Action<bool> fnInactivated = m_fnOnInactivated;
+        System.Action<bool> fnClosed = m_fnOnClosed;
+        bool bResult = m_bResult;
+        if (fnInactivated != null)
+            fnInactivated(bResult);
+        if (fnClosed != null)
+            fnClosed(bResult);
     }
 
     /// <summary>
