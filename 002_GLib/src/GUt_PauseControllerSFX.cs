@@ -186,14 +186,7 @@ public class PauseControllerSFXTest : MonoBehaviour
         {
             // Restores every recorded state, including ones owned by objects destroyed since,
             // which the null check skips.
-            foreach (CSlowAnimeState slow_anim_state in _vSlowAnimations)
-            {
-                if (slow_anim_state.pAnimetionState)
-                {
-                    slow_anim_state.pAnimetionState.speed = slow_anim_state.fSpeed;
-                }
-            }
-            _vSlowAnimations.Clear();
+            _RestoreSlowAnimations();
 
             Animation[] anims = FindObjectsOfType(typeof(Animation)) as Animation[];
             foreach (Animation anim in anims)
@@ -292,14 +285,7 @@ public class PauseControllerSFXTest : MonoBehaviour
         }
         else
         {
-            foreach (CSlowAnimeState slow_anim_state in _vSlowAnimations)
-            {
-                if (slow_anim_state.pAnimetionState)
-                {
-                    slow_anim_state.pAnimetionState.speed = slow_anim_state.fSpeed;
-                }
-            }
-            _vSlowAnimations.Clear();
+            _RestoreSlowAnimations();
 
             Animation[] anims = FindObjectsOfType(typeof(Animation)) as Animation[];
             foreach (Animation anim in anims)
@@ -341,15 +327,7 @@ public class PauseControllerSFXTest : MonoBehaviour
                 }
             }
             _vPauseAnimations.Clear();
-            // Slowed states get their recorded speeds back before the slow record is dropped.
-            foreach (CSlowAnimeState slow_anim_state in _vSlowAnimations)
-            {
-                if (slow_anim_state.pAnimetionState)
-                {
-                    slow_anim_state.pAnimetionState.speed = slow_anim_state.fSpeed;
-                }
-            }
-            _vSlowAnimations.Clear();
+            _RestoreSlowAnimations();
 
             Animation[] anims = FindObjectsOfType(typeof(Animation)) as Animation[];
             foreach (Animation anim in anims)
@@ -360,6 +338,19 @@ public class PauseControllerSFXTest : MonoBehaviour
                 }
             }
         }
+    }
+
+    // Slowed states get their recorded speeds back before the slow record is dropped.
+    void _RestoreSlowAnimations()
+    {
+        foreach (CSlowAnimeState slow_anim_state in _vSlowAnimations)
+        {
+            if (slow_anim_state.pAnimetionState)
+            {
+                slow_anim_state.pAnimetionState.speed = slow_anim_state.fSpeed;
+            }
+        }
+        _vSlowAnimations.Clear();
     }
 
     public void MissionClearStart()
