@@ -97,28 +97,7 @@ public class HUDWaveClear : MonoBehaviour
                     waveTextTimer = 1.5f;
                     bStoped = true;
                 }
-                if (MutiLanguage.GetCurLanguage() == "KR")
-                {
-                    // The digits are repositioned every frame so they travel with the banner. The
-                    // 1.5 factor matches the scale applied to every texture.
-                    waveNumberRect[0].x = waveClearRect.x + 45 + waveHeadWidth * 1.5f;
-                }
-                else if (MutiLanguage.GetCurLanguage() == "JP")
-                {
-                    waveNumberRect[0].x = waveClearRect.x + 70 + waveHeadWidth * 1.5f;
-                }
-                else if (MutiLanguage.GetCurLanguage() == "DE")
-                {
-                    waveNumberRect[0].x = waveClearRect.x + 50 + waveHeadWidth * 1.5f;
-                }
-                else if (MutiLanguage.GetCurLanguage() == "FR")
-                {
-                    waveNumberRect[0].x = waveClearRect.x + 78 + waveHeadWidth * 1.5f;
-                }
-                else
-                {
-                    waveNumberRect[0].x = waveClearRect.x + waveHeadWidth * 1.5f;
-                }
+                _PlaceWaveNumber();
 
                 if (MutiLanguage.GetCurLanguage() == "DE")
                 {
@@ -203,26 +182,7 @@ public class HUDWaveClear : MonoBehaviour
                     bDrawWaveClear = false;
                 }
 
-                if (MutiLanguage.GetCurLanguage() == "KR")
-                {
-                    waveNumberRect[0].x = waveClearRect.x + 45 + waveHeadWidth * 1.5f;
-                }
-                else if (MutiLanguage.GetCurLanguage() == "JP")
-                {
-                    waveNumberRect[0].x = waveClearRect.x + 70 + waveHeadWidth * 1.5f;
-                }
-                else if (MutiLanguage.GetCurLanguage() == "DE")
-                {
-                    waveNumberRect[0].x = waveClearRect.x + 50 + waveHeadWidth * 1.5f;
-                }
-                else if (MutiLanguage.GetCurLanguage() == "FR")
-                {
-                    waveNumberRect[0].x = waveClearRect.x + 78 + waveHeadWidth * 1.5f;
-                }
-                else
-                {
-                    waveNumberRect[0].x = waveClearRect.x + waveHeadWidth * 1.5f;
-                }
+                _PlaceWaveNumber();
                 waveNumberRect[1].x = waveNumberRect[0].x + 42;
             }
 
@@ -271,6 +231,33 @@ public class HUDWaveClear : MonoBehaviour
                 MainCtrl.WaveDemonsLvUpHide();
             }
             break;
+        }
+    }
+
+    // Puts the tens digit after the banner's head, shifted for the languages whose head is wider.
+    void _PlaceWaveNumber()
+    {
+        if (MutiLanguage.GetCurLanguage() == "KR")
+        {
+            // The digits are repositioned every frame so they travel with the banner. The
+            // 1.5 factor matches the scale applied to every texture.
+            waveNumberRect[0].x = waveClearRect.x + 45 + waveHeadWidth * 1.5f;
+        }
+        else if (MutiLanguage.GetCurLanguage() == "JP")
+        {
+            waveNumberRect[0].x = waveClearRect.x + 70 + waveHeadWidth * 1.5f;
+        }
+        else if (MutiLanguage.GetCurLanguage() == "DE")
+        {
+            waveNumberRect[0].x = waveClearRect.x + 50 + waveHeadWidth * 1.5f;
+        }
+        else if (MutiLanguage.GetCurLanguage() == "FR")
+        {
+            waveNumberRect[0].x = waveClearRect.x + 78 + waveHeadWidth * 1.5f;
+        }
+        else
+        {
+            waveNumberRect[0].x = waveClearRect.x + waveHeadWidth * 1.5f;
         }
     }
 
