@@ -277,7 +277,7 @@ public class MultiplayerMenu : MonoBehaviour
         }
         else
         {
-            oPVP.GetComponent<NetworkController>().ConnectToServer("127.0.0.1");	// 加入伺服器
+            oPVP.GetComponent<NetworkController>().ConnectToServer(NetworkController.defaultIp);	// 加入伺服器
         }
         MPlayerPrefab.SetString("NextLoadingPage", "Fighting_01");
         CommonData.LoadScene("LoadingPage");
