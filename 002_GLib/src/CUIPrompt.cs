@@ -252,12 +252,11 @@ public class CUIPrompt : MonoBehaviour
             case State.FadeOut:
                 if (m_fFadeTimer >= m_fFadeTerm)
                 {
-                    // The callback runs before Uninitalize, so it still sees the score-mode layout
-                    // state. A Popup call made inside the callback would have its score setup
-                    // cleared by Uninitalize.
+                    // Uninitalize runs before the callback, so a Popup made inside the callback
+                    // keeps its own score setup.
                     m_state = State.Hide;
-                    if (m_fnOnInactivated != null) { m_fnOnInactivated(); }
                     Uninitalize();
+                    if (m_fnOnInactivated != null) { m_fnOnInactivated(); }
                 }
                 break;
         }

@@ -72,6 +72,17 @@ public class DialogConsoleTests
     }
 
     [Fact]
+    public void AScorePromptOpenedByAClosingPromptsCallbackStillCountsUp()
+    {
+        Game.Start("Test");
+        CUIPrompt.Popup(CUIPrompt.GetHTML(11), () => CUIPrompt.Popup(CUIPrompt.GetHTML(2004), null, new ArrayList { 1200, 30, 450, 1, 17, 9 }));
+        Game.Frames(90);
+        Program.Click("512 384");
+        Game.Frames(300);
+        Assert.NotNull(GUI.Host_Drawn.FirstOrDefault(d => d.Text != null && d.Text.Contains("Silver: 1200")));
+    }
+
+    [Fact]
     public void CallSetsAMemberAndDumpPrintsIt()
     {
         Game.Start(null);
