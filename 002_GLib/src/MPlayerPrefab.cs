@@ -51,9 +51,9 @@ public class MPlayerPrefab
 				{
 					SetIntUnique("MaxAccountID", 1);
 				}
-				// The unique int "2147483647" acts as a marker. Its absence (default -1) takes the
-				// branch that allocates a fresh account ID.
-				bool was_working_offline = GetIntUnique("2147483647", -1) == -1;
+				// The unique int "2147483647" acts as a marker. Once set, a stored player with no
+				// mapping gets a fresh account ID; its absence (default -1) binds it to account 0.
+				bool was_working_offline = GetIntUnique("2147483647", -1) != -1;
 				if(was_working_offline)
 				{
 					// Example: MaxAccountID 3 gives this player ID 3 and raises MaxAccountID to 4.
@@ -67,7 +67,7 @@ public class MPlayerPrefab
 				else
 				{
 					// Sets the marker so later runs see it, and binds the player to account 0.
-					SetIntUnique("2147483647", -1);
+					SetIntUnique("2147483647", 0);
 					m_iCurAccountID = 0;
 					SetStringUnique("CurrentPlayer", cur_player);
 					SetStringUnique("CurrentPlayerName", cur_player_name);

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// MPlayerPrefab's one-time move of the old per-key saves ("<account>_<key>") into its key list.
+// MPlayerPrefab's one-time move of the old per-key saves ("<account>_<key>") into its key list, and the account a stored player gets.
 public class SaveTests
 {
     [Fact]
@@ -23,5 +23,20 @@ public class SaveTests
         pc.LoadData();
         Assert.Equal(30004, pc.m_iEquipID[3]);
         Assert.Equal(1, MPlayerPrefab.GetIntUnique("KeyListVersion"));
+    }
+
+    [Fact]
+    public void AStoredPlayerWithNoAccountYetKeepsTheFirstAccountsProgress()
+    {
+        Game.Start(null);
+        PlayerPrefs.SetString("Unique_KeyList", "[{\"KeyListVersion\":1},{},{\"CurrentPlayer\":\"p1\"}]");
+        PlayerPrefs.SetString("0_KeyList", "[{\"PC_Lv\":5},{},{}]");
+        MPlayerPrefab.Init();
+        Assert.Equal(5, MPlayerPrefab.GetInt("PC_Lv"));
+
+        MPlayerPrefab.SetStringUnique("CurrentPlayer", "p2");
+        MPlayerPrefab.Save();
+        MPlayerPrefab.Init();
+        Assert.Equal(1, MPlayerPrefab.GetIntUnique("p2", -1));
     }
 }
