@@ -4,6 +4,7 @@ public class CPlayer : MonoBehaviour
 {
 	private GameObject m_pCharacter;
 	private GameObject m_pHorse;
+	private List<GameObject> m_vEquipSFX = new List<GameObject> ();
 	/// <summary>
 	/// Holds one entry per equip slot 0 to 6. Slot 7 is built separately by _CombinHorseModel, so
 	/// it has no entry here.
@@ -361,6 +362,10 @@ public class CPlayer : MonoBehaviour
 			charSkin.sharedMaterials [j].SetColor ("_RimColor", new Color (.5f, 1f, 1f, .3f));
 		}
 
+		// The effects bound by the last combine are removed first, so a recombine doesn't stack them.
+		foreach (GameObject gEquipSFX in m_vEquipSFX)
+			GameObject.Destroy (gEquipSFX);
+		m_vEquipSFX.Clear ();
 		_BindEquipSFX (m_vParts [0].m_iItemID, m_pCharacter);
 		_BindEquipSFX (m_vParts [1].m_iItemID, m_pCharacter);
 		_BindEquipSFX (m_vParts [2].m_iItemID, m_pCharacter);
@@ -638,10 +643,13 @@ public class CPlayer : MonoBehaviour
 		Vector3 position = new Vector3 ();
 		Vector3 angle = new Vector3 ();
 		// Coming from mounted mode, the rider takes the horse's pose before the horse is
-		// destroyed.
+		// destroyed; a forced rebuild in single mode keeps the character's own pose.
 		if (m_iMode == 2) {
 			position = m_pHorse.transform.position;
 			angle = m_pHorse.transform.eulerAngles;
+		} else if (m_iMode == 1) {
+			position = m_pCharacter.transform.position;
+			angle = m_pCharacter.transform.eulerAngles;
 		} else {
 			position = Vector3.zero;
 			angle = Vector3.zero;
@@ -696,6 +704,9 @@ public class CPlayer : MonoBehaviour
 		if (m_iMode == 1) {
 			position = m_pCharacter.transform.position;
 			angle = m_pCharacter.transform.eulerAngles;
+		} else if (m_iMode == 2) {
+			position = m_pHorse.transform.position;
+			angle = m_pHorse.transform.eulerAngles;
 		} else {
 			position = Vector3.zero;
 			angle = Vector3.zero;
@@ -955,7 +966,8 @@ public class CPlayer : MonoBehaviour
 			return;
 
 		GameObject gSFX = Instantiate (objSFX) as GameObject;
-		// Each call adds a new effect instance to the target. Nothing here removes earlier ones.
+		// Each call adds a new effect instance to the target; the next combine removes it.
+		m_vEquipSFX.Add (gSFX);
 		AttachBonePosition.AttackOn (target, gSFX);
 	}
 

@@ -36,6 +36,25 @@ public class BattleTests
         Assert.Equal(record.iSilver, Player.Silver);    // and its silver
     }
 
+    // A forced rebuild in the same mode (as a suit change makes it) keeps the avatar where it stood.
+    [Fact]
+    public void ARebuiltAvatarKeepsItsPlaceOnFootAndMounted()
+    {
+        Game.Start("empty");
+        Assert.True(CommonData.ReadyToUse);
+        CMainPlayer pc = new GameObject("MainPlayer").AddComponent<CMainPlayer>();
+        pc.LoadData();
+        pc.SetEnterFightState();
+        pc.SwitchSingleMode(true);
+        pc.PCModel.transform.position = new Vector3(5f, 0f, 3f);
+        pc.SwitchSingleMode(true);
+        Assert.Equal(new Vector3(5f, 0f, 3f), pc.PCModel.transform.position);
+
+        pc.SwitchKnightMode();                      // the horse takes the rider's place
+        pc.SwitchKnightMode(true);
+        Assert.Equal(new Vector3(5f, 0f, 3f), pc.KnightModel.transform.position);
+    }
+
     [Fact]
     public void DamageIsAttackAgainstDefenceAndKnockbackIsPenetrationAgainstArmour()
     {
