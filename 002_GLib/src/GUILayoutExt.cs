@@ -44,6 +44,7 @@ public class GUILayoutExt
 		public bool showList;
 		public bool _submitted;
 		public Vector2 scroll;
+		public int clicked = -1;
 
 		public ComboBoxView()
 		{
@@ -233,6 +234,7 @@ public class GUILayoutExt
 					if (GUILayout.Button(text, comboBoxStyle, GUILayout.Height(unitHeight)))
 					{
 						selected = i;
+						comboBoxView.clicked = i;
 						comboBoxView.submitted = true;
 						CDaemon.CallOnFrameEnd(() =>
 						{
@@ -327,6 +329,14 @@ public class GUILayoutExt
 						}
 				}
 			}
+		}
+
+		// A list drawn later at the GUIExt.OnGUI layer sets selected after this call has returned,
+		// so its click is kept in the view and taken here by the next call.
+		if (comboBoxView.clicked != -1)
+		{
+			selected = comboBoxView.clicked;
+			comboBoxView.clicked = -1;
 		}
 
 		// Clamping here bounds the out-of-range values produced by the arrow keys and PageUp or

@@ -128,4 +128,29 @@ public class DialogConsoleTests
         Game.Frames(2);
         Assert.NotNull(GUI.Host_FindDrawn("777"));
     }
+
+    class ComboBoxHost : MonoBehaviour
+    {
+        public int selected;
+        void OnGUI()
+        {
+            GUILayout.BeginArea(new Rect(0, 0, 300, 300));
+            selected = GUILayoutExt.ComboBox(selected, new[] { "Sword", "Spear", "Lance" });
+            GUILayout.EndArea();
+        }
+    }
+
+    // The console's layout helpers: the combo box's list is drawn a frame later at the GUIExt layer.
+    [Fact]
+    public void AComboBoxReturnsTheItemClickedInItsList()
+    {
+        Game.Start("empty");
+        ComboBoxHost host = new GameObject("ComboBox").AddComponent<ComboBoxHost>();
+        Game.Frames(2);
+        Program.Click("10 10");
+        Game.Frames(3);
+        Assert.True(Game.Click(" Lance "));
+        Game.Frames(3);
+        Assert.Equal(2, host.selected);
+    }
 }
