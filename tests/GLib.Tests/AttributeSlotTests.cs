@@ -5,8 +5,8 @@ using Xunit;
 // CCharacterAttr/HealthController read (and the other way round).
 public class AttributeSlotTests
 {
-    [Fact]
-    public void HpAngerAndLevelAreOneSlotForPlayerAvatarAndHealth()
+    // A saved player entering a fight on foot, as a fighting scene builds it.
+    internal static CMainPlayer FightingPlayer()
     {
         Game.Start("empty");
         Assert.True(CommonData.ReadyToUse);
@@ -14,6 +14,13 @@ public class AttributeSlotTests
         pc.LoadData();
         pc.SetEnterFightState();
         pc.SwitchSingleMode(true);
+        return pc;
+    }
+
+    [Fact]
+    public void HpAngerAndLevelAreOneSlotForPlayerAvatarAndHealth()
+    {
+        CMainPlayer pc = FightingPlayer();
         Game.Frames(1);
         CCharacterAttr avatar = pc.PCModel.GetComponent<CCharacterAttr>();
 

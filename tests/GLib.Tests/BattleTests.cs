@@ -40,12 +40,7 @@ public class BattleTests
     [Fact]
     public void ARebuiltAvatarKeepsItsPlaceOnFootAndMounted()
     {
-        Game.Start("empty");
-        Assert.True(CommonData.ReadyToUse);
-        CMainPlayer pc = new GameObject("MainPlayer").AddComponent<CMainPlayer>();
-        pc.LoadData();
-        pc.SetEnterFightState();
-        pc.SwitchSingleMode(true);
+        CMainPlayer pc = AttributeSlotTests.FightingPlayer();
         pc.PCModel.transform.position = new Vector3(5f, 0f, 3f);
         pc.SwitchSingleMode(true);
         Assert.Equal(new Vector3(5f, 0f, 3f), pc.PCModel.transform.position);
